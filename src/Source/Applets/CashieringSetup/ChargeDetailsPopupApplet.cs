@@ -115,6 +115,7 @@ namespace Welririx.Cashiering
 		{
 			res += base.SetDefaultValues();
 			CompList.Add(NewComponent("Welririx.Cashiering.ChargeSetup", CurrentUser), m_sChargeSetup);
+			CompList.Add(NewComponent("Welririx.Cashiering.CashieringDetailType", CurrentUser), m_DETAIL);
 			return res;
 		}
 
@@ -205,7 +206,7 @@ namespace Welririx.Cashiering
 			gs = (GridState)GetControlValue(DetailTypeGridID);
 			if (gs.SelectedRows.Count > 0)
 			{
-				sClassPath = gs.SelectedRows[0].Cells["ApplicationDetailType.ClassName"].Value.ToString();
+				sClassPath = gs.SelectedRows[0].Cells["CashieringDetailType.ClassName"].Value.ToString();
 				if (sClassPath.Length > 0 )
 				{
 					retVal[0] = sClassPath.Substring(0, sClassPath.LastIndexOf("."));
@@ -230,7 +231,7 @@ namespace Welririx.Cashiering
 			gs = (GridState)GetControlValue(DetailTypeGridID);
 			if (gs.SelectedRows.Count > 0)
 			{
-				sClassPath = gs.SelectedRows[0].Cells["ApplicationDetailType.ClassName"].Value.ToString();
+				sClassPath = gs.SelectedRows[0].Cells["CashieringDetailType.ClassName"].Value.ToString();
 				if (sClassPath.Length > 0 )
 				{
 					retVal[0] = sClassPath.Substring(0, sClassPath.LastIndexOf("."));

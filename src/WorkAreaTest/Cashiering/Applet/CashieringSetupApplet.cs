@@ -1485,7 +1485,7 @@ namespace Welririx.Cashiering
             Result res = Result.Success;
             this.CompList.Add(m_sMonChargeSetup, m_sChargeSetup);
             
-            res += this.SetControlAttribute(IDC_NONSTANDARD_TAX_RATE, "Visible", "Visible", false);
+            res += this.SetControlAttribute(IDC_NONSTANDARD_TAX_RATE, "Visible", false);
 	        res += this.EnableControl(IDC_CHARGE_BY_QUANTITY, true);
 	        res += this.EnableControl(IDC_TAXABLE, true);
             return res;
@@ -2108,7 +2108,7 @@ namespace Welririx.Cashiering
                 oCashRegister.CashRegisterKey = temp.CashRegisterKey;
                 res += this.oCashRegister.LoadByKey();
 
-                TreeSelectionState oSelectionNodes = GetControlValContaining("trCashieringSetup") as TreeSelectionState;
+                TreeSelectionState oSelectionNodes = GetControlValueContaining("trCashieringSetup") as TreeSelectionState;
                 string parentID = oSelectionNodes.ActionNodeId;
                 string nodeID = "nodeRegister_" + oCashRegister.RegisterGroupSetupKey.RegisterGroupSetupKey.ToString() + "_" + oCashRegister.CashRegisterKey.ToString();
                 string trDisplay = oCashRegister.RegisterID;

@@ -1,0 +1,54 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Business;
+
+namespace Welririx.Cashiering
+{
+    /// <summary>
+    /// What a detail type is: the class of its page and its description.
+    /// </summary>
+    public interface ICashieringDetailTypeBase : IComponent
+    {
+        int CashieringDetailTypeKey { get; }
+        string ClassName { get; set; }
+        string Description { get; }
+    }
+
+    /// <summary>
+    /// A page showing a charge's details (search or display page).
+    /// </summary>
+    public interface ICashieringDetailType : ICashieringDetailTypeBase
+    {
+    }
+
+    /// <summary>
+    /// The detail types.
+    /// </summary>
+    public interface ICashieringDetailTypeCollection : System.Collections.IEnumerable
+    {
+        Result Load();
+    }
+
+    /// <summary>
+    /// A charge detail type: the page (class, path) showing a charge's details, its right and its dates.
+    /// </summary>
+    public class CashieringDetailType : CashieringComponent, ICashieringDetailType
+    {
+        #region Properties
+        public int CashieringDetailTypeKey { get; set; }
+        public string ClassName { get; set; } = "";
+        public string Description { get; set; } = "";
+        public string PagePath { get; set; } = "";
+        public int AccessId { get; set; }
+        public DateTime EffectiveDate { get; set; }
+        public DateTime ExpireDate { get; set; }
+        #endregion
+    }
+
+    /// <summary>
+    /// The detail types, by key.
+    /// </summary>
+    public class CashieringDetailTypeCollection : ComponentCollection<CashieringDetailType>, ICashieringDetailTypeCollection
+    {
+    }
+}

@@ -1,0 +1,77 @@
+using Welririx.Core;
+using Welririx.Core.Business;
+
+namespace Welririx.Cashiering
+{
+    /// <summary>
+    /// A payment processing server.
+    /// </summary>
+    public interface IPaymentProcessing : IComponent
+    {
+        int PaymentProcessingKey { get; set; }
+        string Name { get; }
+        IMerchantAccountCollection MerchantAccountToPayProc { get; }
+        bool CanDeletePaymentServer();
+    }
+
+    /// <summary>
+    /// The payment processing servers.
+    /// </summary>
+    public interface IPaymentProcessingCollection : System.Collections.IEnumerable
+    {
+        Result Load();
+        Result FindByKey(int key, ref IComponent comp);
+    }
+
+    /// <summary>
+    /// A payment processing server and its merchant accounts.
+    /// </summary>
+    public class PaymentProcessing : CashieringComponent, IPaymentProcessing
+    {
+        private MerchantAccountCollection m_oMerchantAccounts;
+
+        #region Properties
+        public int PaymentProcessingKey { get; set; }
+        public string Name { get; set; } = "";
+
+        /// <summary>
+        /// The merchant accounts of the server, read when first asked after a load.
+        /// </summary>
+        public IMerchantAccountCollection MerchantAccountToPayProc
+        {
+            get
+            {
+                if (m_oMerchantAccounts == null)
+                {
+                    m_oMerchantAccounts = new MerchantAccountCollection { UserInfo = UserInfo };
+                    m_oMerchantAccounts.LoadByPaymentProcessing(PaymentProcessingKey);
+                }
+                return m_oMerchantAccounts;
+            }
+        }
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// False while merchant accounts belong to the server.
+        /// </summary>
+        public bool CanDeletePaymentServer()
+        {
+            return !Exists("SELECT COUNT(*) FROM MerchantAccount WHERE PaymentProcessing = @p0", PaymentProcessingKey);
+        }
+
+        protected override void ForgetLists()
+        {
+            m_oMerchantAccounts = null;
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// The payment processing servers, by key.
+    /// </summary>
+    public class PaymentProcessingCollection : ComponentCollection<PaymentProcessing>, IPaymentProcessingCollection
+    {
+    }
+}

@@ -1,0 +1,83 @@
+// Stands in for the maker's platform (Welririx): the wizard that names a new detail page.
+using Welririx.Core;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.Core.AgencyUtils
+{
+    /// <summary>Asks for the namespace and class of a new detail page; closes with (namespace, className).</summary>
+    public class CreateDetailPageWizard : ChildVisualApplet
+    {
+        private const string m_sNamespace = "ebNamespace";
+        private const string m_sClassName = "ebClassName";
+
+        protected override string PageUrl
+        {
+            get { return PagePath + "/CreateDetailPageWizard.aspx"; }
+        }
+
+        protected override void CleanUpStateSettings()
+        {
+            base.CleanUpStateSettings();
+            this.ClearStateValue("popupApplet");
+            this.ClearStateValue("baseClass");
+        }
+
+        public Result InitView(string title, string baseClass, string popupApplet, string path)
+        {
+            this.SaveStateValue("popupApplet", popupApplet);
+            this.SaveStateValue("baseClass", baseClass);
+            return this.OpenModalWindow(PageUrl, 400, 200, title);
+        }
+
+        /// <summary>Proposes the base class's namespace.</summary>
+        protected override Result InitialLoad()
+        {
+            Result res = Result.Success;
+            res += base.InitialLoad();
+            string baseClass = (string)this.GetStateValue("baseClass");
+            res += this.SetControlValue(m_sNamespace, baseClass.Substring(0, System.Math.Max(0, baseClass.LastIndexOf('.'))));
+            return res;
+        }
+
+        /// <summary>Picks an existing page through the popup applet given.</summary>
+        public Result OnBrowse()
+        {
+            return this.CallChildApplet((string)this.GetStateValue("popupApplet"), new EventDelegate(this.OnBrowseClosed), new object[] { null });
+        }
+
+        /// <summary>The popup closes with (namespace, className, key).</summary>
+        public Result OnBrowseClosed(params object[] val)
+        {
+            Result res = Result.Success;
+            if (val.Length > 1 && Converter.CastToString(val[1]).Length > 0)
+            {
+                res += this.SetControlValue(m_sNamespace, Converter.CastToString(val[0]));
+                res += this.SetControlValue(m_sClassName, Converter.CastToString(val[1]));
+            }
+            return res;
+        }
+
+        public Result OnOK()
+        {
+            string ns = Converter.CastToString(this.GetControlValue(m_sNamespace)).Trim();
+            string className = Converter.CastToString(this.GetControlValue(m_sClassName)).Trim();
+            if (ns.Length == 0 || className.Length == 0)
+            {
+                this.SetValidationMessage(ns.Length == 0 ? m_sNamespace : m_sClassName, "Required.");
+                return Result.Success;
+            }
+            return this.CloseModalView(ns, className);
+        }
+
+        public Result OnCancel()
+        {
+            return this.CloseModalView();
+        }
+    }
+
+    /// <summary>Code-behind of CreateDetailPageWizard.aspx.</summary>
+    public class CreateDetailPageWizardPage : Welririx.UI.Web.Controls.Page
+    {
+    }
+}

@@ -1,0 +1,58 @@
+// Stands in for the maker's platform (Welririx): view context base, value conversion and moniker parts.
+using System;
+using System.Globalization;
+
+namespace Welririx.Core
+{
+	public class Context
+	{
+		public Context() { InstanceId = Guid.NewGuid().ToString("N"); }
+
+		public string InstanceId { get; protected set; }
+	}
+
+	public static class Converter
+	{
+		/// <summary>The value as an int; null, "" or unparsable give 0.</summary>
+		public static int CastToInt(object value)
+		{
+			return (int)Math.Round(ConvertToDecimal(value), 0);
+		}
+
+		/// <summary>The value as a decimal; null, "" or unparsable give 0.</summary>
+		public static decimal ConvertToDecimal(object value)
+		{
+			if (value == null || value is DBNull) return 0m;
+			string s = value as string;
+			if (s != null)
+			{
+				decimal d;
+				return decimal.TryParse(s.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0m;
+			}
+			try { return Convert.ToDecimal(value, CultureInfo.InvariantCulture); }
+			catch (Exception) { return ConvertToDecimal(value.ToString()); }
+		}
+
+		public static string CastToString(object value)
+		{
+			return value == null || value is DBNull ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+		}
+	}
+
+	public static class Moniker
+	{
+		/// <summary>"Welririx.Cashiering.ChargeSetup" gives "Cashiering".</summary>
+		public static string GetFamilyName(string moniker)
+		{
+			string[] parts = (moniker ?? "").Split('.');
+			return parts.Length > 1 ? parts[parts.Length - 2] : "";
+		}
+
+		/// <summary>"Welririx.Cashiering.ChargeSetup" gives "ChargeSetup".</summary>
+		public static string GetCompName(string moniker)
+		{
+			string[] parts = (moniker ?? "").Split('.');
+			return parts[parts.Length - 1];
+		}
+	}
+}

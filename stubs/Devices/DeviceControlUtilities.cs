@@ -1,0 +1,69 @@
+// Stands in for the POS device control (Infor.Devices).
+using System.Xml;
+
+namespace Infor.Devices
+{
+    /// <summary>Plain XML form of the commands and responses passed between server and device control.</summary>
+    public static class DeviceControlUtilities
+    {
+        public static string Serialize(DeviceCommand command)
+        {
+            XmlDocument doc = new XmlDocument();
+            XmlElement root = Append(doc, doc, "DeviceCommand");
+            root.SetAttribute("device", command.DeviceName);
+            root.SetAttribute("command", command.Command);
+            if (command.Parameters != null)
+                root.SetAttribute("parameters", command.Parameters.ToString());
+            return doc.OuterXml;
+        }
+
+        public static string Serialize(DeviceResponse response)
+        {
+            XmlDocument doc = new XmlDocument();
+            MachineInformationResponse machine = response as MachineInformationResponse;
+            XmlElement root = Append(doc, doc, machine != null ? "MachineInformationResponse" : "DeviceResponse");
+            root.SetAttribute("testResponse", response.TestResponse);
+            if (machine != null)
+            {
+                root.SetAttribute("machineName", machine.MachineName);
+                root.SetAttribute("macId", machine.MACID);
+                root.SetAttribute("cpuSerial", machine.CPUSerial);
+                foreach (DeviceInfo device in machine.DeviceSettings.DeviceConfigCollection)
+                {
+                    XmlElement node = Append(doc, root, "Device");
+                    node.SetAttribute("name", device.DeviceName);
+                    node.SetAttribute("description", device.Description);
+                }
+            }
+            return doc.OuterXml;
+        }
+
+        /// <summary>Gives back the DeviceCommand, DeviceResponse or MachineInformationResponse the text holds.</summary>
+        public static object Deserialize(string text)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(text);
+            XmlElement root = doc.DocumentElement;
+            switch (root.Name)
+            {
+                case "DeviceCommand":
+                    return new DeviceCommand(root.GetAttribute("device"), root.GetAttribute("command"),
+                        root.HasAttribute("parameters") ? root.GetAttribute("parameters") : null);
+                case "MachineInformationResponse":
+                    DeviceSettings settings = new DeviceSettings();
+                    foreach (XmlElement node in root.SelectNodes("Device"))
+                        settings.DeviceConfigCollection.Add(new DeviceInfo(node.GetAttribute("name"), node.GetAttribute("description")));
+                    return new MachineInformationResponse(root.GetAttribute("machineName"), root.GetAttribute("macId"),
+                        root.GetAttribute("cpuSerial"), settings);
+                case "DeviceResponse":
+                    return new DeviceResponse(root.GetAttribute("testResponse"));
+            }
+            throw new XmlException("Not a device message: " + root.Name);
+        }
+
+        private static XmlElement Append(XmlDocument doc, XmlNode parent, string name)
+        {
+            return (XmlElement)parent.AppendChild(doc.CreateElement(name));
+        }
+    }
+}

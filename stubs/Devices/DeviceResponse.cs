@@ -1,0 +1,58 @@
+// Stands in for the POS device control (Infor.Devices).
+using System.Collections.Generic;
+
+namespace Infor.Devices
+{
+    /// <summary>What a device answered to a command.</summary>
+    public class DeviceResponse
+    {
+        public DeviceResponse(string testResponse)
+        {
+            TestResponse = testResponse;
+        }
+
+        public string TestResponse { get; private set; }
+    }
+
+    /// <summary>The client machine's identity and the devices it has.</summary>
+    public class MachineInformationResponse : DeviceResponse
+    {
+        public MachineInformationResponse(string machineName, string macId, string cpuSerial, DeviceSettings deviceSettings)
+            : base(string.Empty)
+        {
+            MachineName = machineName;
+            MACID = macId;
+            CPUSerial = cpuSerial;
+            DeviceSettings = deviceSettings;
+        }
+
+        public string MachineName { get; private set; }
+        public string MACID { get; private set; }
+        public string CPUSerial { get; private set; }
+        public DeviceSettings DeviceSettings { get; private set; }
+    }
+
+    /// <summary>The device configuration of a client.</summary>
+    public class DeviceSettings
+    {
+        private readonly List<DeviceInfo> m_oDevices = new List<DeviceInfo>();
+
+        public List<DeviceInfo> DeviceConfigCollection
+        {
+            get { return m_oDevices; }
+        }
+    }
+
+    /// <summary>One device configured on a client.</summary>
+    public class DeviceInfo
+    {
+        public DeviceInfo(string deviceName, string description)
+        {
+            DeviceName = deviceName;
+            Description = description;
+        }
+
+        public string DeviceName { get; private set; }
+        public string Description { get; private set; }
+    }
+}

@@ -1,0 +1,824 @@
+// Stands in for the maker's platform (Welririx): the application server and the browser in one (applet windows, views, rules).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using Welririx.Core;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
+using WxPage = Welririx.UI.Web.Controls.Page;
+
+namespace Welririx.UI.Web
+{
+    /// <summary>
+    /// Runs applets as the server does and shows their windows as the browser does. Execute takes one user command
+    /// (show, tree, set, click, select, menu, grid, answer, quit) and returns what the browser shows after it.
+    /// </summary>
+    public class AppHost
+    {
+        private const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        private readonly TextWriter m_oOut;
+        private readonly StringBuilder m_oPrinted = new StringBuilder();
+        private readonly Queue<Action> m_oEvents = new Queue<Action>();
+        private readonly List<Box> m_oBoxes = new List<Box>();
+        private readonly HashSet<WebControlBase> m_oSetNow = new HashSet<WebControlBase>();
+        private Dictionary<WebControlBase, string> m_oBefore = new Dictionary<WebControlBase, string>();
+        private int m_nViews;
+
+        public AppHost(TextWriter output) { m_oOut = output ?? TextWriter.Null; }
+
+        #region What the browser shows
+        /// <summary>The open windows, the first opened first; the last is on top.</summary>
+        public List<Window> Windows { get; } = new List<Window>();
+        public Window TopWindow { get { return Windows.Count > 0 ? Windows[Windows.Count - 1] : null; } }
+        /// <summary>Message box texts and "error: ..." lines, newest last.</summary>
+        public List<string> Messages { get; } = new List<string>();
+        /// <summary>The text of the message box waiting for an answer.</summary>
+        public string PendingMessage { get { return m_oBoxes.Count > 0 ? m_oBoxes[0].Text : null; } }
+
+        public TreeNodeWeb ClientTree
+        {
+            get
+            {
+                for (int i = Windows.Count - 1; i >= 0; i--)
+                    foreach (Tree t in Windows[i].Controls.OfType<Tree>())
+                        if (t.ClientRoot != null) return t.ClientRoot;
+                return null;
+            }
+        }
+
+        public string Value(string idOrClientId) { WebControlBase c = TopFind(idOrClientId); return c != null ? Display(c) : null; }
+        public string ValidationMessage(string id) { WebControlBase c = TopFind(id); return c != null ? c.ValidationMessage : null; }
+        public bool IsEnabled(string id) { WebControlBase c = TopFind(id); return c != null && c.Enabled; }
+        public bool IsVisible(string id) { WebControlBase c = TopFind(id); return c != null && c.Visible; }
+        private WebControlBase TopFind(string id) { return TopWindow != null ? TopWindow.Find(id) : null; }
+        #endregion
+
+        #region User commands
+        /// <summary>Starts the applet (InitView gets args) and shows its window.</summary>
+        public Result Open(string appletClass, params object[] args)
+        {
+            Begin();
+            Result res;
+            try { res = Start(appletClass, null, null, args); }
+            catch (Exception ex) { res = Failure(ex); }
+            ShowFailure(res);
+            Flush();
+            Drain();
+            End();
+            return res;
+        }
+
+        public string Execute(string commandLine)
+        {
+            Begin();
+            Match m = Regex.Match(commandLine ?? "", @"^\s*(\S*)\s*(\S*)\s*(.*?)\s*$");
+            string cmd = m.Groups[1].Value, id = m.Groups[2].Value, rest = m.Groups[3].Value;
+            Window w = TopWindow;
+            if (cmd == "" || cmd == "quit") { if (cmd == "quit") Quit(); }
+            else if (w == null) Error("no window is open");
+            else if (m_oBoxes.Count > 0 && cmd != "answer" && cmd != "show" && cmd != "tree") Error("answer the message first: " + PendingMessage);
+            else if (cmd == "show") Show(w);
+            else if (cmd == "tree") ShowTree();
+            else if (cmd == "set") UserSet(w, id, rest);
+            else if (cmd == "click") UserClick(w, id);
+            else if (cmd == "select") UserSelect(w, id);
+            else if (cmd == "menu") UserMenu(w, id, rest);
+            else if (cmd == "grid") UserGrid(w, id, rest);
+            else if (cmd == "answer") Answer(id);
+            else Error("unknown command " + cmd);
+            Drain();
+            return End();
+        }
+
+        private void UserSet(Window w, string id, string value)
+        {
+            WebControlBase c = Usable(w, id);
+            if (c == null) return;
+            if (!c.IsInput) { Error(id + " takes no value"); return; }
+            DropDownBox dd = c as DropDownBox;
+            if (c is CheckBox) value = Regex.IsMatch(value, "^(true|yes|y|1|on)$", RegexOptions.IgnoreCase) ? "true" : "false";
+            else if (dd != null && dd.Items.Count > 0)
+            {
+                DropDownItem item = dd.Items.FirstOrDefault(i => i.Value == value) ?? dd.Items.FirstOrDefault(i => i.Text == value);
+                if (item == null) { Error(id + " has no item " + value); return; }
+                value = item.Value;
+            }
+            c.Val = value;
+            if (c.OnChange != null) RaiseRule(w, c.OnChange, c.ClientID);
+            string rule = c is CheckBox ? (value == "true" ? c.OnSelect : c.OnDeselect) : null;
+            if (rule != null) RaiseRule(w, rule, c.ClientID);
+            if (w.Applet.PageValidationMode == PageValidationMode.CONTROL_CHANGE && c.Required && value.Trim() == "")
+                SetValidation(w, c.ClientID, (c.Label ?? c.ID) + " is required.");
+        }
+
+        private void UserClick(Window w, string id)
+        {
+            WebControlBase c = Usable(w, id);
+            if (c == null) return;
+            string rule = c is EditBox ? c.OnPopup : c is Button || c is Label ? c.OnClick : null;
+            if (rule == null) { Error(id + " has no click rule"); return; }
+            if (rule == "InfoEditButtonClicked") SetEditMode(w, true);
+            RaiseRule(w, rule, c.ClientID);
+        }
+
+        private void UserSelect(Window w, string node)
+        {
+            Tree t = TreeOf(w, node);
+            if (t == null) return;
+            t.State.SelectedNodeIds.Clear();
+            t.State.SelectedNodeIds.Add(node);
+            if (t.OnSelect != null) RaiseRule(w, t.OnSelect, t.ClientID);
+        }
+
+        private void UserMenu(Window w, string node, string handler)
+        {
+            Tree t = TreeOf(w, node);
+            if (t == null) return;
+            if (!FindNode(t.ClientRoot, node).ContextMenu.Items.Any(i => i.Event == handler)) { Error(node + " has no menu item " + handler); return; }
+            t.State.ActionNodeId = node;
+            RaiseRule(w, handler, t.ClientID);
+        }
+
+        private void UserGrid(Window w, string id, string rest)
+        {
+            WebControlBase c = Usable(w, id);
+            Grid g = c as Grid;
+            string[] p = rest.Split(new[] { ' ' }, 2);
+            string op = p[0], key = p.Length > 1 ? p[1].Trim() : null;
+            if (g == null) { if (c != null) Error(id + " is not a grid"); return; }
+            GridState.Row row = key == null ? null : g.State.Rows.FirstOrDefault(r => Format(g.State.KeyOf(r)) == key);
+            if (key != null && row == null) { Error(id + " has no row " + key); return; }
+            string rule = op == "select" ? g.OnSelect : op == "add" ? g.OnAdd : op == "edit" ? g.OnEdit : op == "delete" ? g.OnDelete : null;
+            int access = op == "add" ? g.AddAccessID : op == "edit" ? g.EditAccessID : op == "delete" ? g.DeleteAccessID : 0;
+            if (op != "add" && row == null) { Error("grid " + op + " needs a row key"); return; }
+            if (rule == null && op != "select") { Error(id + " has no " + op + " rule"); return; }
+            if (access > 0 && !w.Applet.CurrentUser.HasAccess(access)) { Error("no right to " + op + " in " + id); return; }
+            if (op == "delete") { g.State.DeletedKeys.Clear(); g.State.DeletedKeys.Add(g.State.KeyOf(row)); }
+            else if (row != null) g.State.Select(row);
+            if (rule != null && RaiseRule(w, rule, g.ClientID).IsSuccess && op == "delete") g.State.Rows.Remove(row);
+        }
+
+        private void Answer(string button)
+        {
+            Box box = m_oBoxes.FirstOrDefault();
+            string b = box == null ? null : box.Buttons.FirstOrDefault(x => string.Equals(x, button, StringComparison.OrdinalIgnoreCase));
+            if (b == null) { Error(box == null ? "no message waits for an answer" : "answer " + string.Join(" or ", box.Buttons)); return; }
+            m_oBoxes.Remove(box);
+            VisualApplet a = box.OnClose.Target as VisualApplet;
+            Window w = a != null && Windows.Contains(a.Window) ? a.Window : TopWindow;
+            if (w != null) Raise(w, null, () => box.OnClose(b));
+        }
+
+        private void Quit()
+        {
+            for (int i = Windows.Count - 1; i >= 0; i--) Windows[i].Applet.DoCleanUp();
+            Windows.Clear();
+            m_oBoxes.Clear();
+        }
+
+        /// <summary>The visible, enabled control of that id or client id in the window (an error line when not).</summary>
+        private WebControlBase Usable(Window w, string id)
+        {
+            WebControlBase c = w.Find(id);
+            string why = c == null ? "no control " + id : !c.Visible ? id + " is hidden" : !c.Enabled && !c.DisabledCanEdit ? id + " is disabled" : null;
+            if (why != null) Error(why);
+            return why == null ? c : null;
+        }
+
+        private Tree TreeOf(Window w, string node)
+        {
+            Tree t = w.Controls.OfType<Tree>().FirstOrDefault(x => x.Visible && FindNode(x.ClientRoot, node) != null);
+            if (t == null) Error("no tree node " + node);
+            return t;
+        }
+        #endregion
+
+        #region Output
+        internal void Print(string line) { m_oPrinted.AppendLine(line); }
+
+        internal void Error(string message)
+        {
+            Messages.Add("error: " + message);
+            Print("error: " + message);
+        }
+
+        private void ShowFailure(Result res)
+        {
+            if (res != null && !res.IsSuccess) Error(string.IsNullOrEmpty(res.Message) ? "failed (" + res.Code + ")" : res.Message);
+        }
+
+        private static Result Failure(Exception ex)
+        {
+            while (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+            return new Result(-1, ResultSeverity.ERROR, ex.GetType().Name + ": " + ex.Message);
+        }
+
+        internal Result ShowMessage(string text, string[] buttons, EventDelegate onClose)
+        {
+            Messages.Add(text);
+            Print("message: " + text + (onClose != null ? " [" + string.Join("/", buttons) + "]" : ""));
+            if (onClose != null) m_oBoxes.Add(new Box { Text = text, Buttons = buttons, OnClose = onClose });
+            return Result.Success;
+        }
+
+        internal void SetValidation(Window w, string id, string message)
+        {
+            WebControlBase c = w != null ? w.Find(id) : null;
+            if (c != null) c.ValidationMessage = message;
+            Print("invalid " + (c != null ? c.ClientID : id) + ": " + message);
+        }
+
+        private void Begin()
+        {
+            m_oPrinted.Length = 0;
+            m_oSetNow.Clear();
+            m_oBefore = Windows.SelectMany(w => w.Controls).Where(HasValue).ToDictionary(c => c, Display);
+        }
+
+        /// <summary>Prints the changed values (and the non-empty values of controls shown new) and returns the output.</summary>
+        private string End()
+        {
+            foreach (WebControlBase c in Windows.SelectMany(w => w.Controls).Where(x => HasValue(x) && !(x is Tree)))
+            {
+                string now = Display(c), was;
+                bool known = m_oBefore.TryGetValue(c, out was);
+                if (known ? now != was : (c.IsInput || c is Grid || c.Val != null) && now != "" && !(c is CheckBox && now == "false"))
+                    Print("value " + c.ClientID + " = " + now);
+            }
+            string text = m_oPrinted.ToString();
+            m_oOut.Write(text);
+            m_oOut.Flush();
+            return text;
+        }
+
+        private void Show(Window w)
+        {
+            Print("[" + w.Title + "]");
+            foreach (WebControlBase c in w.Controls.Where(x => !(x is GridColumn)))
+            {
+                DropDownBox dd = c as DropDownBox;
+                string items = dd != null && dd.Items.Count > 0 ? " {" + string.Join(", ", dd.Items.Select(i => i.Value + ":" + i.Text)) + "}" : "";
+                Print(c.ClientID + " " + c.GetType().Name + " = " + Display(c) + items + (c.Enabled ? "" : " [disabled]") + (c.Visible ? "" : " [hidden]")
+                    + (c.ValidationMessage != null ? " ! " + c.ValidationMessage : ""));
+            }
+        }
+
+        private void ShowTree()
+        {
+            TreeNodeWeb root = ClientTree;
+            Tree t = Windows.SelectMany(w => w.Controls).OfType<Tree>().FirstOrDefault(x => x.ClientRoot == root);
+            if (root == null) Error("no tree is shown");
+            else ShowNode(t, root, "");
+        }
+
+        private void ShowNode(Tree t, TreeNodeWeb n, string indent)
+        {
+            string menu = n.ContextMenu.Items.Count > 0 ? " [" + string.Join(", ", n.ContextMenu.Items.Select(i => i.Text + "=" + i.Event)) + "]" : "";
+            Print(indent + n.ID + " \"" + n.Text + "\"" + menu + (t.State.SelectedNodeIds.Contains(n.ID) ? " *" : ""));
+            foreach (TreeNodeWeb c in n.Children) ShowNode(t, c, indent + "  ");
+        }
+
+        internal static bool HasValue(WebControlBase c) { return c.IsInput || c is Grid || c is Tree || c is Label; }
+
+        /// <summary>The value the applet reads: GridState, TreeSelectionState or the client string.</summary>
+        internal static object ValueOf(WebControlBase c)
+        {
+            Grid g = c as Grid;
+            Tree t = c as Tree;
+            return g != null ? (object)g.State : t != null ? (object)t.State : c.Val ?? c.Text ?? "";
+        }
+
+        internal static string Display(WebControlBase c)
+        {
+            Grid g = c as Grid;
+            if (g != null)
+                return string.Join("; ", g.State.Rows.Select(r => "[" + Format(g.State.KeyOf(r)) + "] " + string.Join(" | ",
+                    (g.Columns.Count > 0 ? g.Columns.Select(col => col.Field) : r.Cells.Keys).Select(f => r.Cells.ContainsKey(f) ? Format(r.Cells[f].Value) : ""))));
+            if (c is Tree) return string.Join(",", ((Tree)c).State.SelectedNodeIds.Cast<object>());
+            if (c is UserControlContainer) return ((UserControlContainer)c).ViewPath ?? "";
+            return c.Val ?? c.Text ?? "";
+        }
+        #endregion
+
+        #region Applets and windows
+        /// <summary>Creates the applet, SetDefaultValues, the InitView that fits args, then its window and InitialLoad.</summary>
+        internal Result Start(string className, VisualApplet parent, EventDelegate callback, object[] args)
+        {
+            Type t = ServerApplication.FindType(className);
+            if (t == null || !typeof(VisualApplet).IsAssignableFrom(t)) return new Result(-1, ResultSeverity.ERROR, "Applet " + className + " not found.");
+            VisualApplet a = (VisualApplet)Activator.CreateInstance(t, true);
+            a.Host = this;
+            a.Parent = parent;
+            a.Callback = callback;
+            a.ParentSource = parent != null ? parent.VContext.SourceID : null;
+            Result res = a.DoSetDefaultValues(), init;
+            if (!TryInvoke(a, "InitView", args ?? new object[0], out init))
+                init = new Result(-1, ResultSeverity.ERROR, "No InitView of " + className + " takes these arguments.");
+            res += init;
+            if (a.ReqUrl == null) return res;
+
+            Window w = new Window(a, a.ReqTitle, "V" + (++m_nViews));
+            string url = a.ReqUrl;
+            a.ReqUrl = null;
+            a.Window = w;
+            Result load = LoadPage(w, url);
+            if (!load.IsSuccess) return res + load;
+            Windows.Add(w);
+            Print("window+ " + w.Title);
+            return res + a.DoInitialLoad();
+        }
+
+        internal Result RequestWindow(VisualApplet a, string url, string title)
+        {
+            if (a.Window != null && Windows.Contains(a.Window)) return LoadPage(a.Window, url);
+            a.ReqUrl = url;
+            a.ReqTitle = title;
+            return Result.Success;
+        }
+
+        /// <summary>Closes the applet's window, cleans its state and calls its callback (SourceID back at the opener).</summary>
+        internal Result Close(VisualApplet a, object[] values, bool withCallback)
+        {
+            Result res = Result.Success;
+            if (a.Window != null && Windows.Remove(a.Window)) Print("window- " + a.Window.Title);
+            a.DoCleanUp();
+            if (withCallback && a.Parent != null && a.Callback != null)
+            {
+                a.Parent.VContext.SourceID = a.ParentSource;
+                res += a.Callback(values) ?? Result.Success;
+            }
+            return res;
+        }
+
+        /// <summary>Runs a rule of the window's applet: post values, rule, refresh, client commands.</summary>
+        private Result Raise(Window w, string sourceId, Func<Result> rule)
+        {
+            if (!Windows.Contains(w)) return Result.Success;
+            VisualApplet a = w.Applet;
+            if (sourceId != null) a.VContext.SourceID = sourceId;
+            m_oSetNow.Clear();
+            foreach (WebControlBase c in w.Controls) c.ValidationMessage = null;
+            Result res;
+            try
+            {
+                Post(w);
+                res = a.DoRetrieve();
+                res += rule() ?? Result.Success;
+                a.DoSave(false);
+            }
+            catch (Exception ex) { res = Failure(ex); }
+            ShowFailure(res);
+            Flush();
+            return res;
+        }
+
+        private Result RaiseRule(Window w, string name, string sourceId)
+        {
+            return Raise(w, sourceId, () =>
+            {
+                Result r;
+                if (TryInvoke(w.Applet, name, new object[0], out r) || TryInvoke(w.Applet, name, new object[] { sourceId }, out r)) return r;
+                return new Result(-1, ResultSeverity.ERROR, "No rule " + name + " in " + w.Applet.GetType().Name + ".");
+            });
+        }
+
+        /// <summary>Calls the most derived public method of that name whose parameters fit args (a lone object[] parameter takes them all).</summary>
+        private static bool TryInvoke(object target, string name, object[] args, out Result res)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(x => x.Name == name))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    object[] call = args;
+                    if (ps.Length == 1 && ps[0].ParameterType == typeof(object[]) && !(args.Length == 1 && args[0] is object[])) call = new object[] { args };
+                    else if (ps.Length != args.Length) continue;
+                    else if (ps.Where((p, i) => args[i] == null ? p.ParameterType.IsValueType : !p.ParameterType.IsInstanceOfType(args[i])).Any()) continue;
+                    res = m.Invoke(target, call) as Result ?? Result.Success;
+                    return true;
+                }
+            res = null;
+            return false;
+        }
+
+        /// <summary>Refreshes, renders and delivers the client commands of every open window.</summary>
+        private void Flush()
+        {
+            foreach (Window w in Windows.ToArray())
+            {
+                foreach (WebControlBase c in w.Controls)
+                {
+                    object v;
+                    if (c.Bind != null && !(c is Grid) && !m_oSetNow.Contains(c) && ReadBind(w.Applet, c.Bind, out v)) c.Val = Format(v);
+                }
+                foreach (Tree t in w.Controls.OfType<Tree>()) if (t.ClientRoot == null) t.ClientRoot = t.RootNode.Clone();
+                foreach (Grid g in w.Controls.OfType<Grid>()) Render(w, g);
+                ClientCommand[] cmds = w.Page.Commands.ToArray();
+                w.Page.Commands.Clear();
+                foreach (ClientCommand cmd in cmds) Deliver(w, cmd);
+            }
+        }
+
+        /// <summary>Runs the events the client queued (scripts, device answers) one by one.</summary>
+        private void Drain()
+        {
+            for (int n = 0; m_oEvents.Count > 0; n++)
+            {
+                if (n == 100) { m_oEvents.Clear(); Error("too many queued events"); break; }
+                m_oEvents.Dequeue()();
+            }
+        }
+
+        private void Deliver(Window w, ClientCommand cmd)
+        {
+            if (cmd is CmdAddTreeNode || cmd is CmdTreeReplaceNode || cmd is CmdTreeDeleteNode || cmd is CmdTreeSelectNode || cmd is CmdTreeCollapseNode)
+            {
+                Tree t = w.Find(cmd.A) as Tree;
+                TreeNodeWeb node = t != null ? FindNode(t.ClientRoot, cmd.B) : null, parent = t != null ? FindParent(t.ClientRoot, cmd.B) : null;
+                if (node == null) Error("no tree node " + cmd.B);
+                else if (cmd is CmdAddTreeNode)
+                {
+                    node.Children.Add(cmd.Node.Clone());
+                    Print("tree+ " + cmd.Node.ID + " under " + node.ID + " \"" + cmd.Node.Text + "\"");
+                }
+                else if (cmd is CmdTreeReplaceNode && parent != null)
+                {
+                    parent.Children[parent.Children.IndexOf(node)] = cmd.Node.Clone();
+                    Print("tree= " + node.ID + " \"" + cmd.Node.Text + "\"");
+                }
+                else if (cmd is CmdTreeDeleteNode && parent != null)
+                {
+                    parent.Children.Remove(node);
+                    t.State.SelectedNodeIds.Remove(node.ID);
+                    Print("tree- " + node.ID);
+                }
+                else if (cmd is CmdTreeSelectNode)
+                {
+                    t.State.SelectedNodeIds.Clear();
+                    t.State.SelectedNodeIds.Add(node.ID);
+                    Print("tree> " + node.ID);
+                }
+                else if (cmd is CmdTreeCollapseNode) node.IsInitiallyExpanded = false;
+            }
+            else if (cmd is CmdSetControlValue || cmd is CmdSetDropDownBoxSelectedValue)
+            {
+                WebControlBase c = w.Find(cmd.A);
+                if (c != null) SetValue(c, cmd.B);
+            }
+            else if (cmd is CmdSetControlAttribute) SetAttribute(w, cmd.A, cmd.B, cmd.Flag);
+            else if (cmd is CmdSetInternalButtonDisabled || cmd is CmdSetInternalButtonAlternateState)
+            {
+                WebControlBase c = w.Find(cmd is CmdSetInternalButtonDisabled ? cmd.A : cmd.B);
+                if (c == null) return;
+                if (cmd is CmdSetInternalButtonDisabled) c.Enabled = !cmd.Flag;
+                else c.Alternate = cmd.Flag;
+            }
+            else if (cmd is CmdUpdateRecordSuccess) SetEditMode(w, false);
+            else if (cmd is CmdRenderScript)
+            {
+                Match m = Regex.Match(cmd.A, @"queueEvent\(\s*""([^""]+)""\s*,\s*""([^""]*)""");
+                if (m.Success) m_oEvents.Enqueue(() => RaiseRule(w, m.Groups[1].Value, m.Groups[2].Value));
+            }
+            else if (cmd is CmdLoadDeviceClient)
+                m_oEvents.Enqueue(() => Raise(w, null, () => Call(w.Applet, cmd.C, true)));
+            else if (cmd is CmdSendDeviceClientCommand)
+                m_oEvents.Enqueue(() => Raise(w, null, () => Call(w.Applet, cmd.C, Infor.Devices.DeviceClient.Respond(cmd.E))));
+        }
+
+        private static Result Call(VisualApplet a, string method, object arg)
+        {
+            Result r;
+            return TryInvoke(a, method, new[] { arg }, out r) ? r : new Result(-1, ResultSeverity.ERROR, "No method " + method + " in " + a.GetType().Name + ".");
+        }
+
+        private static TreeNodeWeb FindNode(TreeNodeWeb n, string id)
+        {
+            if (n == null || n.ID == id) return n;
+            return n.Children.Select(c => FindNode(c, id)).FirstOrDefault(x => x != null);
+        }
+
+        private static TreeNodeWeb FindParent(TreeNodeWeb n, string id)
+        {
+            if (n == null || n.Children.Any(c => c.ID == id)) return n;
+            return n.Children.Select(c => FindParent(c, id)).FirstOrDefault(x => x != null);
+        }
+        #endregion
+
+        #region Controls
+        internal void SetValue(WebControlBase c, string value)
+        {
+            c.Val = value;
+            m_oSetNow.Add(c);
+        }
+
+        internal void SetAttribute(Window w, string id, string attribute, bool value)
+        {
+            WebControlBase c = w.Find(id);
+            if (c == null) return;
+            switch (attribute.ToLowerInvariant())
+            {
+                case "enabled": c.Enabled = value; break;
+                case "infoviewerenable": c.InfoViewerEnable = value; c.Enabled = value; break;
+                case "disabledcanedit": c.DisabledCanEdit = value; break;
+                case "visible": c.Visible = value; break;
+                default: c.Attributes[attribute] = value.ToString(); break;
+            }
+        }
+
+        /// <summary>Edit mode of an InfoViewer window (one with an InfoEditButtonClicked button): bound inputs enabled.</summary>
+        internal void SetEditMode(Window w, bool on)
+        {
+            if (!HasEditButton(w)) return;
+            w.EditMode = on;
+            foreach (WebControlBase c in w.Controls.Where(x => x.IsInput && x.Bind != null))
+            {
+                if (on && c.MarkupEnabled) c.Enabled = true;
+                else if (!on && !c.InfoViewerEnable) c.Enabled = false;
+            }
+        }
+
+        private static bool HasEditButton(Window w) { return w.Controls.Any(c => c is Button && c.OnClick == "InfoEditButtonClicked"); }
+
+        internal bool Validate(Window w)
+        {
+            bool ok = true;
+            foreach (WebControlBase c in w.Controls.Where(x => x.IsInput && x.Required && x.Visible && (x.Val ?? "").Trim() == "").ToList())
+            {
+                SetValidation(w, c.ClientID, (c.Label ?? c.ID) + " is required.");
+                ok = false;
+            }
+            return ok;
+        }
+
+        /// <summary>Posts the values of the visible, enabled bound inputs into the component properties.</summary>
+        private void Post(Window w)
+        {
+            foreach (WebControlBase c in w.Controls.Where(x => x.IsInput && x.Bind != null && x.Visible && (x.Enabled || x.DisabledCanEdit)))
+            {
+                object owner, v;
+                PropertyInfo p;
+                if (!Resolve(w.Applet, c.Bind, out owner, out p, out v) || p == null || p.GetSetMethod() == null || Format(v) == (c.Val ?? "")) continue;
+                try { p.SetValue(owner, Parse(c.Val ?? "", p.PropertyType), null); }
+                catch (Exception) { SetValidation(w, c.ClientID, "Invalid value."); }
+            }
+        }
+
+        private static bool ReadBind(VisualApplet a, string bind, out object value)
+        {
+            object owner;
+            PropertyInfo p;
+            return Resolve(a, bind, out owner, out p, out value);
+        }
+
+        /// <summary>"CompListId.Property[.Property...]": the value, its owner and property.</summary>
+        private static bool Resolve(VisualApplet a, string bind, out object owner, out PropertyInfo prop, out object value)
+        {
+            string[] parts = bind.Split('.');
+            value = a.CompList.GetByID(parts[0]);
+            owner = null;
+            prop = null;
+            for (int i = 1; i < parts.Length; i++)
+            {
+                if (value == null) return false;
+                owner = value;
+                prop = Prop(owner.GetType(), parts[i]);
+                if (prop == null || prop.GetGetMethod() == null) return false;
+                value = prop.GetValue(owner, null);
+            }
+            return parts.Length > 1 || value != null;
+        }
+
+        private static PropertyInfo Prop(Type t, string name)
+        {
+            for (Type x = t; x != null; x = x.BaseType)
+            {
+                PropertyInfo p = x.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (p != null) return p;
+            }
+            return t.GetInterfaces().Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null);
+        }
+
+        internal static string Format(object v)
+        {
+            if (v == null) return "";
+            if (v is bool) return (bool)v ? "true" : "false";
+            if (v is DateTime)
+            {
+                DateTime d = (DateTime)v;
+                return d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            }
+            if (v is Enum) return Convert.ToInt64(v).ToString(CultureInfo.InvariantCulture);
+            IFormattable f = v as IFormattable;
+            return f != null ? f.ToString(null, CultureInfo.InvariantCulture) : v.ToString();
+        }
+
+        private static object Parse(string s, Type t)
+        {
+            if (t == typeof(string)) return s;
+            if (t == typeof(bool)) return Regex.IsMatch(s, "^(true|y|yes|1|on)$", RegexOptions.IgnoreCase);
+            if (t.IsEnum) { int n; return int.TryParse(s, out n) ? Enum.ToObject(t, n) : Enum.Parse(t, s, true); }
+            if (t == typeof(DateTime)) return s.Trim() == "" ? DateTime.MinValue : DateTime.Parse(s, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(s.Trim() == "" ? "0" : s, t, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Rows from the bound collection (when it is to be read), sorted by SortColumn.</summary>
+        private static void Render(Window w, Grid g)
+        {
+            object coll;
+            if (g.State.NeedsRead && g.Bind != null && ReadBind(w.Applet, g.Bind, out coll) && coll is System.Collections.IEnumerable)
+            {
+                g.State.Rows.Clear();
+                foreach (object item in (System.Collections.IEnumerable)coll)
+                {
+                    GridState.Row row = new GridState.Row();
+                    foreach (string f in g.Columns.Select(c => c.Field).Concat(new[] { g.KeyColumn }).Where(f => f != null))
+                    {
+                        object o = item;
+                        foreach (string part in f.Split('.'))
+                        {
+                            PropertyInfo p = o == null ? null : Prop(o.GetType(), part);
+                            o = p != null ? p.GetValue(o, null) : null;
+                        }
+                        row.Cells[f] = new GridState.Cell { Value = o };
+                    }
+                    g.State.Rows.Add(row);
+                }
+                g.State.Select(null);
+            }
+            g.State.NeedsRead = false;
+            if (g.SortColumn != null)
+                g.State.Rows.Sort((x, y) => string.Compare(x.Cells.ContainsKey(g.SortColumn) ? Format(x.Cells[g.SortColumn].Value) : "",
+                    y.Cells.ContainsKey(g.SortColumn) ? Format(y.Cells[g.SortColumn].Value) : "", StringComparison.OrdinalIgnoreCase));
+        }
+        #endregion
+
+        #region Views (markup)
+        internal Result SwapView(VisualApplet a, string containerId, string path)
+        {
+            UserControlContainer ucc = a.Window != null ? a.Window.Find(containerId) as UserControlContainer : null;
+            if (ucc == null) return new Result(-1, ResultSeverity.ERROR, "No view container " + containerId + ".");
+            string prefix = ucc.ClientID + "_";
+            a.Window.Controls.RemoveAll(c => c.ClientID.StartsWith(prefix));
+            object view;
+            Result res = Attach(a.Window, path, prefix, out view);
+            ucc.View = view as System.Web.UI.UserControl;
+            ucc.ViewPath = res.IsSuccess ? path : null;
+            if (res.IsSuccess) Print("view " + ucc.ClientID + " <- " + path);
+            return res;
+        }
+
+        private Result LoadPage(Window w, string url)
+        {
+            List<WebControlBase> old = new List<WebControlBase>(w.Controls);
+            w.Controls.Clear();
+            object page;
+            Result res = Attach(w, url, "", out page);
+            if (!res.IsSuccess) { w.Controls.AddRange(old); return res; }
+            w.Page = page as WxPage ?? new WxPage();
+            return res;
+        }
+
+        /// <summary>Reads the markup file of the virtual path, creates its code-behind and controls, sets fields, Init and Load.</summary>
+        private Result Attach(Window w, string url, string prefix, out object codeBehind)
+        {
+            codeBehind = null;
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Web", url.TrimStart('/'));
+            if (!File.Exists(file)) return new Result(-1, ResultSeverity.ERROR, "Page not found: " + url);
+            string text = Regex.Replace(File.ReadAllText(file), "<%--.*?--%>", "", RegexOptions.Singleline);
+            Dictionary<string, string> dir = Attributes(Regex.Match(text, @"<%@\s*(?:Page|Control)\b(.*?)%>", RegexOptions.Singleline).Groups[1].Value);
+            string inherits, title;
+            Type t = dir.TryGetValue("Inherits", out inherits) ? ServerApplication.FindType(inherits) : null;
+            if (inherits != null && t == null) return new Result(-1, ResultSeverity.ERROR, "Code-behind " + inherits + " of " + url + " not found.");
+            codeBehind = t != null ? Activator.CreateInstance(t, true) : prefix == "" ? new WxPage() : (object)new System.Web.UI.UserControl();
+            if (w.Title == null) w.Title = dir.TryGetValue("Title", out title) ? title : Path.GetFileNameWithoutExtension(url);
+
+            List<WebControlBase> made = new List<WebControlBase>();
+            Stack<object> open = new Stack<object>();
+            open.Push(null);
+            foreach (Match m in Regex.Matches(text, @"<(/?)wx:(\w+)((?:\s+[\w.:-]+\s*=\s*""[^""]*"")*)\s*(/?)>"))
+            {
+                if (m.Groups[1].Value == "/") { if (open.Count > 1) open.Pop(); continue; }
+                object c = Create(w, m.Groups[2].Value, Attributes(m.Groups[3].Value), open.Peek(), prefix, made);
+                if (m.Groups[4].Value != "/") open.Push(c);
+            }
+            bool viewMode = HasEditButton(w) && !w.EditMode;
+            foreach (WebControlBase c in made)
+            {
+                if (viewMode && c.IsInput && c.Bind != null) c.Enabled = false;
+                FieldInfo f = null;
+                for (Type x = codeBehind.GetType(); x != null && f == null; x = x.BaseType) f = x.GetField(c.ID, ANY);
+                if (f != null && f.FieldType.IsInstanceOfType(c)) f.SetValue(codeBehind, c);
+            }
+            typeof(System.Web.UI.Control).GetMethod("OnInit", ANY).Invoke(codeBehind, new object[] { EventArgs.Empty });
+            typeof(System.Web.UI.Control).GetMethod("OnLoad", ANY).Invoke(codeBehind, new object[] { EventArgs.Empty });
+            return Result.Success;
+        }
+
+        /// <summary>Creates the control of a wx: tag under its parent; registers it in the window and gives it its first value.</summary>
+        private static object Create(Window w, string tag, Dictionary<string, string> attrs, object parent, string prefix, List<WebControlBase> made)
+        {
+            string s;
+            if (tag == "MenuCommand")
+            {
+                MenuCommand mc = new MenuCommand(attrs.TryGetValue("Text", out s) ? s : "", attrs.TryGetValue("Event", out s) ? s : null);
+                if (parent is TreeNodeWeb) ((TreeNodeWeb)parent).ContextMenu.Add(mc);
+                return mc;
+            }
+            Type t = typeof(WebControlBase).Assembly.GetType("Welririx.UI.Web.Controls." + tag);
+            if (t == null || !typeof(WebControlBase).IsAssignableFrom(t)) return null;
+            WebControlBase c = (WebControlBase)Activator.CreateInstance(t);
+            foreach (KeyValuePair<string, string> a in attrs.Where(x => x.Key != "runat"))
+            {
+                try
+                {
+                    PropertyInfo p = t.GetProperty(a.Key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                    p.SetValue(c, Parse(a.Value, p.PropertyType), null);
+                }
+                catch (Exception) { c.Attributes[a.Key] = a.Value; }
+            }
+            c.MarkupEnabled = c.Enabled;
+            if (c is TreeNodeWeb)
+            {
+                if (parent is Tree) ((Tree)parent).RootNode = (TreeNodeWeb)c;
+                else if (parent is TreeNodeWeb) ((TreeNodeWeb)parent).Children.Add((TreeNodeWeb)c);
+                return c;
+            }
+            if (c is DropDownItem)
+            {
+                if (parent is DropDownBox) ((DropDownBox)parent).Items.Add((DropDownItem)c);
+                return c;
+            }
+            if (c is GridColumn && parent is Grid) ((Grid)parent).Columns.Add((GridColumn)c);
+            if (c.ID == null) return c;
+            c.m_sClientId = prefix + c.ID;
+            object v;
+            if (c.Bind != null && !(c is Grid) && ReadBind(w.Applet, c.Bind, out v)) c.Val = Format(v);
+            else if (c.IsInput) c.Val = c.Default ?? (c is CheckBox ? "false" : "");
+            if (w.Applet.Pending.TryGetValue(c.ID, out s) || w.Applet.Pending.TryGetValue(c.ClientID, out s))
+            {
+                c.Val = s;
+                w.Applet.Pending.Remove(c.ID);
+                w.Applet.Pending.Remove(c.ClientID);
+            }
+            w.Controls.Add(c);
+            made.Add(c);
+            return c;
+        }
+
+        private static Dictionary<string, string> Attributes(string text)
+        {
+            Dictionary<string, string> d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (Match m in Regex.Matches(text, @"([\w.:-]+)\s*=\s*""([^""]*)"""))
+                d[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            return d;
+        }
+        #endregion
+
+        /// <summary>A window of the browser: an applet's page with the views swapped into it.</summary>
+        public class Window
+        {
+            internal readonly List<WebControlBase> Controls = new List<WebControlBase>();
+            internal readonly string ViewId;
+            internal bool EditMode;
+
+            internal Window(VisualApplet applet, string title, string viewId) { Applet = applet; Title = title; ViewId = viewId; }
+
+            public string Title { get; internal set; }
+            public VisualApplet Applet { get; private set; }
+            public WxPage Page { get; internal set; }
+
+            /// <summary>Client id -> what the browser shows.</summary>
+            public Dictionary<string, string> Values
+            {
+                get
+                {
+                    Dictionary<string, string> d = new Dictionary<string, string>();
+                    foreach (WebControlBase c in Controls) d[c.ClientID] = Display(c);
+                    return d;
+                }
+            }
+
+            internal WebControlBase Find(string id)
+            {
+                return id == null ? null : Controls.FirstOrDefault(c => c.ClientID == id) ?? Controls.FirstOrDefault(c => c.ID == id);
+            }
+
+            internal WebControlBase FindContaining(string part)
+            {
+                return part == null ? null : Controls.FirstOrDefault(c => HasValue(c) && c.ClientID.Contains(part));
+            }
+        }
+
+        private class Box
+        {
+            public string Text;
+            public string[] Buttons;
+            public EventDelegate OnClose;
+        }
+    }
+}
