@@ -60,14 +60,10 @@ namespace Welririx.Core.AgencyUtils
 
         public Result OnOK()
         {
-            string ns = Converter.CastToString(this.GetControlValue(m_sNamespace)).Trim();
-            string className = Converter.CastToString(this.GetControlValue(m_sClassName)).Trim();
-            if (ns.Length == 0 || className.Length == 0)
-            {
-                this.SetValidationMessage(ns.Length == 0 ? m_sNamespace : m_sClassName, "Required.");
+            if (!this.ValidatePageControls())
                 return Result.Success;
-            }
-            return this.CloseModalView(ns, className);
+            return this.CloseModalView(Converter.CastToString(this.GetControlValue(m_sNamespace)).Trim(),
+                Converter.CastToString(this.GetControlValue(m_sClassName)).Trim());
         }
 
         public Result OnCancel()

@@ -62,7 +62,7 @@ namespace Welririx.Core
 		public override string KeyProperty { get { return "HandlerKey"; } }
 
 		public int HandlerKey { get; set; }
-		public string HandlerDisplayName { get; set; }
+		public string HandlerDisplayName { get; set; } = "";
 		public string ProductFamilyName { get; set; }
 		public string BusinessObjectName { get; set; }
 		public string EventName { get; set; }

@@ -62,15 +62,11 @@ namespace Welririx.EventMaintenance
         public Result OnOK()
         {
             Result res = Result.Success;
-            string name = (Converter.CastToString(this.GetControlValue(m_sName))).Trim();
-            if (name.Length == 0)
-            {
-                this.SetValidationMessage(m_sName, "Enter the formula name.");
+            if (!this.ValidatePageControls())
                 return res;
-            }
 
             EventHandler handler = LoadHandler(ref res);
-            handler.HandlerDisplayName = name;
+            handler.HandlerDisplayName = Converter.CastToString(this.GetControlValue(m_sName)).Trim();
             if (handler.HandlerKey > 1)
                 res += handler.Update();
             else

@@ -27,6 +27,7 @@ namespace Welririx.UI.Web
         private readonly Queue<Action> m_oEvents = new Queue<Action>();
         private readonly List<Box> m_oBoxes = new List<Box>();
         private readonly HashSet<WebControlBase> m_oSetNow = new HashSet<WebControlBase>();
+        private readonly Dictionary<WebControlBase, string> m_oBoundAtRule = new Dictionary<WebControlBase, string>();
         private Dictionary<WebControlBase, string> m_oBefore = new Dictionary<WebControlBase, string>();
         private int m_nViews;
 
@@ -161,7 +162,7 @@ namespace Welririx.UI.Web
             if (access > 0 && !w.Applet.CurrentUser.HasAccess(access)) { Error("no right to " + op + " in " + id); return; }
             if (op == "delete") { g.State.DeletedKeys.Clear(); g.State.DeletedKeys.Add(g.State.KeyOf(row)); }
             else if (row != null) g.State.Select(row);
-            if (rule != null && RaiseRule(w, rule, g.ClientID).IsSuccess && op == "delete") g.State.Rows.Remove(row);
+            if (rule != null && RaiseRule(w, rule, g.ClientID, op == "edit" ? key : null).IsSuccess && op == "delete") g.State.Rows.Remove(row);
         }
 
         private void Answer(string button)
@@ -351,6 +352,7 @@ namespace Welririx.UI.Web
             if (withCallback && a.Parent != null && a.Callback != null)
             {
                 a.Parent.VContext.SourceID = a.ParentSource;
+                NewRequest(a.Parent);
                 res += a.Callback(values) ?? Result.Success;
             }
             return res;
@@ -362,12 +364,20 @@ namespace Welririx.UI.Web
             if (!Windows.Contains(w)) return Result.Success;
             VisualApplet a = w.Applet;
             if (sourceId != null) a.VContext.SourceID = sourceId;
+            NewRequest(a);
             m_oSetNow.Clear();
             foreach (WebControlBase c in w.Controls) c.ValidationMessage = null;
             Result res;
             try
             {
                 Post(w);
+                m_oBoundAtRule.Clear();
+                foreach (Window x in Windows)
+                    foreach (WebControlBase c in x.Controls.Where(y => y.Bind != null && !(y is Grid)))
+                    {
+                        object v;
+                        if (ReadBind(x.Applet, c.Bind, out v)) m_oBoundAtRule[c] = Format(v);
+                    }
                 res = a.DoRetrieve();
                 res += rule() ?? Result.Success;
                 a.DoSave(false);
@@ -378,12 +388,23 @@ namespace Welririx.UI.Web
             return res;
         }
 
-        private Result RaiseRule(Window w, string name, string sourceId)
+        /// <summary>The server makes a new applet object for each request: the module's own fields start as a new one's and values set
+        /// for controls not shown are gone (CompList and state stay).</summary>
+        private static void NewRequest(VisualApplet a)
+        {
+            a.Pending.Clear();
+            object fresh = Activator.CreateInstance(a.GetType(), true);
+            for (Type t = a.GetType(); t != null && t.Assembly != typeof(VisualApplet).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(ANY).Where(x => !x.IsStatic && !x.IsInitOnly))
+                    f.SetValue(a, f.GetValue(fresh));
+        }
+
+        private Result RaiseRule(Window w, string name, string sourceId, string arg = null)
         {
             return Raise(w, sourceId, () =>
             {
                 Result r;
-                if (TryInvoke(w.Applet, name, new object[0], out r) || TryInvoke(w.Applet, name, new object[] { sourceId }, out r)) return r;
+                if (TryInvoke(w.Applet, name, new object[0], out r) || TryInvoke(w.Applet, name, new object[] { arg ?? sourceId }, out r)) return r;
                 return new Result(-1, ResultSeverity.ERROR, "No rule " + name + " in " + w.Applet.GetType().Name + ".");
             });
         }
@@ -406,7 +427,8 @@ namespace Welririx.UI.Web
             return false;
         }
 
-        /// <summary>Refreshes, renders and delivers the client commands of every open window.</summary>
+        /// <summary>Refreshes (a value the rule set stays unless the rule changed its bound property), renders and delivers the client
+        /// commands of every open window.</summary>
         private void Flush()
         {
             foreach (Window w in Windows.ToArray())
@@ -414,7 +436,9 @@ namespace Welririx.UI.Web
                 foreach (WebControlBase c in w.Controls)
                 {
                     object v;
-                    if (c.Bind != null && !(c is Grid) && !m_oSetNow.Contains(c) && ReadBind(w.Applet, c.Bind, out v)) c.Val = Format(v);
+                    string was;
+                    if (c.Bind != null && !(c is Grid) && ReadBind(w.Applet, c.Bind, out v)
+                        && (!m_oSetNow.Contains(c) || m_oBoundAtRule.TryGetValue(c, out was) && was != Format(v))) c.Val = Format(v);
                 }
                 foreach (Tree t in w.Controls.OfType<Tree>()) if (t.ClientRoot == null) t.ClientRoot = t.RootNode.Clone();
                 foreach (Grid g in w.Controls.OfType<Grid>()) Render(w, g);
@@ -564,7 +588,7 @@ namespace Welririx.UI.Web
                 PropertyInfo p;
                 if (!Resolve(w.Applet, c.Bind, out owner, out p, out v) || p == null || p.GetSetMethod() == null || Format(v) == (c.Val ?? "")) continue;
                 try { p.SetValue(owner, Parse(c.Val ?? "", p.PropertyType), null); }
-                catch (Exception) { SetValidation(w, c.ClientID, "Invalid value."); }
+                catch (Exception) { SetValidation(w, c.ClientID, "Invalid value."); m_oSetNow.Add(c); }
             }
         }
 
@@ -612,7 +636,7 @@ namespace Welririx.UI.Web
                 DateTime d = (DateTime)v;
                 return d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
-            if (v is Enum) return Convert.ToInt64(v).ToString(CultureInfo.InvariantCulture);
+            if (v is Enum) return v.ToString();
             IFormattable f = v as IFormattable;
             return f != null ? f.ToString(null, CultureInfo.InvariantCulture) : v.ToString();
         }

@@ -47,9 +47,8 @@ namespace Welririx.UI.Web
     public class ComponentList
     {
         private readonly Hashtable m_oItems = new Hashtable();
-        private readonly VisualApplet m_oApplet;
 
-        internal ComponentList(VisualApplet applet) { m_oApplet = applet; }
+        internal ComponentList() { }
 
         public Result Add(object component, string id)
         {
@@ -60,7 +59,7 @@ namespace Welririx.UI.Web
         /// <summary>Creates the component from its moniker.</summary>
         public Result Add(string moniker, string id)
         {
-            object comp = m_oApplet.NewComponent(moniker);
+            object comp = ServerApplication.NewComponent(moniker, ServerApplication.CurrentUser);
             if (comp == null) return new Result(-1, ResultSeverity.ERROR, "Unknown component " + moniker + ".");
             return Add(comp, id);
         }
@@ -87,7 +86,7 @@ namespace Welririx.UI.Web
 
         public VisualApplet()
         {
-            CompList = new ComponentList(this);
+            CompList = new ComponentList();
             VContext = new ViewContext(this);
         }
 

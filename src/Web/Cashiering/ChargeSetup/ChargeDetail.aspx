@@ -6,4 +6,5 @@
 </wx:RadioButtonArray>
 <wx:NavigationBar runat="server" ID="nbBldgDetail1">
     <wx:Button runat="server" ID="btnNext" Text="Next" OnClick="OnNext" />
+    <wx:Button runat="server" ID="btnClose" Text="Close" OnClick="CloseView" />
 </wx:NavigationBar>

@@ -9,16 +9,17 @@
 </wx:Grid>
 <wx:NavigationBar runat="server" ID="nbDetail">
     <wx:Button runat="server" ID="NavBarSelectButton" Text="Select" OnClick="OnSelect" />
+    <wx:Button runat="server" ID="btnClose" Text="Close" OnClick="CloseView" />
 </wx:NavigationBar>
 <wx:GroupBox runat="server" ID="Groupbox2" Text="Detail Type" Visible="false">
-    <wx:EditBox runat="server" ID="ebDescription" Label="Description" />
-    <wx:EditBox runat="server" ID="ClassName" Label="Class Name" />
-    <wx:EditBox runat="server" ID="Path" Label="Path" />
-    <wx:EditBox runat="server" ID="ebConditionFormula" Label="Condition Formula" />
-    <wx:EditBox runat="server" ID="ebConditionFormulaKey" Label="Condition Formula Key" />
-    <wx:EditBox runat="server" ID="ebOrderNo" Label="Order" />
-    <wx:EditBox runat="server" ID="ebProcessState" Label="Process State" />
-    <wx:EditBox runat="server" ID="ebEffectiveDate" Label="Effective Date" />
-    <wx:EditBox runat="server" ID="ebExpireDate" Label="Expire Date" />
-    <wx:CheckBox runat="server" ID="cbStartup" Label="Startup" />
+    <wx:EditBox runat="server" ID="ebDescription" Label="Description" Visible="false" />
+    <wx:EditBox runat="server" ID="ClassName" Label="Class Name" Visible="false" />
+    <wx:EditBox runat="server" ID="Path" Label="Path" Visible="false" />
+    <wx:EditBox runat="server" ID="ebConditionFormula" Label="Condition Formula" Visible="false" />
+    <wx:EditBox runat="server" ID="ebConditionFormulaKey" Label="Condition Formula Key" Visible="false" />
+    <wx:EditBox runat="server" ID="ebOrderNo" Label="Order" Visible="false" />
+    <wx:EditBox runat="server" ID="ebProcessState" Label="Process State" Visible="false" />
+    <wx:EditBox runat="server" ID="ebEffectiveDate" Label="Effective Date" Visible="false" />
+    <wx:EditBox runat="server" ID="ebExpireDate" Label="Expire Date" Visible="false" />
+    <wx:CheckBox runat="server" ID="cbStartup" Label="Startup" Visible="false" />
 </wx:GroupBox>

@@ -1,12 +1,12 @@
 <%@ Control Language="C#" Inherits="Welririx.Cashiering.ExChargeSetupInfoViewer" %>
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx.Platform" %>
 <wx:GroupArea runat="server" ID="gaInformation" Text="Charge Information">
-    <wx:EditBox runat="server" ID="ebChgGroup" Label="Charge Group" Bind="ChargeSetup.ChargeGroup.Code" Required="true" />
-    <wx:EditBox runat="server" ID="ebChgType" Label="Charge Type" Bind="ChargeSetup.ChargeType" Required="true" />
+    <wx:EditBox runat="server" ID="ebChgGroup" Label="Charge Group" Bind="ChargeSetup.ChargeGroup.Code" />
+    <wx:EditBox runat="server" ID="ebChgType" Label="Charge Type" Bind="ChargeSetup.ChargeType" Required="true" Enabled="false" />
     <wx:EditBox runat="server" ID="ebChgDescription" Label="Description" Bind="ChargeSetup.Description" />
     <wx:EditBox runat="server" ID="ebTitleText" Label="Title" Bind="ChargeSetup.TitleText" />
     <wx:EditBox runat="server" ID="ebBudgetNumber" Label="Budget Number" Bind="ChargeSetup.BudgetNumber.Code" />
-    <wx:EditBox runat="server" ID="ebAccessID" Label="Access ID" />
+    <wx:EditBox runat="server" ID="ebAccessID" Label="Access ID" Enabled="false" />
     <wx:EditBox runat="server" ID="ebEffDate" Label="Effective Date" Bind="ChargeSetup.EffectiveDate" />
     <wx:EditBox runat="server" ID="ebExpDate" Label="Expire Date" Bind="ChargeSetup.ExpireDate" />
     <wx:EditBox runat="server" ID="ebChargeAmount" Label="Amount" Bind="ChargeSetup.ChargeAmount" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="Welririx.Cashiering.ReceiptNumberFormulaGrid" Title="Formula Popup" %>
+<%@ Page Language="C#" Inherits="Welririx.Cashiering.ReceiptNumberFormulaGrid" %>
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx.Platform" %>
 <wx:Grid runat="server" ID="CalcGrid" KeyColumn="intName" OnAdd="CodeNewCalculation" OnEdit="EditCalculation" OnDelete="OnDeleteCalculation">
     <wx:GridColumn runat="server" ID="dispName" Field="dispName" Text="Formula" />

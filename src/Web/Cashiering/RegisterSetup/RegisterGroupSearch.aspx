@@ -5,7 +5,7 @@
     <wx:Button runat="server" ID="button1" Text="Search" OnClick="DefaultSearchRule" />
     <wx:Button runat="server" ID="button2" Text="Clear" OnClick="DefaultClearRule" />
 </wx:GroupBox>
-<wx:Grid runat="server" ID="grdRegisterGroups" Bind="RegisterGroupSetupCollection" KeyColumn="RegisterGroupSetupKey" OnSelect="DefaultSelectRule">
+<wx:Grid runat="server" ID="grdRegisterGroups" Bind="RegisterGroupSetupCollection" KeyColumn="RegisterGroupSetupKey">
     <wx:GridColumn runat="server" ID="gdcKey" Field="RegisterGroupSetupKey" Text="Key" />
     <wx:GridColumn runat="server" ID="gdcGroupName" Field="RegisterGroup" Text="Register Group" />
     <wx:GridColumn runat="server" ID="gdcGroupDescription" Field="Description" Text="Description" />
