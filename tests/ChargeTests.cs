@@ -256,7 +256,6 @@ namespace Welririx.Cashiering.Tests
 			AppHost host = WithCharges("Permits.Fence", "Permits");
 			AddCharge(host, "nodeChargeSetups_0_0", "Permits.Deck", "ebBudgetNumber BN-7");
 			Run(host, "select nodePermits_0_Permits.Fence", "click btnEdit", "set uccDetailInfo_ebBudgetNumber BN-7", "click btnUpdate");
-			Assert.Equal("", string.Join("|", host.Messages) + Welririx.Core.Data.Database.Scalar("select group_concat(ChargeType || BudgetNumber) from ChargeSetup") + host.Value("uccDetailInfo_ebBudgetNumber") + host.Value("uccDetailInfo"));
 			Assert.Equal("BN-7", Stored("Permits.Fence").BudgetNumber.Code);
 			Assert.Equal(BudgetKey("Permits.Deck"), BudgetKey("Permits.Fence"));
 

@@ -35,12 +35,7 @@ namespace Infor.Devices
     /// <summary>The device configuration of a client.</summary>
     public class DeviceSettings
     {
-        private readonly List<DeviceInfo> m_oDevices = new List<DeviceInfo>();
-
-        public List<DeviceInfo> DeviceConfigCollection
-        {
-            get { return m_oDevices; }
-        }
+        public List<DeviceInfo> DeviceConfigCollection { get; } = new List<DeviceInfo>();
     }
 
     /// <summary>One device configured on a client.</summary>

@@ -39,9 +39,7 @@ namespace Welririx.EventMaintenance
             res += base.InitialLoad();
             DataTable dt = null;
             res += LoadFormulas(ref dt);
-            Grid grid = (Grid)this.FindControl(m_sGrid);
-            grid.AddData(dt);
-            grid.KeyColumn = "intName";
+            ((Grid)this.FindControl(m_sGrid)).AddData(dt);
             return res;
         }
 

@@ -12,6 +12,6 @@
 </wx:Grid>
 <wx:NavigationBar runat="server" ID="NavigationBar1">
     <wx:Button runat="server" ID="button3" Text="Select" OnClick="DefaultSelectRule" />
-    <wx:Button runat="server" ID="button4" Text="Search" OnClick="DefaultSearchRule" />
-    <wx:Button runat="server" ID="button5" Text="Clear" OnClick="DefaultClearRule" />
+    <wx:Button runat="server" ID="button4" Text="Cancel" OnClick="CloseView" />
+    <wx:Button runat="server" ID="button5" Text="Help" Visible="false" />
 </wx:NavigationBar>
