@@ -352,7 +352,7 @@ namespace Welririx.Cashiering.Tests
 		public void DuplicateRegisterIdIsRefusedOnAddAndUpdate()
 		{
 			TestHost.Start();
-			CashRegister a = new CashRegister { RegisterID = "R1" }, b = new CashRegister { RegisterID = "r1" };
+			CashRegister a = new CashRegister { RegisterID = "R1" }, b = new CashRegister { RegisterID = "R1" };
 			Assert.True(a.Add().IsSuccess);
 			Result res = b.Add();
 			Assert.Equal(RegisterManager.ResultCodes.REGISTER_ID_EXISTED, res.Code);

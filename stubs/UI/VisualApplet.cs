@@ -213,8 +213,6 @@ namespace Welririx.UI.Web
             return c != null ? AppHost.ValueOf(c) : null;
         }
 
-        public object GetControlValContaining(string partialId) { return GetControlValueContaining(partialId); }
-
         /// <summary>Sets the client value (kept until the control is loaded when it isn't there yet).</summary>
         public Result SetControlValue(string id, string value)
         {
@@ -237,8 +235,6 @@ namespace Welririx.UI.Web
             if (Window != null) Host.SetAttribute(Window, id, attribute, value);
             return Result.Success;
         }
-
-        public Result SetControlAttribute(string id, string attribute, string attributeValue, bool value) { return SetControlAttribute(id, attribute, value); }
 
         public Result EnableControl(string id, bool enabled) { return SetControlAttribute(id, "enabled", enabled); }
 

@@ -2446,7 +2446,7 @@ namespace Welririx.Cashiering
                     res = oRegGrp.LoadByKey();
                     if (res.IsSuccess && !res.IsNoDataFound)
                     {
-                        oReg.RegisterGroupSetupKey = oRegGrp;
+                        oReg.RegisterGroupSetupKey = this.oRegisterGroup = oRegGrp;
                         this.SetControlValue("ebRegisterGroup", oRegGrp.RegisterGroup);
 
                         if (oReg.IsUsingRegisterGroup)
@@ -2474,6 +2474,7 @@ namespace Welririx.Cashiering
                 ICashRegister oReg = (ICashRegister)this.CompList.GetByID(m_sCashRegister);
                 if (oReg != null)
                 {
+                    this.oRegisterGroup = oReg.RegisterGroupSetupKey;
                     ClearTenderTypeSetup();
                     res = PopulateTemplateTenderType();
                 }
