@@ -249,7 +249,7 @@ namespace Welririx.Cashiering.Tests
 			host.Execute("menu " + AddServer(host, "Server") + " onAddMerchantAccount");
 			host.Execute("click btnSave");
 			Assert.Equal("Add Merchant Account", host.TopWindow.Title);
-			Assert.Contains("error: Account name is required.", host.Messages);
+			Assert.Equal("Account Name is required.", host.ValidationMessage("ebAccountName"));
 		}
 
 		[Fact]

@@ -104,36 +104,6 @@ namespace Welririx.Cashiering
 
         #region Methods
         /// <summary>
-        /// Adds the account; its name is required.
-        /// </summary>
-        public override Result Add()
-        {
-            Result res = CheckName();
-            if (res.IsSuccess)
-                res += base.Add();
-            return res;
-        }
-
-        /// <summary>
-        /// Saves the account; its name is required.
-        /// </summary>
-        public override Result Update()
-        {
-            Result res = CheckName();
-            if (res.IsSuccess)
-                res += base.Update();
-            return res;
-        }
-
-        private Result CheckName()
-        {
-            Result res = Result.Success;
-            if ((AccountName ?? "").Trim().Length == 0)
-                res += Fail("Account name is required.");
-            return res;
-        }
-
-        /// <summary>
         /// False while a register group or a register takes a tender through the account.
         /// </summary>
         public bool CanDeleteMerchantAccount()

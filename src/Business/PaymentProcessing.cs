@@ -60,36 +60,6 @@ namespace Welririx.Cashiering
             return !Exists("SELECT COUNT(*) FROM MerchantAccount WHERE PaymentProcessing = @p0", PaymentProcessingKey);
         }
 
-        /// <summary>
-        /// Adds the server; its name is required.
-        /// </summary>
-        public override Result Add()
-        {
-            Result res = CheckName();
-            if (res.IsSuccess)
-                res += base.Add();
-            return res;
-        }
-
-        /// <summary>
-        /// Saves the server; its name is required.
-        /// </summary>
-        public override Result Update()
-        {
-            Result res = CheckName();
-            if (res.IsSuccess)
-                res += base.Update();
-            return res;
-        }
-
-        private Result CheckName()
-        {
-            Result res = Result.Success;
-            if ((Name ?? "").Trim().Length == 0)
-                res += Fail("Payment server name is required.");
-            return res;
-        }
-
         protected override void ForgetLists()
         {
             m_oMerchantAccounts = null;

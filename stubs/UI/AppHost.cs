@@ -124,6 +124,7 @@ namespace Welririx.UI.Web
             if (c == null) return;
             string rule = c is EditBox ? c.OnPopup : c is Button || c is Label ? c.OnClick : null;
             if (rule == null) { Error(id + " has no click rule"); return; }
+            if (c is Button && ((Button)c).CausesValidation && !Validate(w)) return;
             if (rule == "InfoEditButtonClicked") SetEditMode(w, true);
             RaiseRule(w, rule, c.ClientID);
         }

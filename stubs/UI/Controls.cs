@@ -55,7 +55,8 @@ namespace Welririx.UI.Web.Controls
     public class EditBox : WebControlBase { internal override bool IsInput { get { return true; } } }
     public class CheckBox : WebControlBase { internal override bool IsInput { get { return true; } } }
     public class HTMLComments : WebControlBase { internal override bool IsInput { get { return true; } } }
-    public class Button : WebControlBase { }
+    /// <summary>CausesValidation: the browser checks the window's required controls before it posts the click.</summary>
+    public class Button : WebControlBase { public bool CausesValidation { get; set; } }
     public class Label : WebControlBase { }
     public class GroupBox : WebControlBase { }
     public class GroupArea : WebControlBase { }

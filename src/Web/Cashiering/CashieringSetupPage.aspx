@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx.Platform" %>
 <wx:NavigationBar runat="server" ID="PageNav">
     <wx:Button runat="server" ID="btnEdit" Text="Edit" OnClick="InfoEditButtonClicked" Enabled="false" />
-    <wx:Button runat="server" ID="btnUpdate" Text="Update" OnClick="DefaultUpdateRule" />
+    <wx:Button runat="server" ID="btnUpdate" Text="Update" CausesValidation="true" OnClick="DefaultUpdateRule" />
     <wx:Button runat="server" ID="btnClose" Text="Close" OnClick="onCloseRule" />
 </wx:NavigationBar>
 <wx:Tree runat="server" ID="trCashieringSetup" OnSelect="onSelectNode">
