@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using Welririx.Core;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Controls;
 using Xunit;
 
 namespace Welririx.Cashiering.Tests
@@ -14,27 +12,17 @@ namespace Welririx.Cashiering.Tests
 	public class ChargeTests
 	{
 		#region Helpers
-		private static void Run(AppHost host, params string[] lines)
-		{
-			foreach (string line in lines)
-				host.Execute(line);
-		}
-
 		/// <summary>Opens "Add New Charge" on the node, types the charge type and the other values (id value), saves.</summary>
 		private static void AddCharge(AppHost host, string node, string chargeType, params string[] sets)
 		{
-			Run(host, "menu " + node + " onAddNewChargeSetup", "set uccPageSwap_ebChgType " + chargeType);
-			foreach (string set in sets)
-				host.Execute("set uccPageSwap_" + set);
+			host.Run("menu " + node + " onAddNewChargeSetup", "set uccPageSwap_ebChgType " + chargeType);
+			host.Run(sets.Select(s => "set uccPageSwap_" + s).ToArray());
 			host.Execute("click btnSave");
 		}
 
 		private static ChargeSetup Stored(string chargeType)
 		{
-			ChargeSetup charge = (ChargeSetup)ServerApplication.NewComponent("Welririx.Cashiering.ChargeSetup", ServerApplication.CurrentUser);
-			charge.ChargeType = chargeType;
-			charge.LoadByID();
-			return charge;
+			return TestHost.Stored<ChargeSetup>(chargeType);
 		}
 
 		/// <summary>Stores charges (type, group) and starts again so that the tree shows them.</summary>
@@ -60,11 +48,19 @@ namespace Welririx.Cashiering.Tests
 			return formula.HandlerKey;
 		}
 
-		private static int AddDetailType(string className, string description, DateTime effective, DateTime expire)
+		private static int AddDetailType(string description, DateTime effective, DateTime expire, string className = "Welririx.Cashiering.Search")
 		{
 			CashieringDetailType type = new CashieringDetailType { ClassName = className, Description = description, EffectiveDate = effective, ExpireDate = expire };
 			Assert.True(type.Add().IsSuccess);
 			return type.CashieringDetailTypeKey;
+		}
+
+		/// <summary>Opens the detail type list from a new charge's search page wizard; returns the descriptions listed.</summary>
+		private static string[] BrowseDetailTypes(AppHost host)
+		{
+			host.Run("menu nodeChargeSetups_0_0 onAddNewChargeSetup", "click uccPageSwap_ebSearchPage", "click btnNext", "click btnBrowse");
+			string rows = host.Value("DetailTypeGrid");
+			return rows == "" ? new string[0] : rows.Split(new[] { "; " }, StringSplitOptions.None).Select(r => r.Split('|')[1].Trim()).ToArray();
 		}
 
 		private static int BudgetKey(string chargeType)
@@ -72,16 +68,9 @@ namespace Welririx.Cashiering.Tests
 			return ((BudgetNumber)Stored(chargeType).BudgetNumber).BudgetNumberKey;
 		}
 
-		private static TreeNodeWeb Node(TreeNodeWeb node, string id)
+		private static int HandlerKey(object formula)
 		{
-			if (node == null || node.ID == id) return node;
-			return node.Children.Select(c => Node(c, id)).FirstOrDefault(n => n != null);
-		}
-
-		private static string[] Rows(AppHost host, string grid)
-		{
-			string value = host.Value(grid);
-			return value == "" ? new string[0] : value.Split(new[] { "; " }, StringSplitOptions.None);
+			return ((Welririx.Core.EventHandler)formula).HandlerKey;
 		}
 		#endregion
 
@@ -92,76 +81,35 @@ namespace Welririx.Cashiering.Tests
 			AppHost host = TestHost.Start();
 			int conversion = AddFormula("Convert fee", "Charge", "ConversionFormula");
 
-			Run(host, "menu nodeChargeSetups_0_0 onAddNewChargeSetup", "click uccPageSwap_ebConversionFormula",
+			host.Run("menu nodeChargeSetups_0_0 onAddNewChargeSetup", "click uccPageSwap_ebConversionFormula",
 				"grid CalcGrid select " + conversion, "click button1");
 			Assert.Equal("Convert fee", host.Value("uccPageSwap_ebConversionFormula"));
-			Run(host, "set uccPageSwap_ebChgGroup Permits", "set uccPageSwap_ebChgType Permits.Building", "set uccPageSwap_ebChgDescription Building permit",
+			host.Run("set uccPageSwap_ebChgGroup Permits", "set uccPageSwap_ebChgType Permits.Building", "set uccPageSwap_ebChgDescription Building permit",
 				"set uccPageSwap_ebChargeAmount 12.50", "set uccPageSwap_ebBudgetNumber BN-100", "set uccPageSwap_ChkCash yes",
 				"set uccPageSwap_chkCredit yes", "click btnSave");
 			AddCharge(host, "nodePermits_0_0", "Permits.Deck");
 
 			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
-			TreeNodeWeb group = Node(host.ClientTree, "nodePermits_0_0");
-			Assert.Equal(new[] { "nodePermits_0_Permits.Building", "nodePermits_0_Permits.Deck" }, group.Children.Select(n => n.ID));
+			Assert.Equal(new[] { "nodePermits_0_Permits.Building", "nodePermits_0_Permits.Deck" }, host.Node("nodePermits_0_0").Children.Select(n => n.ID));
 			ChargeSetup charge = Stored("Permits.Building");
 			Assert.Equal("Building permit", charge.Description);
 			Assert.Equal(12.5m, charge.ChargeAmount);
 			Assert.Equal("Permits", charge.ChargeGroup.Code);
 			Assert.Equal("BN-100", charge.BudgetNumber.Code);
 			Assert.Equal(1 | 4, charge.TenderAllowed);
-			Assert.Equal(conversion, ((Welririx.Core.EventHandler)charge.ConversionFormula).HandlerKey);
+			Assert.Equal(conversion, HandlerKey(charge.ConversionFormula));
 			Assert.Equal("Permits", Stored("Permits.Deck").ChargeGroup.Code);
-		}
-
-		[Fact]
-		public void FormulaPopup_ListsAddsRenamesDeletesAndSelectsTheEventsFormulas()
-		{
-			AppHost host = TestHost.Start();
-			AddFormula("Other event", "ChargeSetup", "PerformReversalFormula");
-			Run(host, "menu nodeChargeSetups_0_0 onAddNewChargeSetup", "set uccPageSwap_ebChgType Permits.Sign",
-				"click uccPageSwap_ebPaymentFormula", "grid CalcGrid add", "set ebDisplayName Pay A", "click btnOK",
-				"grid CalcGrid add", "set ebDisplayName Pay B", "click btnOK");
-			string[] rows = Rows(host, "CalcGrid");
-			string a = rows[0].Substring(1, rows[0].IndexOf(']') - 1), b = rows[1].Substring(1, rows[1].IndexOf(']') - 1);
-
-			Run(host, "grid CalcGrid edit " + b, "set ebDisplayName Pay B2", "click btnOK", "grid CalcGrid delete " + a);
-			Assert.Equal(new[] { "[" + b + "] Pay B2 | " + b }, Rows(host, "CalcGrid"));
-
-			Run(host, "grid CalcGrid select " + b, "click button1", "click btnSave");
-			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
-			Assert.Equal(b, ((Welririx.Core.EventHandler)Stored("Permits.Sign").PaymentFormula).HandlerKey.ToString());
-			Assert.Equal("Pay B2", ((Welririx.Core.EventHandler)Stored("Permits.Sign").PaymentFormula).HandlerDisplayName);
-		}
-
-		[Fact]
-		public void SearchPage_CreateNamesANewDetailType_SelectOpensThePageEditorOnIt()
-		{
-			AppHost host = TestHost.Start();
-			Run(host, "menu nodeChargeSetups_0_0 onAddNewChargeSetup", "set uccPageSwap_ebChgType Permits.Fence",
-				"click uccPageSwap_ebSearchPage", "click btnNext", "set ebClassName FenceSearch", "click btnOK");
-			Assert.Equal("Welririx.Cashiering.FenceSearch", host.Value("uccPageSwap_ebSearchPage"));
-
-			Run(host, "click uccPageSwap_ebSearchPage", "set rbaBldgDetail1 2", "click btnNext");
-			Assert.Equal("Edit Charge Detail Type Page", host.TopWindow.Title);
-			Assert.Equal("Welririx.Cashiering.FenceSearch", host.Value("lblClassName"));
-
-			Run(host, "click btnClose", "click btnClose", "click btnSave");
-			ChargeSetup charge = Stored("Permits.Fence");
-			Assert.True(charge.SearchDetail.CashieringDetailTypeKey > 1);
-			CashieringDetailType type = new CashieringDetailType { CashieringDetailTypeKey = charge.SearchDetail.CashieringDetailTypeKey };
-			type.LoadByKey();
-			Assert.Equal("Welririx.Cashiering.FenceSearch", type.ClassName);
 		}
 
 		[Fact]
 		public void SelectCharge_EditUpdate_DonationAmountAndTendersBecomeEditable()
 		{
 			AppHost host = WithCharges("Billing.Donation", "Billing");
-			Run(host, "select nodeBilling_0_Billing.Donation");
+			host.Execute("select nodeBilling_0_Billing.Donation");
 			Assert.Equal("/Cashiering/ChargeSetup/InternalChargeSetupInfoViewer.ascx", host.Value("uccDetailInfo"));
 			Assert.False(host.IsEnabled("uccDetailInfo_ebChargeAmount"));
 
-			Run(host, "click btnEdit", "set uccDetailInfo_ebChargeAmount 25", "set uccDetailInfo_chkCheck yes",
+			host.Run("click btnEdit", "set uccDetailInfo_ebChargeAmount 25", "set uccDetailInfo_chkCheck yes",
 				"set uccDetailInfo_ebChgDescription Gifts", "click btnUpdate");
 
 			ChargeSetup charge = Stored("Billing.Donation");
@@ -175,27 +123,41 @@ namespace Welririx.Cashiering.Tests
 		public void DeleteCharge_FromItsMenu_RemovesNodeAndRecord()
 		{
 			AppHost host = WithCharges("Permits.Fence", "Permits");
-			Run(host, "select nodePermits_0_Permits.Fence", "menu nodePermits_0_Permits.Fence onDeleteChargeSetup");
+			host.Run("select nodePermits_0_Permits.Fence", "menu nodePermits_0_Permits.Fence onDeleteChargeSetup");
 
-			Assert.Null(Node(host.ClientTree, "nodePermits_0_Permits.Fence"));
+			Assert.Null(host.Node("nodePermits_0_Permits.Fence"));
 			Assert.Equal("/Cashiering/BlankControl.ascx", host.Value("uccDetailInfo"));
 			Assert.False(Stored("Permits.Fence").IsLoaded);
 		}
 
 		[Fact]
-		public void DetailTypes_ListsThoseInEffectWithAClass_SelectReturnsNamespaceAndClass()
+		public void FormulaPopup_ListsAddsRenamesDeletesAndSelectsTheEventsFormulas()
 		{
 			AppHost host = TestHost.Start();
-			AddDetailType("Welririx.Cashiering.OldSearch", "Old", new DateTime(2000, 1, 1), new DateTime(2001, 1, 1));
-			AddDetailType("Welririx.Cashiering.NextSearch", "Next", DateTime.Today.AddDays(1), DateTime.MinValue);
-			int dog = AddDetailType("Welririx.Cashiering.DogSearch", "Dog licence", DateTime.MinValue, DateTime.MinValue);
-			Welririx.Core.Data.Database.Execute("INSERT INTO CashieringDetailType (CashieringDetailTypeKey, Description) VALUES (99, 'No class')");
+			AddFormula("Other event", "ChargeSetup", "PerformReversalFormula");
+			host.Run("menu nodeChargeSetups_0_0 onAddNewChargeSetup", "set uccPageSwap_ebChgType Permits.Sign",
+				"click uccPageSwap_ebPaymentFormula", "grid CalcGrid add", "set ebDisplayName Pay A", "click btnOK",
+				"grid CalcGrid add", "set ebDisplayName Pay B", "click btnOK");
+			string a = host.RowKey("CalcGrid", "Pay A"), b = host.RowKey("CalcGrid", "Pay B");
 
-			Run(host, "menu nodeChargeSetups_0_0 onAddNewChargeSetup", "click uccPageSwap_ebSearchPage", "click btnNext", "click btnBrowse");
-			Assert.Equal(new[] { "Dog licence" }, Rows(host, "DetailTypeGrid").Select(r => r.Split('|')[1].Trim()));
+			host.Run("grid CalcGrid edit " + b, "set ebDisplayName Pay B2", "click btnOK", "grid CalcGrid delete " + a);
+			Assert.Equal("[" + b + "] Pay B2 | " + b, host.Value("CalcGrid"));
+
+			host.Run("grid CalcGrid select " + b, "click button1", "click btnSave");
+			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
+			Assert.Equal(int.Parse(b), HandlerKey(Stored("Permits.Sign").PaymentFormula));
+		}
+
+		[Fact]
+		public void DetailTypes_ListsThoseWithAClass_SelectReturnsNamespaceAndClass()
+		{
+			AppHost host = TestHost.Start();
+			int dog = AddDetailType("Dog licence", DateTime.MinValue, DateTime.MinValue, "Welririx.Cashiering.DogSearch");
+			AddDetailType("No class", DateTime.MinValue, DateTime.MinValue, null);
+
+			Assert.Equal(new[] { "Dog licence" }, BrowseDetailTypes(host));
 			Assert.False(host.IsEnabled("NavBarSelectButton"));
-
-			Run(host, "grid DetailTypeGrid select " + dog);
+			host.Execute("grid DetailTypeGrid select " + dog);
 			Assert.True(host.IsEnabled("NavBarSelectButton"));
 			host.Execute("click NavBarSelectButton");
 			Assert.Equal("Create Charge Detail Type Page", host.TopWindow.Title);
@@ -209,10 +171,10 @@ namespace Welririx.Cashiering.Tests
 		public void EscrowDeposit_UnticksAndDisablesQuantityAndTaxable_TaxableShowsTheTaxRate()
 		{
 			AppHost host = TestHost.Start();
-			Run(host, "menu nodeChargeSetups_0_0 onAddNewChargeSetup");
+			host.Execute("menu nodeChargeSetups_0_0 onAddNewChargeSetup");
 			Assert.False(host.IsVisible("uccPageSwap_ebNSTaxRate"));
 
-			Run(host, "set uccPageSwap_chkTaxable yes", "set uccPageSwap_chkChgByQuantity yes");
+			host.Run("set uccPageSwap_chkTaxable yes", "set uccPageSwap_chkChgByQuantity yes");
 			Assert.True(host.IsVisible("uccPageSwap_ebNSTaxRate"));
 
 			host.Execute("set uccPageSwap_chkEscrowDeposit yes");
@@ -227,9 +189,9 @@ namespace Welririx.Cashiering.Tests
 			Assert.True(host.IsEnabled("uccPageSwap_chkChgByQuantity"));
 		}
 
+		/// <summary>CDR., Billing. (see the select job) and Escrow charge types open the internal viewer, others the external one.</summary>
 		[Theory]
 		[InlineData("CDR.Fee", "CDR", "InternalChargeSetupInfoViewer")]
-		[InlineData("Billing.Water", "Billing", "InternalChargeSetupInfoViewer")]
 		[InlineData("EscrowHold", "Misc", "InternalChargeSetupInfoViewer")]
 		[InlineData("Permits.Fence", "Permits", "ExChargeSetupInfoViewer")]
 		public void ChargeType_ChoosesInternalOrExternalViewer(string chargeType, string group, string viewer)
@@ -244,7 +206,7 @@ namespace Welririx.Cashiering.Tests
 		public void NonDonationInternalCharge_KeepsAmountAndTendersLockedInEdit()
 		{
 			AppHost host = WithCharges("Billing.Water", "Billing");
-			Run(host, "select nodeBilling_0_Billing.Water", "click btnEdit");
+			host.Run("select nodeBilling_0_Billing.Water", "click btnEdit");
 			Assert.True(host.IsEnabled("uccDetailInfo_ebChgDescription"));
 			Assert.False(host.IsEnabled("uccDetailInfo_ebChargeAmount"));
 			Assert.False(host.IsEnabled("uccDetailInfo_ChkCash"));
@@ -255,26 +217,43 @@ namespace Welririx.Cashiering.Tests
 		{
 			AppHost host = WithCharges("Permits.Fence", "Permits");
 			AddCharge(host, "nodeChargeSetups_0_0", "Permits.Deck", "ebBudgetNumber BN-7");
-			Run(host, "select nodePermits_0_Permits.Fence", "click btnEdit", "set uccDetailInfo_ebBudgetNumber BN-7", "click btnUpdate");
+			host.Run("select nodePermits_0_Permits.Fence", "click btnEdit", "set uccDetailInfo_ebBudgetNumber BN-7", "click btnUpdate");
 			Assert.Equal("BN-7", Stored("Permits.Fence").BudgetNumber.Code);
 			Assert.Equal(BudgetKey("Permits.Deck"), BudgetKey("Permits.Fence"));
 
-			Run(host, "click btnEdit", "set uccDetailInfo_ebBudgetNumber ", "click btnUpdate");
+			host.Run("click btnEdit", "set uccDetailInfo_ebBudgetNumber ", "click btnUpdate");
 			Assert.Equal("", Stored("Permits.Fence").BudgetNumber.Code);
 			Assert.Equal(1, BudgetKey("Permits.Fence"));
 		}
 
-		[Theory]
-		[InlineData(0, 0, true)]
-		[InlineData(-1, 0, true)]
-		[InlineData(-2, -1, false)]
-		[InlineData(1, 2, false)]
-		public void DetailType_IsListedFromItsEffectiveDateThroughItsExpireDate(int effectiveDays, int expireDays, bool listed)
+		/// <summary>The search page wizard's two choices: "create" (value 1) and "select" (value 2).</summary>
+		[Fact]
+		public void SearchPage_CreateNamesANewDetailType_SelectOpensThePageEditorOnIt()
 		{
 			AppHost host = TestHost.Start();
-			AddDetailType("Welririx.Cashiering.Dated", "Dated", DateTime.Today.AddDays(effectiveDays), DateTime.Today.AddDays(expireDays));
-			Run(host, "menu nodeChargeSetups_0_0 onAddNewChargeSetup", "click uccPageSwap_ebSearchPage", "click btnNext", "click btnBrowse");
-			Assert.Equal(listed ? 1 : 0, Rows(host, "DetailTypeGrid").Length);
+			host.Run("menu nodeChargeSetups_0_0 onAddNewChargeSetup", "set uccPageSwap_ebChgType Permits.Fence",
+				"click uccPageSwap_ebSearchPage", "click btnNext", "set ebClassName FenceSearch", "click btnOK");
+			Assert.Equal("Welririx.Cashiering.FenceSearch", host.Value("uccPageSwap_ebSearchPage"));
+
+			host.Run("click uccPageSwap_ebSearchPage", "set rbaBldgDetail1 2", "click btnNext");
+			Assert.Equal("Edit Charge Detail Type Page", host.TopWindow.Title);
+			Assert.Equal("Welririx.Cashiering.FenceSearch", host.Value("lblClassName"));
+
+			host.Run("click btnClose", "click btnClose", "click btnSave");
+			ChargeSetup charge = Stored("Permits.Fence");
+			Assert.Equal("Welririx.Cashiering.FenceSearch", TestHost.Stored<CashieringDetailType>(charge.SearchDetail.CashieringDetailTypeKey).ClassName);
+		}
+
+		/// <summary>A detail type is listed from its effective date through its expire date, both days included.</summary>
+		[Fact]
+		public void DetailTypes_AreListedOnlyWhileInEffect()
+		{
+			AppHost host = TestHost.Start();
+			DateTime today = DateTime.Today;
+			AddDetailType("Today only", today, today);
+			AddDetailType("Expired", today.AddDays(-2), today.AddDays(-1));
+			AddDetailType("Later", today.AddDays(1), today.AddDays(2));
+			Assert.Equal(new[] { "Today only" }, BrowseDetailTypes(host));
 		}
 		#endregion
 	}

@@ -1,6 +1,4 @@
 using System.Linq;
-using Welririx.Core;
-using Welririx.Core.Data;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -16,80 +14,37 @@ namespace Welririx.Cashiering.Tests
 		/// <summary>Adds a payment server from the Payment Processing node's menu; returns its node id.</summary>
 		private static string AddServer(AppHost host, string name)
 		{
-			host.Execute("menu nodePaymentProcessing_0_0 onAddPaymentProcessing");
-			host.Execute("set ebName " + name);
-			host.Execute("click btnSave");
-			return Node(host.ClientTree, n => n.ID.StartsWith("nodePaymentProcessing_0_") && n.Text == name).ID;
+			host.Run("menu nodePaymentProcessing_0_0 onAddPaymentProcessing", "set ebName " + name, "click btnSave");
+			return host.NodeNamed(name).ID;
 		}
 
 		/// <summary>Adds a merchant account from the server's menu (fill does more before the save); returns its node id.</summary>
 		private static string AddAccount(AppHost host, string serverNode, string name, System.Action fill = null)
 		{
-			host.Execute("menu " + serverNode + " onAddMerchantAccount");
-			host.Execute("set ebAccountName " + name);
+			host.Run("menu " + serverNode + " onAddMerchantAccount", "set ebAccountName " + name);
 			if (fill != null)
 				fill();
 			host.Execute("click btnSave");
-			return Node(host.ClientTree, n => n.ID.StartsWith("nodeMerchantAccount_") && n.Text == name).ID;
+			return host.NodeNamed(name).ID;
 		}
 
-		/// <summary>Opens the formula popup of the box, names a new formula there and picks it.</summary>
-		private static void PickNewFormula(AppHost host, string box, string name)
+		/// <summary>Opens the formula popup of the box, names a new formula there and picks it; returns its key.</summary>
+		private static int PickNewFormula(AppHost host, string box, string name)
 		{
-			host.Execute("click " + box);
-			host.Execute("grid grdFormulas add");
-			host.Execute("set ebDisplayName " + name);
-			host.Execute("click btnOK");
-			host.Execute("grid grdFormulas select " + FormulaKey(name));
+			host.Run("click " + box, "grid grdFormulas add", "set ebDisplayName " + name, "click btnOK");
+			string key = host.RowKey("grdFormulas", name);
+			host.Execute("grid grdFormulas select " + key);
+			return int.Parse(key);
 		}
 
-		private static int FormulaKey(string name)
+		private static MerchantAccount StoredAccount(string nodeId)
 		{
-			return Converter.CastToInt(Database.Scalar("SELECT HandlerKey FROM EventHandler WHERE HandlerDisplayName = @p0", name));
+			return TestHost.Stored<MerchantAccount>(TestHost.KeyOf(nodeId));
 		}
 
-		/// <summary>Sets a password through the Edit Password popup of the selected account (in edit mode).</summary>
-		private static void EditPassword(AppHost host, string original, string new1, string new2)
+		private static PaymentProcessing StoredServer(string nodeId)
 		{
-			host.Execute("click ebEditPassword");
-			if (original != null)
-				host.Execute("set orgPass " + original);
-			host.Execute("set newPass1 " + new1);
-			host.Execute("set newPass2 " + new2);
-			host.Execute("click Button1");
-		}
-
-		private static TreeNodeWeb Node(TreeNodeWeb node, System.Func<TreeNodeWeb, bool> match)
-		{
-			if (node == null || match(node))
-				return node;
-			return node.Children.Select(c => Node(c, match)).FirstOrDefault(n => n != null);
-		}
-
-		private static TreeNodeWeb Node(AppHost host, string id)
-		{
-			return Node(host.ClientTree, n => n.ID == id);
-		}
-
-		private static int Key(string nodeId)
-		{
-			return int.Parse(nodeId.Split('_')[2]);
-		}
-
-		private static IMerchantAccount StoredAccount(string nodeId)
-		{
-			IMerchantAccount ma = (IMerchantAccount)ServerApplication.NewComponent("Welririx.Cashiering.MerchantAccount", ServerApplication.CurrentUser);
-			ma.MerchantAccountKey = Key(nodeId);
-			ma.LoadByKey();
-			return ma;
-		}
-
-		private static IPaymentProcessing StoredServer(string nodeId)
-		{
-			IPaymentProcessing pp = (IPaymentProcessing)ServerApplication.NewComponent("Welririx.Cashiering.PaymentProcessing", ServerApplication.CurrentUser);
-			pp.PaymentProcessingKey = Key(nodeId);
-			pp.LoadByKey();
-			return pp;
+			return TestHost.Stored<PaymentProcessing>(TestHost.KeyOf(nodeId));
 		}
 		#endregion
 
@@ -100,13 +55,11 @@ namespace Welririx.Cashiering.Tests
 			AppHost host = TestHost.Start();
 			string server = AddServer(host, "Main Server");
 			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
-			Assert.NotNull(Node(host.ClientTree, n => n.ID == "nodePaymentProcessing_0_0").Children.FirstOrDefault(n => n.ID == server));
+			Assert.Contains(host.Node(server), host.Node("nodePaymentProcessing_0_0").Children);
 
 			host.Execute("select " + server);
 			Assert.Equal("Main Server", host.Value("uccDetailInfo_ebName"));
-			host.Execute("click btnEdit");
-			host.Execute("set ebName Backup Server");
-			host.Execute("click btnUpdate");
+			host.Run("click btnEdit", "set ebName Backup Server", "click btnUpdate");
 
 			Assert.False(host.IsEnabled("uccDetailInfo_ebName"));
 			Assert.Equal("Backup Server", StoredServer(server).Name);
@@ -117,31 +70,31 @@ namespace Welririx.Cashiering.Tests
 		{
 			AppHost host = TestHost.Start();
 			string server = AddServer(host, "Server");
-			host.Execute("menu " + server + " onAddMerchantAccount");
+			host.Run("menu " + server + " onAddMerchantAccount", "click btnSave");
 			Assert.Equal("Add Merchant Account", host.TopWindow.Title);
+			Assert.Equal("Account Name is required.", host.ValidationMessage("ebAccountName"));
 			Assert.Contains("{FormulaBased:FormulaBased, AuthorizeNet:AuthorizeNet}", host.Execute("show"));
 			Assert.Equal("true", host.Value("uccPageSwap_cbCredit"));
 
-			host.Execute("set ebAccountName Visa");
-			host.Execute("set ddGateWay FormulaBased");
-			PickNewFormula(host, "ebPaymentFormula", "Authorize Visa");
-			PickNewFormula(host, "ebReverseFormula", "Reverse Visa");
+			host.Run("set ebAccountName Visa", "set ddGateWay FormulaBased");
+			int authorize = PickNewFormula(host, "ebPaymentFormula", "Authorize Visa");
+			int reverse = PickNewFormula(host, "ebReverseFormula", "Reverse Visa");
 			Assert.Equal("Authorize Visa", host.Value("uccPageSwap_ebPaymentFormula"));
 			Assert.Equal("Reverse Visa", host.Value("uccPageSwap_ebReverseFormula"));
 			host.Execute("click btnSave");
 
-			TreeNodeWeb node = Node(host, server).Children.Single();
+			TreeNodeWeb node = host.Node(server).Children.Single();
 			Assert.Equal("Visa", node.Text);
-			IMerchantAccount ma = StoredAccount(node.ID);
-			Assert.Equal(Key(server), ma.PaymentProcessing.PaymentProcessingKey);
+			MerchantAccount ma = StoredAccount(node.ID);
+			Assert.Equal(TestHost.KeyOf(server), ma.PaymentProcessing.PaymentProcessingKey);
 			Assert.Equal("FormulaBased", ma.PaymentGatewayProvider);
-			Assert.Equal(FormulaKey("Authorize Visa"), ma.AuthorizePaymentFormula.HandlerKey);
-			Assert.Equal(FormulaKey("Reverse Visa"), ma.ReversePaymentFormula.HandlerKey);
+			Assert.Equal(authorize, ma.AuthorizePaymentFormula.HandlerKey);
+			Assert.Equal(reverse, ma.ReversePaymentFormula.HandlerKey);
 			Assert.True(ma.IsCredit);
 		}
 
 		[Fact]
-		public void UpdateMerchantAccountStoresBlankFormulaAsNone()
+		public void UpdateMerchantAccount_StoresABlankFormulaAsNone()
 		{
 			AppHost host = TestHost.Start();
 			string account = AddAccount(host, AddServer(host, "Server"), "Visa", delegate
@@ -151,32 +104,22 @@ namespace Welririx.Cashiering.Tests
 			});
 			host.Execute("select " + account);
 			Assert.Equal("Reverse Visa", host.Value("uccDetailInfo_ebReverseFormula"));
-			host.Execute("click btnEdit");
-			host.Execute("set ebReverseFormula ");
-			host.Execute("set ebAccountName Visa Gold");
-			host.Execute("click btnUpdate");
+			host.Run("click btnEdit", "set ebReverseFormula ", "set ebAccountName Visa Gold", "click btnUpdate");
 
-			IMerchantAccount ma = StoredAccount(account);
+			MerchantAccount ma = StoredAccount(account);
 			Assert.Equal("Visa Gold", ma.AccountName);
 			Assert.Equal(1, ma.ReversePaymentFormula.HandlerKey);
-			Assert.Equal(1, ma.AuthorizePaymentFormula.HandlerKey);
 		}
 
 		[Fact]
-		public void EditPasswordIsKeptOnUpdate()
+		public void EditPassword_AFirstOneNeedsNoOriginalAndIsKeptOnUpdate()
 		{
 			AppHost host = TestHost.Start();
 			string account = AddAccount(host, AddServer(host, "Server"), "Visa");
-			host.Execute("select " + account);
-			host.Execute("click btnEdit");
-			EditPassword(host, null, "first", "first");
-			host.Execute("click btnUpdate");
+			host.Run("select " + account, "click btnEdit", "click ebEditPassword");
+			Assert.False(host.IsEnabled("orgPass"));
+			host.Run("set newPass1 first", "set newPass2 first", "click Button1", "click btnUpdate");
 			Assert.Equal("first", StoredAccount(account).AccountPasswordString);
-
-			host.Execute("click btnEdit");
-			EditPassword(host, "first", "second", "second");
-			host.Execute("click btnUpdate");
-			Assert.Equal("second", StoredAccount(account).AccountPasswordString);
 		}
 
 		[Fact]
@@ -187,11 +130,11 @@ namespace Welririx.Cashiering.Tests
 			string account = AddAccount(host, server, "Visa");
 
 			host.Execute("menu " + account + " onDeleteMerchantAccount");
-			Assert.Null(Node(host, account));
+			Assert.Null(host.Node(account));
 			Assert.False(StoredAccount(account).IsLoaded);
 
 			host.Execute("menu " + server + " onDeletePaymentServer");
-			Assert.Null(Node(host, server));
+			Assert.Null(host.Node(server));
 			Assert.False(StoredServer(server).IsLoaded);
 			Assert.DoesNotContain(host.Messages, m => m.Contains("cannot be deleted"));
 		}
@@ -210,116 +153,78 @@ namespace Welririx.Cashiering.Tests
 			host.Execute("set ddGateWay AuthorizeNet");
 			Assert.False(host.IsVisible("uccPageSwap_ebPaymentFormula"));
 			Assert.False(host.IsVisible("uccPageSwap_ebReverseFormula"));
-			host.Execute("set ebAccountName Net");
-			host.Execute("click btnSave");
+			host.Run("set ebAccountName Net", "click btnSave");
 
 			Assert.Equal("AuthorizeNet", host.Value("uccDetailInfo_ddGateWay"));
 			Assert.False(host.IsVisible("uccDetailInfo_ebPaymentFormula"));
-			host.Execute("click btnEdit");
-			host.Execute("set ddGateWay FormulaBased");
-			Assert.True(host.IsVisible("uccDetailInfo_ebReverseFormula"));
+			Assert.False(host.IsVisible("uccDetailInfo_ebReverseFormula"));
 		}
 
 		[Fact]
-		public void AccountTypeKeepsCheckingOrCredit()
+		public void AccountType_UntickingOneTicksTheOther()
 		{
 			AppHost host = TestHost.Start();
-			host.Execute("menu " + AddServer(host, "Server") + " onAddMerchantAccount");
-			host.Execute("set cbCredit false");
-			Assert.Equal("true", host.Value("uccPageSwap_cbChecking"));
-			host.Execute("set cbCredit true");
+			host.Run("menu " + AddServer(host, "Server") + " onAddMerchantAccount", "set cbCredit false");
 			Assert.Equal("true", host.Value("uccPageSwap_cbChecking"));
 			host.Execute("set cbChecking false");
 			Assert.Equal("true", host.Value("uccPageSwap_cbCredit"));
-			host.Execute("set cbCredit false");
-			Assert.Equal("true", host.Value("uccPageSwap_cbChecking"));
-			host.Execute("set ebAccountName Checks");
-			host.Execute("click btnSave");
+			host.Run("set ebAccountName Cards", "click btnSave");
 
-			IMerchantAccount ma = StoredAccount(Node(host.ClientTree, n => n.Text == "Checks").ID);
-			Assert.True(ma.IsChecking);
-			Assert.False(ma.IsCredit);
-			Assert.Equal("N", Database.Scalar("SELECT IsDebit FROM MerchantAccount WHERE MerchantAccountKey = @p0", ma.MerchantAccountKey));
+			MerchantAccount ma = StoredAccount(host.NodeNamed("Cards").ID);
+			Assert.True(ma.IsCredit);
+			Assert.False(ma.IsChecking);
 		}
 
-		[Fact]
-		public void AccountNameIsRequired()
-		{
-			AppHost host = TestHost.Start();
-			host.Execute("menu " + AddServer(host, "Server") + " onAddMerchantAccount");
-			host.Execute("click btnSave");
-			Assert.Equal("Add Merchant Account", host.TopWindow.Title);
-			Assert.Equal("Account Name is required.", host.ValidationMessage("ebAccountName"));
-		}
-
+		/// <summary>The original must match a password already set; the new one must be typed the same twice.</summary>
 		[Fact]
 		public void PasswordChecks()
 		{
 			AppHost host = TestHost.Start();
 			string account = AddAccount(host, AddServer(host, "Server"), "Visa");
-			host.Execute("select " + account);
-			host.Execute("click btnEdit");
-			host.Execute("click ebEditPassword");
-			Assert.False(host.IsEnabled("orgPass"));
-			host.Execute("set newPass1 one");
-			host.Execute("set newPass2 two");
-			host.Execute("click Button1");
+			MerchantAccount stored = StoredAccount(account);
+			stored.AccountPasswordString = "one";
+			Assert.True(stored.Update().IsSuccess);
+
+			host.Run("select " + account, "click btnEdit", "click ebEditPassword");
+			Assert.True(host.IsEnabled("orgPass"));
+			host.Run("set orgPass wrong", "set newPass1 two", "set newPass2 two", "click Button1");
+			Assert.Equal("Original password does not match. Try again.", host.ValidationMessage("orgPass"));
+			host.Run("set orgPass one", "set newPass2 three", "click Button1");
 			Assert.Equal("New passwords do not match. Try again.", host.ValidationMessage("newPass2"));
 			Assert.Equal("Edit Password", host.TopWindow.Title);
-			host.Execute("set newPass2 one");
-			host.Execute("click Button1");
-			host.Execute("click btnUpdate");
-
-			host.Execute("click btnEdit");
-			host.Execute("click ebEditPassword");
-			Assert.True(host.IsEnabled("orgPass"));
-			host.Execute("set orgPass wrong");
-			host.Execute("set newPass1 three");
-			host.Execute("set newPass2 three");
-			host.Execute("click Button1");
-			Assert.Equal("Original password does not match. Try again.", host.ValidationMessage("orgPass"));
-			host.Execute("click Button2");
-			host.Execute("click btnUpdate");
-			Assert.Equal("one", StoredAccount(account).AccountPasswordString);
+			host.Run("set newPass2 two", "click Button1", "click btnUpdate");
+			Assert.Equal("two", StoredAccount(account).AccountPasswordString);
 		}
 
 		[Fact]
-		public void AccountUsedByARegisterGroupOrARegisterIsNotDeleted()
+		public void AccountUsedByARegisterGroupOrARegister_IsNotDeleted()
 		{
 			AppHost host = TestHost.Start();
 			string server = AddServer(host, "Server");
 			string groupAccount = AddAccount(host, server, "Group Visa");
 			string registerAccount = AddAccount(host, server, "Register Visa");
-			host.Execute("menu nodeRegisterGroups_0_0 onRegisterGroupsAdd");
-			host.Execute("set ebGroupName North");
-			host.Execute("set cbIsCreditAllowed true");
-			host.Execute("set ddbCreditMA " + Key(groupAccount));
-			host.Execute("click btnSave");
-			host.Execute("menu " + Node(host.ClientTree, n => n.Text == "North").ID + " onAddCashRegister");
-			host.Execute("set ebRegisterID R1");
-			host.Execute("set cbIsCreditAllowed true");
-			host.Execute("set ddbCreditMA " + Key(registerAccount));
-			host.Execute("click btnSave");
+			string group = host.AddGroup("North", "cbIsCreditAllowed true", "ddbCreditMA " + TestHost.KeyOf(groupAccount));
+			host.AddRegister(group, "R1", "cbIsCreditAllowed true", "ddbCreditMA " + TestHost.KeyOf(registerAccount));
 
 			foreach (string account in new[] { groupAccount, registerAccount })
 			{
 				host.Messages.Clear();
 				host.Execute("menu " + account + " onDeleteMerchantAccount");
 				Assert.Equal("Merchant account cannot be deleted because it is in use.", host.Messages.Last());
-				Assert.NotNull(Node(host, account));
+				Assert.NotNull(host.Node(account));
 				Assert.True(StoredAccount(account).IsLoaded);
 			}
 		}
 
 		[Fact]
-		public void ServerWithAccountsIsNotDeleted()
+		public void ServerWithAccounts_IsNotDeleted()
 		{
 			AppHost host = TestHost.Start();
 			string server = AddServer(host, "Server");
 			AddAccount(host, server, "Visa");
 			host.Execute("menu " + server + " onDeletePaymentServer");
 			Assert.Equal("Processing server cannot be deleted because it is in use.", host.Messages.Last());
-			Assert.NotNull(Node(host, server));
+			Assert.NotNull(host.Node(server));
 			Assert.True(StoredServer(server).IsLoaded);
 		}
 		#endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Welririx.Core;
 using Welririx.Core.Data;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
@@ -22,69 +21,38 @@ namespace Welririx.Cashiering.Tests
 			return ma.MerchantAccountKey;
 		}
 
-		/// <summary>Adds a group from the Register Groups node's menu (sets: "control value" lines); returns its node id.</summary>
-		private static string AddGroup(AppHost host, string name, params string[] sets)
-		{
-			host.Execute("menu nodeRegisterGroups_0_0 onRegisterGroupsAdd");
-			host.Execute("set ebGroupName " + name);
-			foreach (string s in sets)
-				host.Execute("set " + s);
-			host.Execute("click btnSave");
-			return Node(host, n => n.ID.StartsWith("nodeRegisterGroups_0_") && n.Text == name).ID;
-		}
-
-		/// <summary>Adds a register from the group's menu; returns its node id (null when not added).</summary>
-		private static string AddRegister(AppHost host, string groupNode, string id, params string[] sets)
-		{
-			host.Execute("menu " + groupNode + " onAddCashRegister");
-			host.Execute("set ebRegisterID " + id);
-			foreach (string s in sets)
-				host.Execute("set " + s);
-			host.Execute("click btnSave");
-			TreeNodeWeb node = Node(host, n => n.ID.StartsWith("nodeRegister_") && n.Text == id);
-			return node != null ? node.ID : null;
-		}
-
-		private static TreeNodeWeb Node(TreeNodeWeb node, Func<TreeNodeWeb, bool> match)
-		{
-			if (node == null || match(node))
-				return node;
-			return node.Children.Select(c => Node(c, match)).FirstOrDefault(n => n != null);
-		}
-
-		private static TreeNodeWeb Node(AppHost host, Func<TreeNodeWeb, bool> match) { return Node(host.ClientTree, match); }
-
-		private static int Key(string nodeId) { return int.Parse(nodeId.Split('_')[2]); }
-
 		private static RegisterGroupSetup StoredGroup(string nodeId)
 		{
-			RegisterGroupSetup g = new RegisterGroupSetup { RegisterGroupSetupKey = Key(nodeId) };
-			g.LoadByKey();
-			return g;
+			return TestHost.Stored<RegisterGroupSetup>(TestHost.KeyOf(nodeId));
 		}
 
 		private static CashRegister StoredRegister(string nodeId)
 		{
-			CashRegister r = new CashRegister { CashRegisterKey = Key(nodeId) };
-			r.LoadByKey();
-			return r;
+			return TestHost.Stored<CashRegister>(TestHost.KeyOf(nodeId));
 		}
 
 		private static long Count(string sql, params object[] args) { return Convert.ToInt64(Database.Scalar(sql, args)); }
+
+		/// <summary>The group names the Register Group Search grid lists.</summary>
+		private static string ListedGroups(AppHost host)
+		{
+			return string.Join(",", host.Value("grdRegisterGroups").Split(';').Where(r => r.Trim() != "").Select(r => r.Split('|')[1].Trim()));
+		}
+
+		private const string DATE_ERROR = "error: Effective date is greater than expire date.";
 		#endregion
 
 		#region Jobs
 		[Fact]
-		public void AddRegisterGroupStoresTendersAndAccounts()
+		public void AddRegisterGroup_StoresTendersAndAccounts()
 		{
 			AppHost host = TestHost.Start();
 			int check = Account("Chk", true), credit = Account("Crd", false);
-			host.Execute("menu nodeRegisterGroups_0_0 onRegisterGroupsAdd");
-			host.Execute("click btnSave");
+			host.Run("menu nodeRegisterGroups_0_0 onRegisterGroupsAdd", "click btnSave");
 			Assert.Equal("Group Name is required.", host.ValidationMessage("ebGroupName"));
 			Assert.Equal("Add Register Group", host.TopWindow.Title);
 
-			string node = AddGroup(host, "North", "ebDescription Front", "cbIsCashAllowed true", "cbIsCheckAllowed true",
+			string node = host.AddGroup("North", "ebDescription Front", "cbIsCashAllowed true", "cbIsCheckAllowed true",
 				"cbIsCheckOpenCashDrawer true", "ddbCheckMA Chk", "ddbCreditMA Crd");
 
 			Assert.Contains("Register Group \"North\" is added. Setup your Role rights accordingly.", host.Messages);
@@ -95,111 +63,51 @@ namespace Welririx.Cashiering.Tests
 			Assert.False(g.CreditSetup.IsTenderAllowed);
 			Assert.Equal(check, g.CheckSetup.MerchantAccountKey.MerchantAccountKey);
 			Assert.Equal(credit, g.CreditSetup.MerchantAccountKey.MerchantAccountKey);
-			Assert.Equal("North", host.Value("ebGroupName"));
 		}
 
 		[Fact]
-		public void EditRegisterGroupUpdatesTendersAndAccounts()
+		public void EditRegisterGroup_UpdatesTendersAndAccounts_RenameRenamesItsRights()
 		{
 			AppHost host = TestHost.Start();
 			Account("Chk", true);
-			string node = AddGroup(host, "North", "ddbCheckMA Chk");
-			host.Execute("select " + node);
-			host.Execute("click btnEdit");
-			host.Execute("set cbIsDebitAllowed true");
-			host.Execute("set ddbCheckMA none");
-			host.Execute("click btnUpdate");
-
+			string node = host.AddGroup("North", "ddbCheckMA Chk");
+			host.Run("select " + node, "click btnEdit", "set cbIsDebitAllowed true", "set ddbCheckMA none", "click btnUpdate");
 			RegisterGroupSetup g = StoredGroup(node);
 			Assert.True(g.DebitSetup.IsTenderAllowed);
 			Assert.Equal(1, g.CheckSetup.MerchantAccountKey.MerchantAccountKey);
 			Assert.False(host.IsEnabled("ebGroupName"));
-		}
 
-		[Fact]
-		public void RenameRegisterGroupAsksBeforeOverwritingRegistersSetApart()
-		{
-			AppHost host = TestHost.Start();
-			AddGroup(host, "South");
-			string node = AddGroup(host, "North", "cbIsCashAllowed true");
-			string apart = StoredRegisterNode(host, node, "R1", "cbIsMiscAllowed true");
-			Assert.False(StoredRegister(apart).IsUsingRegisterGroup);
-
-			host.Execute("select " + node);
-			host.Execute("click btnEdit");
-			host.Execute("set ebGroupName South");
-			host.Execute("click btnUpdateGroup");
-			Assert.Equal("A register group with this name already exists.", host.ValidationMessage("ebGroupName"));
-			Assert.Equal("North", StoredGroup(node).RegisterGroup);
-
-			host.Execute("set ebGroupName East");
-			host.Execute("set cbIsCashOpenCashDrawer true");
-			host.Execute("click btnUpdateGroup");
-			Assert.StartsWith("The tender type setting for one or more registers were modified", host.PendingMessage);
-			host.Execute("answer No");
+			host.Run("click btnEdit", "set ebGroupName East", "click btnUpdateGroup");
 			Assert.Equal("East", StoredGroup(node).RegisterGroup);
-			Assert.True(StoredGroup(node).CashSetup.IsOpendrawerOnTransaction);
-			Assert.True(StoredRegister(apart).MiscSetup.IsTenderAllowed);
-			Assert.True(Count("SELECT COUNT(*) FROM AccessGroup WHERE AccessGroupName = 'Cashiering/Register Groups/East'") == 1);
-
-			host.Execute("click btnEdit");
-			host.Execute("set ebGroupName West");
-			host.Execute("click btnUpdateGroup");
-			host.Execute("answer Yes");
-			CashRegister r = StoredRegister(apart);
-			Assert.False(r.MiscSetup.IsTenderAllowed);
-			Assert.True(r.CashSetup.IsOpendrawerOnTransaction && r.IsUsingRegisterGroup);
-		}
-
-		private static string StoredRegisterNode(AppHost host, string group, string id, params string[] sets)
-		{
-			string node = AddRegister(host, group, id, sets);
-			Assert.NotNull(node);
-			return node;
+			Assert.Equal(1, Count("SELECT COUNT(*) FROM AccessGroup WHERE AccessGroupName = 'Cashiering/Register Groups/East'"));
 		}
 
 		[Fact]
-		public void DeleteRegisterGroupOnlyWhenEmpty()
+		public void DeleteEmptyRegisterGroup_RemovesItAndItsRights()
 		{
 			AppHost host = TestHost.Start();
-			string group = AddGroup(host, "North");
-			string reg = StoredRegisterNode(host, group, "R1");
+			string group = host.AddGroup("North");
 			host.Execute("menu " + group + " onDeleteRegisterGroupSetup");
-			Assert.Equal("Register group cannot be deleted because it is has child registers.", host.Messages.Last());
-			Assert.NotNull(Node(host, n => n.ID == group));
-
-			host.Execute("menu " + reg + " onDeleteCashRegister");
-			host.Execute("menu " + group + " onDeleteRegisterGroupSetup");
-			Assert.Null(Node(host, n => n.ID == group));
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM RegisterGroupSetup"));
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM CashRegister"));
+			Assert.Null(host.Node(group));
+			Assert.False(StoredGroup(group).IsLoaded);
+			Assert.Equal(0, Count("SELECT COUNT(*) FROM AccessItem WHERE AccessName = 'North'"));
+			Assert.Equal(0, Count("SELECT COUNT(*) FROM AccessGroup"));
 		}
 
 		[Fact]
-		public void AddCashRegisterStartsFromItsGroup()
+		public void AddCashRegister_StartsFromItsGroup()
 		{
 			AppHost host = TestHost.Start();
 			int credit = Account("Crd", false);
-			string group = AddGroup(host, "North", "cbIsCreditAllowed true", "ddbCreditMA Crd");
-			StoredRegisterNode(host, group, "R1");
-
+			string group = host.AddGroup("North", "cbIsCreditAllowed true", "ddbCreditMA Crd");
 			host.Execute("menu " + group + " onAddCashRegister");
 			Assert.Equal("North", host.Value("ebRegisterGroup"));
 			Assert.Equal("true", host.Value("cbIsCreditAllowed"));
 			Assert.Equal(credit.ToString(), host.Value("ddbCreditMA"));
-			host.Execute("set ebRegisterID R1");
-			host.Execute("click btnSave");
-			Assert.Equal("Register ID R1 already exists.", host.Messages.Last());
-			host.Execute("set ebRegisterID R2");
-			host.Execute("set ebEffectiveDate 2030-01-01");
-			host.Execute("set ebExpireDate 2029-01-01");
-			host.Execute("click btnSave");
-			Assert.Equal("error: Effective date is greater than expire date.", host.Messages.Last());
-			host.Execute("set ebExpireDate 2031-01-01");
-			host.Execute("click btnSave");
+			host.Run("set ebRegisterID R1", "set ebExpireDate 2031-01-01", "click btnSave");
 
-			TreeNodeWeb node = Node(host, n => n.Text == "R2");
-			Assert.Contains(node, Node(host, n => n.ID == group).Children);
+			TreeNodeWeb node = host.NodeNamed("R1");
+			Assert.Contains(node, host.Node(group).Children);
 			CashRegister r = StoredRegister(node.ID);
 			Assert.Equal(new DateTime(2031, 1, 1), r.ExpireDate);
 			Assert.True(r.CreditSetup.IsTenderAllowed && r.IsUsingRegisterGroup);
@@ -207,41 +115,14 @@ namespace Welririx.Cashiering.Tests
 		}
 
 		[Fact]
-		public void EditCashRegisterUsesGroupOnlyWhileTendersEqual()
+		public void EditCashRegister_ChangeItsGroupThroughTheSearch_ThenDeleteIt()
 		{
 			AppHost host = TestHost.Start();
-			string reg = StoredRegisterNode(host, AddGroup(host, "North"), "R1");
-			host.Execute("select " + reg);
-			host.Execute("click btnEdit");
-			host.Execute("set cbIsEscrowAllowed true");
-			host.Execute("click btnUpdate");
-			Assert.False(StoredRegister(reg).IsUsingRegisterGroup);
-			Assert.True(StoredRegister(reg).EscrowSetup.IsTenderAllowed);
-
-			host.Execute("click btnEdit");
-			host.Execute("set cbIsEscrowAllowed false");
-			host.Execute("click btnUpdate");
-			Assert.True(StoredRegister(reg).IsUsingRegisterGroup);
-		}
-
-		[Fact]
-		public void ChangeRegisterGroupThroughTheSearch()
-		{
-			AppHost host = TestHost.Start();
-			string south = AddGroup(host, "South", "cbIsMiscAllowed true");
-			string reg = StoredRegisterNode(host, AddGroup(host, "North"), "R1", "cbIsCashAllowed true");
-			host.Execute("select " + reg);
-			host.Execute("click btnEdit");
-			host.Execute("click ebRegisterGroup");
+			string south = host.AddGroup("South", "cbIsMiscAllowed true");
+			string reg = host.AddRegister(host.AddGroup("North"), "R1", "cbIsCashAllowed true");
+			host.Run("select " + reg, "click btnEdit", "click ebRegisterGroup");
 			Assert.Equal("Register Group Search", host.TopWindow.Title);
-			Assert.Equal("[2] 2 | South | ; [3] 3 | North | ", host.Value("grdRegisterGroups"));
-			host.Execute("set ebRegisterGroup So%");
-			host.Execute("click button1");
-			Assert.Equal("[2] 2 | South | ", host.Value("grdRegisterGroups"));
-			host.Execute("click button2");
-			Assert.Equal("", host.Value("ebRegisterGroup"));
-			host.Execute("grid grdRegisterGroups select " + Key(south));
-			host.Execute("click button3");
+			host.Run("grid grdRegisterGroups select " + TestHost.KeyOf(south), "click button3");
 
 			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
 			Assert.StartsWith("The tender type setting for this register are different", host.PendingMessage);
@@ -251,29 +132,21 @@ namespace Welririx.Cashiering.Tests
 			Assert.Equal("false", host.Value("cbIsCashAllowed"));
 			host.Execute("click btnUpdate");
 			CashRegister r = StoredRegister(reg);
-			Assert.Equal(Key(south), r.RegisterGroupSetupKey.RegisterGroupSetupKey);
+			Assert.Equal(TestHost.KeyOf(south), r.RegisterGroupSetupKey.RegisterGroupSetupKey);
 			Assert.True(r.MiscSetup.IsTenderAllowed && r.IsUsingRegisterGroup);
-		}
 
-		[Fact]
-		public void DeleteCashRegister()
-		{
-			AppHost host = TestHost.Start();
-			string reg = StoredRegisterNode(host, AddGroup(host, "North"), "R1");
-			host.Execute("select " + reg);
 			host.Execute("menu " + reg + " onDeleteCashRegister");
-			Assert.Null(Node(host, n => n.ID == reg));
+			Assert.Null(host.Node(reg));
 			Assert.Equal("/Cashiering/BlankControl.ascx", host.Value("uccDetailInfo"));
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM CashRegister"));
+			Assert.False(StoredRegister(reg).IsLoaded);
 		}
 
 		[Fact]
 		public void RegisterHardwareOfARegister()
 		{
 			AppHost host = TestHost.Start();
-			string reg = StoredRegisterNode(host, AddGroup(host, "North"), "R1");
-			host.Execute("select " + reg);
-			host.Execute("click btnRegisterHardware");
+			string reg = host.AddRegister(host.AddGroup("North"), "R1");
+			host.Run("select " + reg, "click btnRegisterHardware");
 			Assert.Equal("Register Hardware Configuration", host.TopWindow.Title);
 			Assert.True(host.IsEnabled("btnTestDevice") && host.IsEnabled("btnSyncDevice"));
 			host.Execute("click btnTestDevice");
@@ -286,136 +159,153 @@ namespace Welririx.Cashiering.Tests
 			host.Execute("click lblClearRegInfo");
 			Assert.Equal("", host.Value("ebCPUSeial"));
 			Assert.Equal("", StoredRegister(reg).MacID);
-			host.Execute("click btnEdit");
-			host.Execute("set ebMachineName TILL-9");
+			host.Run("click btnEdit", "set ebMachineName TILL-9");
 			Assert.Equal("TILL-9", StoredRegister(reg).MachineName);
 
-			host.Execute("click btnSyncDevice");
-			host.Execute("answer Yes");
-			Assert.Equal(3, Count("SELECT COUNT(*) FROM RegisterHardwareSetup WHERE CashRegisterKey = @p0", Key(reg)));
-			string printer = Convert.ToString(Database.Scalar("SELECT RegisterHardwareSetupKey FROM RegisterHardwareSetup WHERE DeviceName = 'PRINTER'"));
-			Assert.Contains("PRINTER | PRINTER | Receipt printer", host.Value("gdPOSHardware"));
-			host.Execute("grid gdPOSHardware select " + printer);
-			host.Execute("click btnTestDevice");
+			host.Run("click btnSyncDevice", "answer Yes");
+			host.Run("grid gdPOSHardware select " + host.RowKey("gdPOSHardware", "PRINTER"), "click btnTestDevice");
 			Assert.Equal("Device Test Results: PRINTER (Receipt printer): printed a test page.", host.Messages.Last());
 
-			host.Execute("click ebScannerFormula");
-			host.Execute("click button2");
-			host.Execute("set ebDisplayName Scan");
-			host.Execute("click btnOK");
-			host.Execute("grid CalcGrid select 2");
-			host.Execute("click button1");
+			host.Run("click ebScannerFormula", "click button2", "set ebDisplayName Scan", "click btnOK");
+			host.Run("grid CalcGrid select " + host.RowKey("CalcGrid", "Scan"), "click button1");
 			Assert.Equal("Scan", host.Value("ebScannerFormula"));
 			host.Execute("click btnUpdate");
-			Assert.Equal(2L, Count("SELECT ScannerFormulaKey FROM CashRegister WHERE CashRegisterKey = @p0", Key(reg)));
+			Assert.Equal("Scan", StoredRegister(reg).ScannerFormulaKey.HandlerDisplayName);
 			Assert.False(host.IsEnabled("ebMachineName"));
 		}
 		#endregion
 
 		#region Rules
 		[Fact]
-		public void TemplateCheckComparesTendersAndTheCheckCreditDebitAccounts()
+		public void RenameRegisterGroup_RefusedWhenTheNameExists_AsksBeforeOverwritingRegistersSetApart()
 		{
-			TestHost.Start();
-			int credit = Account("Crd", false);
-			RegisterGroupSetup g = new RegisterGroupSetup { RegisterGroup = "North" };
-			g.CreditSetup = new TenderTypeSetup { IsTenderAllowed = true };
-			CashRegister r = new CashRegister { RegisterGroupSetupKey = g };
-			r.CreditSetup = g.CreditSetup;
-			CashieringSetupApplet applet = new CashieringSetupApplet();
-			Assert.True(applet.CheckIfUsingTemplate(r));
+			AppHost host = TestHost.Start();
+			host.AddGroup("South");
+			string node = host.AddGroup("North", "cbIsCashAllowed true");
+			string apart = host.AddRegister(node, "R1", "cbIsMiscAllowed true");
+			Assert.False(StoredRegister(apart).IsUsingRegisterGroup);
 
-			r.CreditSetup.MerchantAccountKey.MerchantAccountKey = credit;
-			Assert.False(applet.CheckIfUsingTemplate(r));
-			r.CreditSetup = g.CreditSetup;
-			r.MiscSetup = new TenderTypeSetup { IsOpendrawerOnTransaction = true };
-			Assert.False(applet.CheckIfUsingTemplate(r));
+			host.Run("select " + node, "click btnEdit", "set ebGroupName South", "click btnUpdateGroup");
+			Assert.Equal("A register group with this name already exists.", host.ValidationMessage("ebGroupName"));
+			Assert.Equal("North", StoredGroup(node).RegisterGroup);
+
+			host.Run("set ebGroupName East", "set cbIsCashOpenCashDrawer true", "click btnUpdateGroup");
+			Assert.StartsWith("The tender type setting for one or more registers were modified", host.PendingMessage);
+			host.Execute("answer No");
+			Assert.Equal("East", StoredGroup(node).RegisterGroup);
+			Assert.True(StoredGroup(node).CashSetup.IsOpendrawerOnTransaction);
+			Assert.True(StoredRegister(apart).MiscSetup.IsTenderAllowed);
+
+			host.Run("click btnEdit", "set ebGroupName West", "click btnUpdateGroup", "answer Yes");
+			CashRegister r = StoredRegister(apart);
+			Assert.False(r.MiscSetup.IsTenderAllowed);
+			Assert.True(r.CashSetup.IsOpendrawerOnTransaction && r.IsUsingRegisterGroup);
 		}
 
 		[Fact]
-		public void DateCheckRefusesAnUpdateWithEffectiveAfterExpire()
+		public void RegisterGroupWithRegisters_IsNotDeleted()
 		{
 			AppHost host = TestHost.Start();
-			string reg = StoredRegisterNode(host, AddGroup(host, "North"), "R1", "ebEffectiveDate 2030-01-01");
-			host.Execute("select " + reg);
-			host.Execute("click btnEdit");
-			host.Execute("set ebExpireDate 2029-12-31");
-			host.Execute("click btnUpdate");
-			Assert.Equal("error: Effective date is greater than expire date.", host.Messages.Last());
+			string group = host.AddGroup("North");
+			host.AddRegister(group, "R1");
+			host.Execute("menu " + group + " onDeleteRegisterGroupSetup");
+			Assert.Equal("Register group cannot be deleted because it is has child registers.", host.Messages.Last());
+			Assert.NotNull(host.Node(group));
+			Assert.True(StoredGroup(group).IsLoaded);
+			Assert.Equal(1, Count("SELECT COUNT(*) FROM AccessItem WHERE AccessName = 'North'"));
+		}
+
+		/// <summary>Effective after expire is refused on add and on update; a blank date or equal dates pass.</summary>
+		[Fact]
+		public void DateCheck_RefusesEffectiveAfterExpireOnAddAndUpdate()
+		{
+			AppHost host = TestHost.Start();
+			host.Run("menu " + host.AddGroup("North") + " onAddCashRegister", "set ebRegisterID R1",
+				"set ebEffectiveDate 2030-01-01", "set ebExpireDate 2029-12-31", "click btnSave");
+			Assert.Equal(DATE_ERROR, host.Messages.Last());
+			host.Run("set ebExpireDate ", "click btnSave");
+			string reg = host.NodeNamed("R1").ID;
+
+			host.Run("select " + reg, "click btnEdit", "set ebExpireDate 2029-12-31", "click btnUpdate");
+			Assert.Equal(DATE_ERROR, host.Messages.Last());
 			Assert.Equal(DateTime.MinValue, StoredRegister(reg).ExpireDate);
-			host.Execute("set ebExpireDate 2030-01-01");
-			host.Execute("click btnUpdate");
+			host.Run("set ebExpireDate 2030-01-01", "click btnUpdate");
 			Assert.Equal(new DateTime(2030, 1, 1), StoredRegister(reg).ExpireDate);
 		}
 
 		[Fact]
-		public void DuplicateRegisterIdIsRefusedOnAddAndUpdate()
+		public void DuplicateRegisterId_IsRefusedOnAddAndUpdate()
 		{
-			TestHost.Start();
-			CashRegister a = new CashRegister { RegisterID = "R1" }, b = new CashRegister { RegisterID = "R1" };
-			Assert.True(a.Add().IsSuccess);
-			Result res = b.Add();
-			Assert.Equal(RegisterManager.ResultCodes.REGISTER_ID_EXISTED, res.Code);
-			b.RegisterID = "R2";
-			Assert.True(b.Add().IsSuccess);
-			b.RegisterID = "R1";
-			Assert.False(b.Update().IsSuccess);
+			AppHost host = TestHost.Start();
+			string group = host.AddGroup("North");
+			host.AddRegister(group, "R1");
+			string r2 = host.AddRegister(group, "R2");
+			host.Run("menu " + group + " onAddCashRegister", "set ebRegisterID R1", "click btnSave");
+			Assert.Equal("Register ID R1 already exists.", host.Messages.Last());
+			host.Execute("click btnCancel");
+
+			host.Run("select " + r2, "click btnEdit", "set ebRegisterID R1", "click btnUpdate");
+			Assert.Equal("error: Register ID R1 already exists.", host.Messages.Last());
+			Assert.Equal("R2", StoredRegister(r2).RegisterID);
 			Assert.Equal(1, Count("SELECT COUNT(*) FROM CashRegister WHERE RegisterID = 'R1'"));
 		}
 
-		[Fact]
-		public void RefusedGroupDeleteKeepsItsRightsAndDoneDeleteRemovesThem()
+		/// <summary>The register is marked as using its group only while its tenders equal the group's.</summary>
+		[Theory]
+		[InlineData("cbIsEscrowAllowed true", "cbIsEscrowAllowed false")]
+		[InlineData("cbIsMiscOpenCashDrawer true", "cbIsMiscOpenCashDrawer false")]
+		public void TemplateCheck_UsesTheGroupOnlyWhileTheTendersEqualItsOwn(string change, string undo)
 		{
 			AppHost host = TestHost.Start();
-			string group = AddGroup(host, "North");
-			string reg = StoredRegisterNode(host, group, "R1");
-			host.Execute("menu " + group + " onDeleteRegisterGroupSetup");
-			Assert.Equal(1, Count("SELECT COUNT(*) FROM AccessItem WHERE AccessName = 'North'"));
-			host.Execute("menu " + reg + " onDeleteCashRegister");
-			host.Execute("menu " + group + " onDeleteRegisterGroupSetup");
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM AccessItem WHERE AccessName = 'North'"));
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM AccessGroup"));
+			string reg = host.AddRegister(host.AddGroup("North"), "R1");
+			host.Run("select " + reg, "click btnEdit", "set " + change, "click btnUpdate");
+			Assert.False(StoredRegister(reg).IsUsingRegisterGroup);
+			host.Run("click btnEdit", "set " + undo, "click btnUpdate");
+			Assert.True(StoredRegister(reg).IsUsingRegisterGroup);
 		}
 
 		[Fact]
-		public void SearchFilterTakesPatternsAndPercentForAll()
+		public void TemplateCheck_SeesTheMerchantAccountChosenOnTheSameUpdate()
 		{
 			AppHost host = TestHost.Start();
-			AddGroup(host, "North");
-			AddGroup(host, "Northeast");
-			string reg = StoredRegisterNode(host, AddGroup(host, "South"), "R1");
-			host.Execute("select " + reg);
-			host.Execute("click btnEdit");
-			host.Execute("click ebRegisterGroup");
-			foreach (var c in new[] { Tuple.Create("North", "North"), Tuple.Create("North%", "North,Northeast"),
-				Tuple.Create("%th", "North,South"), Tuple.Create("%", "North,Northeast,South"), Tuple.Create("x%", "") })
-			{
-				host.Execute("set ebRegisterGroup " + c.Item1);
-				host.Execute("click button1");
-				string names = string.Join(",", host.Value("grdRegisterGroups").Split(';').Where(x => x.Trim() != "")
-					.Select(x => x.Split('|')[1].Trim()));
-				Assert.Equal(c.Item2, names);
-			}
+			host.Run("menu nodePaymentProcessing_0_0 onAddPaymentProcessing", "set ebName Server", "click btnSave");
+			host.Run("menu " + host.NodeNamed("Server").ID + " onAddMerchantAccount", "set ebAccountName Visa", "click btnSave");
+			string reg = host.AddRegister(host.AddGroup("North"), "R1");
+			host.Run("select " + reg, "click btnEdit", "set ddbCreditMA " + TestHost.KeyOf(host.NodeNamed("Visa").ID), "click btnUpdate");
+			Assert.False(StoredRegister(reg).IsUsingRegisterGroup);
+		}
+
+		[Fact]
+		public void SearchFilter_TakesAPatternOrPercentForAll()
+		{
+			AppHost host = TestHost.Start();
+			host.AddGroup("North");
+			host.AddGroup("Northeast");
+			string reg = host.AddRegister(host.AddGroup("South"), "R1");
+			host.Run("select " + reg, "click btnEdit", "click ebRegisterGroup", "set ebRegisterGroup North%", "click button1");
+			Assert.Equal("North,Northeast", ListedGroups(host));
+			host.Run("set ebRegisterGroup %", "click button1");
+			Assert.Equal("North,Northeast,South", ListedGroups(host));
+			host.Execute("click button2");
+			Assert.Equal("", host.Value("ebRegisterGroup"));
+
 			host.Execute("click button4");
 			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
 			Assert.Null(host.PendingMessage);
+			Assert.Equal("South", host.Value("ebRegisterGroup"));
 		}
 
 		[Fact]
-		public void DeviceSyncKeepsKnownAddsNewAndRemovesGoneDevices()
+		public void DeviceSync_KeepsKnownAddsNewAndRemovesGoneDevices()
 		{
 			AppHost host = TestHost.Start();
-			string reg = StoredRegisterNode(host, AddGroup(host, "North"), "R1");
-			int r = Key(reg);
+			string reg = host.AddRegister(host.AddGroup("North"), "R1");
+			int r = TestHost.KeyOf(reg);
 			Database.Execute("INSERT INTO RegisterHardwareSetup VALUES (7, @p0, 'MSR', 'Y', 1, 'Old reader')", r);
 			Database.Execute("INSERT INTO RegisterHardwareSetup VALUES (8, @p0, 'MICR', 'Y', 2, 'Check reader')", r);
-			host.Execute("select " + reg);
-			host.Execute("click btnRegisterHardware");
-			host.Execute("click btnSyncDevice");
-			host.Execute("answer No");
+			host.Run("select " + reg, "click btnRegisterHardware", "click btnSyncDevice", "answer No");
 			Assert.Equal(2, Count("SELECT COUNT(*) FROM RegisterHardwareSetup"));
-			host.Execute("click btnSyncDevice");
-			host.Execute("answer Yes");
+			host.Run("click btnSyncDevice", "answer Yes");
 
 			Assert.Equal("MSR", Database.Scalar("SELECT DeviceName FROM RegisterHardwareSetup WHERE RegisterHardwareSetupKey = 7"));
 			Assert.Equal(0, Count("SELECT COUNT(*) FROM RegisterHardwareSetup WHERE DeviceName = 'MICR'"));

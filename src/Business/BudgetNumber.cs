@@ -1,20 +1,11 @@
 using Welririx.Core;
-using Welririx.Core.Business;
 
 namespace Welririx.Cashiering
 {
     /// <summary>
-    /// A budget number, known by its code.
-    /// </summary>
-    public interface IBudgetNumber : IComponent
-    {
-        string Code { get; set; }
-    }
-
-    /// <summary>
     /// A budget number a charge is booked to.
     /// </summary>
-    public class BudgetNumber : CashieringComponent, IBudgetNumber
+    public class BudgetNumber : CashieringComponent
     {
         #region Properties
         public int BudgetNumberKey { get; set; }

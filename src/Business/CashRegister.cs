@@ -53,14 +53,9 @@ namespace Welririx.Cashiering
     /// </summary>
     public class CashRegister : TenderSetupOwner, ICashRegister
     {
-        private RegisterGroupSetup m_oRegisterGroup = new RegisterGroupSetup();
-        private IEventHandler m_oScannerFormula = new Welririx.Core.EventHandler();
-        private RegisterHardwareSetupCollection m_oHardwareSetups;
-
         #region Properties
         public int CashRegisterKey { get; set; }
         public string RegisterID { get; set; } = "";
-        public string Description { get; set; } = "";
         public DateTime EffectiveDate { get; set; }
         public DateTime ExpireDate { get; set; }
         public bool IsUsingRegisterGroup { get; set; }
@@ -76,106 +71,51 @@ namespace Welririx.Cashiering
         /// <summary>
         /// The register group of the register (the group itself).
         /// </summary>
-        public IRegisterGroupSetup RegisterGroupSetupKey
-        {
-            get { return m_oRegisterGroup; }
-            set { m_oRegisterGroup = value as RegisterGroupSetup ?? new RegisterGroupSetup(); }
-        }
+        public IRegisterGroupSetup RegisterGroupSetupKey { get; set; } = new RegisterGroupSetup();
 
         /// <summary>
         /// The formula reading scanned input.
         /// </summary>
-        public IEventHandler ScannerFormulaKey
-        {
-            get { return m_oScannerFormula; }
-            set { m_oScannerFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
+        public IEventHandler ScannerFormulaKey { get; set; } = new Welririx.Core.EventHandler();
 
         /// <summary>
-        /// The hardware of the register, read when first asked after a load; Update saves them.
+        /// The hardware of the register.
         /// </summary>
         public IRegisterHardwareSetupCollection RegisterHardwareSetups
         {
-            get
-            {
-                if (m_oHardwareSetups == null)
-                {
-                    m_oHardwareSetups = new RegisterHardwareSetupCollection { UserInfo = UserInfo };
-                    m_oHardwareSetups.LoadByRegister(CashRegisterKey);
-                }
-                return m_oHardwareSetups;
-            }
+            get { return RowsOf<RegisterHardwareSetupCollection, RegisterHardwareSetup>("CashRegisterKey", CashRegisterKey); }
         }
         #endregion
 
         #region Methods
         /// <summary>
-        /// Adds the register with its own tender setups; fails with REGISTER_ID_EXISTED when the ID is taken.
+        /// Adds the register with its own tender setups; it uses its group while its tenders equal the group's.
         /// </summary>
         public override Result Add()
         {
-            return InTransaction(delegate
-            {
-                Result res = Check();
-                if (res.IsSuccess)
-                {
-                    IsUsingRegisterGroup = m_oRegisterGroup.RegisterGroupSetupKey > 1 && SameTenders(m_oRegisterGroup);
-                    res += SaveTenders(true);
-                }
-                if (res.IsSuccess)
-                    res += base.Add();
-                return res;
-            });
+            IsUsingRegisterGroup = SameTenders((TenderSetupOwner)RegisterGroupSetupKey);
+            return base.Add();
         }
 
         /// <summary>
-        /// Stores the register, its tender setups and its hardware (when read).
+        /// The register ID must be new (REGISTER_ID_EXISTED).
         /// </summary>
-        public override Result Update()
-        {
-            return InTransaction(delegate
-            {
-                Result res = Check();
-                if (res.IsSuccess)
-                    res += SaveTenders(false);
-                if (res.IsSuccess)
-                    res += base.Update();
-                if (res.IsSuccess && m_oHardwareSetups != null)
-                    res += m_oHardwareSetups.Update();
-                return res;
-            });
-        }
-
-        /// <summary>
-        /// Deletes the register with its tender setups and its hardware.
-        /// </summary>
-        public override Result Delete()
-        {
-            return InTransaction(delegate
-            {
-                Result res = base.Delete();
-                if (res.IsSuccess && !res.IsNoDataFound)
-                {
-                    res += DeleteTenders();
-                    Execute("DELETE FROM RegisterHardwareSetup WHERE CashRegisterKey = @p0", CashRegisterKey);
-                }
-                return res;
-            });
-        }
-
-        private Result Check()
+        protected override Result Check()
         {
             Result res = Result.Success;
-            if (RegisterID.Trim().Length == 0)
-                res += Fail("Register ID is required.");
-            else if (Exists("SELECT COUNT(*) FROM CashRegister WHERE RegisterID = @p0 AND CashRegisterKey <> @p1", RegisterID, CashRegisterKey))
+            if (IDTaken())
                 res += new Result(RegisterManager.ResultCodes.REGISTER_ID_EXISTED, ResultSeverity.ERROR, "Register ID " + RegisterID + " already exists.");
             return res;
         }
 
-        protected override void ForgetLists()
+        /// <summary>
+        /// Deletes the tender setups and the hardware of the register.
+        /// </summary>
+        protected override Result DeleteParts()
         {
-            m_oHardwareSetups = null;
+            Result res = base.DeleteParts();
+            Execute("DELETE FROM RegisterHardwareSetup WHERE CashRegisterKey = @p0", CashRegisterKey);
+            return res;
         }
         #endregion
     }
@@ -185,12 +125,5 @@ namespace Welririx.Cashiering
     /// </summary>
     public class CashRegisterCollection : ComponentCollection<CashRegister>, ICashRegisterCollection
     {
-        /// <summary>
-        /// Loads the registers of a register group.
-        /// </summary>
-        internal Result LoadByGroup(int registerGroupSetupKey)
-        {
-            return LoadWhere("RegisterGroupSetupKey = @p0", registerGroupSetupKey);
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -7,28 +6,68 @@ using Welririx.Core.Data;
 namespace Welririx.Cashiering
 {
     /// <summary>
-    /// Base of the cashiering business components: the checks and the transaction the module's rules share.
+    /// Base of the cashiering business components: Add and Update check the component, store its parts and then its row,
+    /// Delete removes its row and then its parts, each in one transaction.
     /// </summary>
     public abstract class CashieringComponent : Component
     {
-        #region Lists read on demand
+        #region Add, Update, Delete
+        public override Result Add()
+        {
+            return Save(base.Add);
+        }
+
+        public override Result Update()
+        {
+            return Save(base.Update);
+        }
+
+        public override Result Delete()
+        {
+            return InTransaction(delegate
+            {
+                Result res = base.Delete();
+                if (res.IsSuccess)
+                    res += DeleteParts();
+                return res;
+            });
+        }
+
         /// <summary>
-        /// Forgets the lists read on demand; called after a load and by Clear.
+        /// Checks the component before it is stored.
         /// </summary>
-        protected virtual void ForgetLists()
+        protected virtual Result Check()
         {
+            return Result.Success;
         }
 
-        protected override Result LoadFromRow(DataRow row)
+        /// <summary>
+        /// Stores the parts the row refers to, before the row.
+        /// </summary>
+        protected virtual Result SaveParts()
         {
-            ForgetLists();
-            return base.LoadFromRow(row);
+            return Result.Success;
         }
 
-        public override Result Clear()
+        /// <summary>
+        /// Deletes the parts of the deleted row.
+        /// </summary>
+        protected virtual Result DeleteParts()
         {
-            ForgetLists();
-            return base.Clear();
+            return Result.Success;
+        }
+
+        private Result Save(Func<Result> store)
+        {
+            return InTransaction(delegate
+            {
+                Result res = Check();
+                if (res.IsSuccess)
+                    res += SaveParts();
+                if (res.IsSuccess)
+                    res += store();
+                return res;
+            });
         }
         #endregion
 
@@ -50,14 +89,46 @@ namespace Welririx.Cashiering
         }
 
         /// <summary>
-        /// Loads the row of the natural id, or adds it when there is none yet.
+        /// True when another row has the natural id (IDProperty) of this one.
         /// </summary>
-        internal Result LoadOrAdd()
+        protected bool IDTaken()
         {
-            Result res = LoadByID();
-            if (res.IsSuccess && !IsLoaded)
-                res = Add();
+            return Exists("SELECT COUNT(*) FROM [" + TableName + "] WHERE [" + IDProperty + "] = @p0 AND [" + KeyProperty + "] <> @p1",
+                GetDataValue(IDProperty), GetDataValue(KeyProperty));
+        }
+
+        /// <summary>
+        /// Loads the row of the component's natural id, or adds it when there is none yet.
+        /// </summary>
+        protected static Result LoadOrAdd(IComponent comp)
+        {
+            Result res = comp.LoadByID();
+            if (res.IsSuccess && !comp.IsLoaded)
+                res = comp.Add();
             return res;
+        }
+
+        /// <summary>
+        /// Updates the component's row, or adds it when it has none.
+        /// </summary>
+        protected static Result UpdateOrAdd(IComponent comp)
+        {
+            Result res = comp.Update();
+            if (res.IsNoDataFound)
+                res = comp.Add();
+            return res;
+        }
+
+        /// <summary>
+        /// The rows of T whose column holds the key, read anew each time.
+        /// </summary>
+        protected static C RowsOf<C, T>(string column, int key) where C : ComponentCollection<T>, new() where T : Component, new()
+        {
+            C oRows = new C();
+            DBOperativeCollection ops = new DBOperativeCollection();
+            ops.Add(new IDOperativeByCommonID("Cashiering", typeof(T).Name + "." + column, ComparisonOperator.EqualTo, key));
+            oRows.Load(ops);
+            return oRows;
         }
 
         /// <summary>

@@ -44,11 +44,4 @@ namespace Welririx.Cashiering
         public DateTime ExpireDate { get; set; }
         #endregion
     }
-
-    /// <summary>
-    /// The detail types, by key.
-    /// </summary>
-    public class CashieringDetailTypeCollection : ComponentCollection<CashieringDetailType>, ICashieringDetailTypeCollection
-    {
-    }
 }

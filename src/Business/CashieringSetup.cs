@@ -16,8 +16,8 @@ namespace Welririx.Cashiering
     /// </summary>
     public interface ICashieringSetup : IComponent
     {
-        int CashieringSetupKey { get; set; }
-        CashDrawerStyle CashDrawerStyle { get; set; }
+        int CashieringSetupKey { set; }
+        CashDrawerStyle CashDrawerStyle { set; }
         IEventHandler ReceiptFormulaKey { get; }
     }
 
@@ -31,8 +31,6 @@ namespace Welririx.Cashiering
         /// The key of the one record.
         /// </summary>
         public const int SETUP_KEY = 1000;
-
-        private IEventHandler m_oReceiptFormula = new Welririx.Core.EventHandler();
 
         public CashieringSetup()
         {
@@ -58,23 +56,7 @@ namespace Welririx.Cashiering
         /// <summary>
         /// The formula giving receipt numbers.
         /// </summary>
-        public IEventHandler ReceiptFormulaKey
-        {
-            get { return m_oReceiptFormula; }
-            set { m_oReceiptFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
-        #endregion
-
-        #region Methods
-        /// <summary>
-        /// Back to a new record, which keeps the key 1000.
-        /// </summary>
-        public override Result Clear()
-        {
-            Result res = base.Clear();
-            CashieringSetupKey = SETUP_KEY;
-            return res;
-        }
+        public IEventHandler ReceiptFormulaKey { get; set; } = new Welririx.Core.EventHandler();
         #endregion
     }
 }

@@ -26,8 +26,6 @@ namespace Welririx.Cashiering
     /// </summary>
     public class ChargeGroup : CashieringComponent, IChargeGroup
     {
-        private ChargeSetupCollection m_oChargeSetups;
-
         #region Properties
         public int ChargeGroupKey { get; set; }
         public string Code { get; set; } = "";
@@ -38,19 +36,11 @@ namespace Welririx.Cashiering
         }
 
         /// <summary>
-        /// The charge setups of the group, read when first asked after a load.
+        /// The charge setups of the group.
         /// </summary>
         public IChargeSetupCollection ChargeSetups
         {
-            get
-            {
-                if (m_oChargeSetups == null)
-                {
-                    m_oChargeSetups = new ChargeSetupCollection { UserInfo = UserInfo };
-                    m_oChargeSetups.LoadByGroup(ChargeGroupKey);
-                }
-                return m_oChargeSetups;
-            }
+            get { return RowsOf<ChargeSetupCollection, ChargeSetup>("ChargeGroup", ChargeGroupKey); }
         }
         #endregion
 
@@ -61,11 +51,6 @@ namespace Welririx.Cashiering
         public bool CanDeleteChargeGroup()
         {
             return IsLoaded;
-        }
-
-        protected override void ForgetLists()
-        {
-            m_oChargeSetups = null;
         }
         #endregion
     }

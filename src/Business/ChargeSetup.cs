@@ -11,7 +11,7 @@ namespace Welririx.Cashiering
     {
         string ChargeType { get; set; }
         IChargeGroup ChargeGroup { get; }
-        IBudgetNumber BudgetNumber { get; }
+        BudgetNumber BudgetNumber { get; }
         ICashieringDetailType SearchDetail { get; }
         ICashieringDetailType DisplayDetail { get; set; }
         IEventHandler ConversionFormula { set; }
@@ -45,14 +45,6 @@ namespace Welririx.Cashiering
         private const int TENDER_ESCROW = 16;
         private const int TENDER_MISC = 32;
         #endregion
-
-        private ChargeGroup m_oChargeGroup = new ChargeGroup();
-        private BudgetNumber m_oBudgetNumber = new BudgetNumber();
-        private ICashieringDetailType m_oSearchDetail = new CashieringDetailType();
-        private ICashieringDetailType m_oDisplayDetail = new CashieringDetailType();
-        private IEventHandler m_oConversionFormula = new Welririx.Core.EventHandler();
-        private IEventHandler m_oPaymentFormula = new Welririx.Core.EventHandler();
-        private IEventHandler m_oReversalFormula = new Welririx.Core.EventHandler();
 
         #region Properties
         public int ChargeSetupKey { get; set; }
@@ -93,50 +85,18 @@ namespace Welririx.Cashiering
         /// <summary>
         /// The group, by code; a group that does not exist yet is added with the charge.
         /// </summary>
-        public IChargeGroup ChargeGroup
-        {
-            get { return m_oChargeGroup; }
-            set { m_oChargeGroup = value as ChargeGroup ?? new ChargeGroup(); }
-        }
+        public IChargeGroup ChargeGroup { get; set; } = new ChargeGroup();
 
         /// <summary>
         /// The budget number, by code.
         /// </summary>
-        public IBudgetNumber BudgetNumber
-        {
-            get { return m_oBudgetNumber; }
-            set { m_oBudgetNumber = value as BudgetNumber ?? new BudgetNumber(); }
-        }
+        public BudgetNumber BudgetNumber { get; set; } = new BudgetNumber();
 
-        public ICashieringDetailType SearchDetail
-        {
-            get { return m_oSearchDetail; }
-            set { m_oSearchDetail = value ?? new CashieringDetailType(); }
-        }
-
-        public ICashieringDetailType DisplayDetail
-        {
-            get { return m_oDisplayDetail; }
-            set { m_oDisplayDetail = value ?? new CashieringDetailType(); }
-        }
-
-        public IEventHandler ConversionFormula
-        {
-            get { return m_oConversionFormula; }
-            set { m_oConversionFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
-
-        public IEventHandler PaymentFormula
-        {
-            get { return m_oPaymentFormula; }
-            set { m_oPaymentFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
-
-        public IEventHandler ReversalFormula
-        {
-            get { return m_oReversalFormula; }
-            set { m_oReversalFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
+        public ICashieringDetailType SearchDetail { get; set; } = new CashieringDetailType();
+        public ICashieringDetailType DisplayDetail { get; set; } = new CashieringDetailType();
+        public IEventHandler ConversionFormula { get; set; } = new Welririx.Core.EventHandler();
+        public IEventHandler PaymentFormula { get; set; } = new Welririx.Core.EventHandler();
+        public IEventHandler ReversalFormula { get; set; } = new Welririx.Core.EventHandler();
         #endregion
 
         #region Methods
@@ -154,23 +114,6 @@ namespace Welririx.Cashiering
         }
 
         /// <summary>
-        /// Adds the charge: its type must be new; its group (by default the part of the type before the first '.')
-        /// and its budget number are added when they do not exist yet.
-        /// </summary>
-        public override Result Add()
-        {
-            return InTransaction(delegate
-            {
-                Result res = Check();
-                if (res.IsSuccess)
-                    res += SaveLookups();
-                if (res.IsSuccess)
-                    res += base.Add();
-                return res;
-            });
-        }
-
-        /// <summary>
         /// Adds a charge chosen from the available charges.
         /// </summary>
         public Result AddChargeSetup()
@@ -179,42 +122,31 @@ namespace Welririx.Cashiering
         }
 
         /// <summary>
-        /// Stores the charge, adding its group and budget number when they are new.
+        /// The charge type must be new.
         /// </summary>
-        public override Result Update()
-        {
-            return InTransaction(delegate
-            {
-                Result res = Check();
-                if (res.IsSuccess)
-                    res += SaveLookups();
-                if (res.IsSuccess)
-                    res += base.Update();
-                return res;
-            });
-        }
-
-        private Result Check()
+        protected override Result Check()
         {
             Result res = Result.Success;
-            if (ChargeType.Trim().Length == 0)
-                res += Fail("Charge type is required.");
-            else if (Exists("SELECT COUNT(*) FROM ChargeSetup WHERE ChargeType = @p0 AND ChargeSetupKey <> @p1", ChargeType, ChargeSetupKey))
+            if (IDTaken())
                 res += Fail("Charge type " + ChargeType + " already exists.");
             return res;
         }
 
-        private Result SaveLookups()
+        /// <summary>
+        /// Adds the group (by default the part of the charge type before its first '.') and the budget number
+        /// when they do not exist yet; an empty budget number is none.
+        /// </summary>
+        protected override Result SaveParts()
         {
             Result res = Result.Success;
-            if (m_oChargeGroup.Code.Trim().Length == 0 && ChargeType.IndexOf('.') > 0)
-                m_oChargeGroup.Code = ChargeType.Substring(0, ChargeType.IndexOf('.'));
-            if (m_oChargeGroup.Code.Trim().Length == 0)
+            if (ChargeGroup.Code.Length == 0 && ChargeType.IndexOf('.') > 0)
+                ChargeGroup.Code = ChargeType.Substring(0, ChargeType.IndexOf('.'));
+            if (ChargeGroup.Code.Length == 0)
                 res += Fail("Charge group is required.");
             else
-                res += m_oChargeGroup.LoadOrAdd();
-            if (res.IsSuccess)
-                res += m_oBudgetNumber.Code.Trim().Length == 0 ? m_oBudgetNumber.Clear() : m_oBudgetNumber.LoadOrAdd();
+                res += LoadOrAdd(ChargeGroup);
+            if (res.IsSuccess && BudgetNumber.Code.Length > 0)
+                res += LoadOrAdd(BudgetNumber);
             return res;
         }
 
@@ -235,12 +167,5 @@ namespace Welririx.Cashiering
     /// </summary>
     public class ChargeSetupCollection : ComponentCollection<ChargeSetup>, IChargeSetupCollection
     {
-        /// <summary>
-        /// Loads the charge setups of a group.
-        /// </summary>
-        internal Result LoadByGroup(int chargeGroupKey)
-        {
-            return LoadWhere("ChargeGroup = @p0", chargeGroupKey);
-        }
     }
 }

@@ -40,11 +40,6 @@ namespace Welririx.Cashiering
     /// </summary>
     public class MerchantAccount : CashieringComponent, IMerchantAccount
     {
-        private IPaymentProcessing m_oPaymentProcessing = new PaymentProcessing();
-        private IEventHandler m_oAuthorizeFormula = new Welririx.Core.EventHandler();
-        private IEventHandler m_oReverseFormula = new Welririx.Core.EventHandler();
-        private byte[] m_abPassword = new byte[0];
-
         #region Properties
         public int MerchantAccountKey { get; set; }
         public string AccountName { get; set; } = "";
@@ -56,20 +51,12 @@ namespace Welririx.Cashiering
         /// <summary>
         /// The payment processing server the account belongs to.
         /// </summary>
-        public IPaymentProcessing PaymentProcessing
-        {
-            get { return m_oPaymentProcessing; }
-            set { m_oPaymentProcessing = value ?? new PaymentProcessing(); }
-        }
+        public IPaymentProcessing PaymentProcessing { get; set; } = new PaymentProcessing();
 
         /// <summary>
         /// The stored password (empty when none).
         /// </summary>
-        public byte[] AccountPassword
-        {
-            get { return m_abPassword; }
-            set { m_abPassword = value ?? new byte[0]; }
-        }
+        public byte[] AccountPassword { get; set; } = new byte[0];
 
         /// <summary>
         /// The password as text.
@@ -77,21 +64,12 @@ namespace Welririx.Cashiering
         [NotPersisted]
         public string AccountPasswordString
         {
-            get { return Encoding.UTF8.GetString(m_abPassword); }
-            set { m_abPassword = Encoding.UTF8.GetBytes(value ?? ""); }
+            get { return Encoding.UTF8.GetString(AccountPassword); }
+            set { AccountPassword = Encoding.UTF8.GetBytes(value); }
         }
 
-        public IEventHandler AuthorizePaymentFormula
-        {
-            get { return m_oAuthorizeFormula; }
-            set { m_oAuthorizeFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
-
-        public IEventHandler ReversePaymentFormula
-        {
-            get { return m_oReverseFormula; }
-            set { m_oReverseFormula = value ?? new Welririx.Core.EventHandler(); }
-        }
+        public IEventHandler AuthorizePaymentFormula { get; set; } = new Welririx.Core.EventHandler();
+        public IEventHandler ReversePaymentFormula { get; set; } = new Welririx.Core.EventHandler();
 
         /// <summary>
         /// The owner moniker of the account's formulas.
@@ -118,12 +96,5 @@ namespace Welririx.Cashiering
     /// </summary>
     public class MerchantAccountCollection : ComponentCollection<MerchantAccount>, IMerchantAccountCollection
     {
-        /// <summary>
-        /// Loads the accounts of a payment processing server.
-        /// </summary>
-        internal Result LoadByPaymentProcessing(int paymentProcessingKey)
-        {
-            return LoadWhere("PaymentProcessing = @p0", paymentProcessingKey);
-        }
     }
 }

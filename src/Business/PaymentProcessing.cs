@@ -28,26 +28,16 @@ namespace Welririx.Cashiering
     /// </summary>
     public class PaymentProcessing : CashieringComponent, IPaymentProcessing
     {
-        private MerchantAccountCollection m_oMerchantAccounts;
-
         #region Properties
         public int PaymentProcessingKey { get; set; }
         public string Name { get; set; } = "";
 
         /// <summary>
-        /// The merchant accounts of the server, read when first asked after a load.
+        /// The merchant accounts of the server.
         /// </summary>
         public IMerchantAccountCollection MerchantAccountToPayProc
         {
-            get
-            {
-                if (m_oMerchantAccounts == null)
-                {
-                    m_oMerchantAccounts = new MerchantAccountCollection { UserInfo = UserInfo };
-                    m_oMerchantAccounts.LoadByPaymentProcessing(PaymentProcessingKey);
-                }
-                return m_oMerchantAccounts;
-            }
+            get { return RowsOf<MerchantAccountCollection, MerchantAccount>("PaymentProcessing", PaymentProcessingKey); }
         }
         #endregion
 
@@ -59,12 +49,6 @@ namespace Welririx.Cashiering
         {
             return !Exists("SELECT COUNT(*) FROM MerchantAccount WHERE PaymentProcessing = @p0", PaymentProcessingKey);
         }
-
-        protected override void ForgetLists()
-        {
-            m_oMerchantAccounts = null;
-        }
-
         #endregion
     }
 

@@ -44,13 +44,7 @@ namespace Welririx.Cashiering
     /// </summary>
     public class RegisterGroupSetup : TenderSetupOwner, IRegisterGroupSetup
     {
-        /// <summary>
-        /// The access path of the register groups.
-        /// </summary>
-        public const string ACCESS_PATH = "Cashiering/Register Groups";
-
-        private AccessItem m_oAccessItem = new AccessItem();
-        private CashRegisterCollection m_oCashRegisters;
+        private const string ACCESS_PATH = "Cashiering/Register Groups";
 
         #region Properties
         public int RegisterGroupSetupKey { get; set; }
@@ -63,101 +57,20 @@ namespace Welririx.Cashiering
         }
 
         /// <summary>
-        /// The access item of the group, made by Add.
+        /// The access item of the group (its group and item follow the group's name).
         /// </summary>
-        public IAccessItem AccessItem
-        {
-            get { return m_oAccessItem; }
-            set { if (value != null) m_oAccessItem.CopyFrom(value); }
-        }
+        public IAccessItem AccessItem { get; set; } = new AccessItem();
 
         /// <summary>
-        /// The registers of the group, read when first asked after a load.
+        /// The registers of the group.
         /// </summary>
         public ICashRegisterCollection CashRegisters
         {
-            get
-            {
-                if (m_oCashRegisters == null)
-                {
-                    m_oCashRegisters = new CashRegisterCollection { UserInfo = UserInfo };
-                    m_oCashRegisters.LoadByGroup(RegisterGroupSetupKey);
-                }
-                return m_oCashRegisters;
-            }
+            get { return RowsOf<CashRegisterCollection, CashRegister>("RegisterGroupSetupKey", RegisterGroupSetupKey); }
         }
         #endregion
 
         #region Methods
-        /// <summary>
-        /// Adds the group (its name must be new) with its tender setups and its access group and item.
-        /// </summary>
-        public override Result Add()
-        {
-            return InTransaction(delegate
-            {
-                Result res = Check();
-                if (res.IsSuccess)
-                {
-                    m_oAccessItem = new AccessItem();
-                    m_oAccessItem.AccessGroup.AccessGroupName = ACCESS_PATH + "/" + RegisterGroup;
-                    res += m_oAccessItem.AccessGroup.Add();
-                    m_oAccessItem.AccessName = RegisterGroup;
-                    res += m_oAccessItem.Add();
-                }
-                if (res.IsSuccess)
-                    res += SaveTenders(true);
-                if (res.IsSuccess)
-                    res += base.Add();
-                return res;
-            });
-        }
-
-        /// <summary>
-        /// Stores the group and its tender setups; the access group and item follow its name.
-        /// </summary>
-        public override Result Update()
-        {
-            return InTransaction(delegate
-            {
-                Result res = Check();
-                if (res.IsSuccess && m_oAccessItem.AccessItemKey > 1)
-                {
-                    m_oAccessItem.AccessName = RegisterGroup;
-                    res += m_oAccessItem.Update();
-                    res += m_oAccessItem.AccessGroup.LoadByKey();
-                    m_oAccessItem.AccessGroup.AccessGroupName = ACCESS_PATH + "/" + RegisterGroup;
-                    res += m_oAccessItem.AccessGroup.Update();
-                }
-                if (res.IsSuccess)
-                    res += SaveTenders(false);
-                if (res.IsSuccess)
-                    res += base.Update();
-                return res;
-            });
-        }
-
-        /// <summary>
-        /// Deletes the group with its tender setups and its access group and item.
-        /// </summary>
-        public override Result Delete()
-        {
-            return InTransaction(delegate
-            {
-                Result res = base.Delete();
-                if (res.IsSuccess && !res.IsNoDataFound)
-                {
-                    res += DeleteTenders();
-                    if (m_oAccessItem.AccessItemKey > 1)
-                    {
-                        res += m_oAccessItem.AccessGroup.Delete();
-                        res += m_oAccessItem.Delete();
-                    }
-                }
-                return res;
-            });
-        }
-
         /// <summary>
         /// Saves the group and copies its tender setups to its registers that use the group's setups.
         /// </summary>
@@ -175,7 +88,6 @@ namespace Welririx.Cashiering
             return InTransaction(delegate
             {
                 Result res = Update();
-                m_oCashRegisters = null;
                 foreach (CashRegister oRegister in CashRegisters)
                 {
                     if (res.IsSuccess && (bAllRegisters || oRegister.IsUsingRegisterGroup))
@@ -189,19 +101,43 @@ namespace Welririx.Cashiering
             });
         }
 
-        private Result Check()
+        /// <summary>
+        /// The name is required and must be new.
+        /// </summary>
+        protected override Result Check()
         {
             Result res = Result.Success;
             if (RegisterGroup.Trim().Length == 0)
                 res += Fail("Register group name is required.");
-            else if (Exists("SELECT COUNT(*) FROM RegisterGroupSetup WHERE RegisterGroup = @p0 AND RegisterGroupSetupKey <> @p1", RegisterGroup, RegisterGroupSetupKey))
+            else if (IDTaken())
                 res += Fail("Register group " + RegisterGroup + " already exists.");
             return res;
         }
 
-        protected override void ForgetLists()
+        /// <summary>
+        /// Stores the access group "Cashiering/Register Groups/&lt;name&gt;" and its item "&lt;name&gt;" (added with the group,
+        /// renamed with it), then the tender setups.
+        /// </summary>
+        protected override Result SaveParts()
         {
-            m_oCashRegisters = null;
+            Result res = Result.Success;
+            AccessItem.AccessGroup.AccessGroupName = ACCESS_PATH + "/" + RegisterGroup;
+            AccessItem.AccessName = RegisterGroup;
+            res += UpdateOrAdd(AccessItem.AccessGroup);
+            res += UpdateOrAdd(AccessItem);
+            res += base.SaveParts();
+            return res;
+        }
+
+        /// <summary>
+        /// Deletes the tender setups, the access group and the access item.
+        /// </summary>
+        protected override Result DeleteParts()
+        {
+            Result res = base.DeleteParts();
+            res += AccessItem.AccessGroup.Delete();
+            res += AccessItem.Delete();
+            return res;
         }
         #endregion
     }
@@ -221,14 +157,15 @@ namespace Welririx.Cashiering
         /// </summary>
         public Result GetViewableGroupsForUser(IAccessUser user, out IRegisterGroupSetupCollection groups)
         {
-            RegisterGroupSetupCollection oGroups = new RegisterGroupSetupCollection { UserInfo = UserInfo };
+            Result res = Result.Success;
+            RegisterGroupSetupCollection oGroups = new RegisterGroupSetupCollection();
             foreach (RegisterGroupSetup oGroup in this)
             {
                 if (user.HasAccess(oGroup.AccessItem.AccessId))
                     oGroups.Add(oGroup);
             }
             groups = oGroups;
-            return Result.Success;
+            return res;
         }
     }
 }

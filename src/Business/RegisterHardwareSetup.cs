@@ -34,7 +34,6 @@ namespace Welririx.Cashiering
     /// </summary>
     public interface IRegisterHardwareSetupCollection : System.Collections.IEnumerable
     {
-        int Count { get; }
         Result Update();
     }
 
@@ -56,7 +55,7 @@ namespace Welririx.Cashiering
         /// </summary>
         public ICashRegister CashRegister
         {
-            set { CashRegisterKey = value == null ? 1 : value.CashRegisterKey; }
+            set { CashRegisterKey = value.CashRegisterKey; }
         }
         #endregion
     }
@@ -66,14 +65,6 @@ namespace Welririx.Cashiering
     /// </summary>
     public class RegisterHardwareSetupCollection : ComponentCollection<RegisterHardwareSetup>, IRegisterHardwareSetupCollection
     {
-        /// <summary>
-        /// Loads the devices of a register.
-        /// </summary>
-        internal Result LoadByRegister(int cashRegisterKey)
-        {
-            return LoadWhere("CashRegisterKey = @p0", cashRegisterKey);
-        }
-
         /// <summary>
         /// Stores every device of the list.
         /// </summary>

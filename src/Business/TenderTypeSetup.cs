@@ -18,8 +18,6 @@ namespace Welririx.Cashiering
     /// </summary>
     public class TenderTypeSetup : CashieringComponent, ITenderTypeSetup
     {
-        private readonly MerchantAccount m_oMerchantAccount = new MerchantAccount();
-
         #region Properties
         public int TenderTypeSetupKey { get; set; }
         public bool IsTenderAllowed { get; set; }
@@ -28,11 +26,7 @@ namespace Welririx.Cashiering
         /// <summary>
         /// The merchant account the tender is processed by (key 1 = none).
         /// </summary>
-        public IMerchantAccount MerchantAccountKey
-        {
-            get { return m_oMerchantAccount; }
-            set { if (value != null) m_oMerchantAccount.CopyFrom(value); }
-        }
+        public IMerchantAccount MerchantAccountKey { get; set; } = new MerchantAccount();
         #endregion
 
         #region Methods
@@ -42,26 +36,9 @@ namespace Welririx.Cashiering
         internal Result SetFrom(ITenderTypeSetup source)
         {
             Result res = Result.Success;
-            if (source != null && !ReferenceEquals(source, this))
-            {
-                IsTenderAllowed = source.IsTenderAllowed;
-                IsOpendrawerOnTransaction = source.IsOpendrawerOnTransaction;
-                res += m_oMerchantAccount.CopyFrom(source.MerchantAccountKey);
-            }
-            return res;
-        }
-
-        /// <summary>
-        /// Stores the row: a new row for a new owner (or when the row is gone), else updates it.
-        /// </summary>
-        internal Result Save(bool bNewOwner)
-        {
-            Result res = bNewOwner || TenderTypeSetupKey <= 1 ? Result.NoDataFound : Update();
-            if (res.IsNoDataFound)
-            {
-                TenderTypeSetupKey = 1;
-                res = Add();
-            }
+            IsTenderAllowed = source.IsTenderAllowed;
+            IsOpendrawerOnTransaction = source.IsOpendrawerOnTransaction;
+            res += MerchantAccountKey.CopyFrom(source.MerchantAccountKey);
             return res;
         }
         #endregion
@@ -113,27 +90,24 @@ namespace Welririx.Cashiering
         }
 
         /// <summary>
-        /// Stores the six tender setups (new rows for a new owner).
+        /// Stores the six tender setups (a new one gets its row).
         /// </summary>
-        protected Result SaveTenders(bool bNewOwner)
+        protected override Result SaveParts()
         {
             Result res = Result.Success;
             foreach (TenderTypeSetup oTender in m_aTenders)
-                res += oTender.Save(bNewOwner);
+                res += UpdateOrAdd(oTender);
             return res;
         }
 
         /// <summary>
         /// Deletes the six tender setup rows.
         /// </summary>
-        protected Result DeleteTenders()
+        protected override Result DeleteParts()
         {
             Result res = Result.Success;
             foreach (TenderTypeSetup oTender in m_aTenders)
-            {
-                if (oTender.TenderTypeSetupKey > 1)
-                    res += oTender.Delete();
-            }
+                res += oTender.Delete();
             return res;
         }
         #endregion

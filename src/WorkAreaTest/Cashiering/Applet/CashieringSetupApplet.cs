@@ -2416,9 +2416,9 @@ namespace Welririx.Cashiering
             }
             else
             {
+                res += SetMerchantAccount(oCashRegister);
                 oCashRegister.IsUsingRegisterGroup = CheckIfUsingTemplate(oCashRegister);
 
-                res += SetMerchantAccount(oCashRegister);
                 if (oCashRegister.EffectiveDate > oCashRegister.ExpireDate && oCashRegister.EffectiveDate != System.DateTime.MinValue && oCashRegister.ExpireDate != System.DateTime.MinValue)
                 {
                     res += new Result(-1, ResultSeverity.FATAL, "Effective date is greater than expire date.");
