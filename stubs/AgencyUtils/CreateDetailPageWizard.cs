@@ -11,33 +11,12 @@ namespace Welririx.Core.AgencyUtils
         private const string m_sNamespace = "ebNamespace";
         private const string m_sClassName = "ebClassName";
 
-        protected override string PageUrl
-        {
-            get { return PagePath + "/CreateDetailPageWizard.aspx"; }
-        }
-
-        protected override void CleanUpStateSettings()
-        {
-            base.CleanUpStateSettings();
-            this.ClearStateValue("popupApplet");
-            this.ClearStateValue("baseClass");
-        }
-
+        /// <summary>Proposes the base class's namespace.</summary>
         public Result InitView(string title, string baseClass, string popupApplet, string path)
         {
             this.SaveStateValue("popupApplet", popupApplet);
-            this.SaveStateValue("baseClass", baseClass);
-            return this.OpenModalWindow(PageUrl, 400, 200, title);
-        }
-
-        /// <summary>Proposes the base class's namespace.</summary>
-        protected override Result InitialLoad()
-        {
-            Result res = Result.Success;
-            res += base.InitialLoad();
-            string baseClass = (string)this.GetStateValue("baseClass");
-            res += this.SetControlValue(m_sNamespace, baseClass.Substring(0, System.Math.Max(0, baseClass.LastIndexOf('.'))));
-            return res;
+            this.SetControlValue(m_sNamespace, baseClass.Substring(0, baseClass.LastIndexOf('.')));
+            return this.OpenModalWindow(PagePath + "/CreateDetailPageWizard.aspx", 400, 200, title);
         }
 
         /// <summary>Picks an existing page through the popup applet given.</summary>
@@ -70,10 +49,5 @@ namespace Welririx.Core.AgencyUtils
         {
             return this.CloseModalView();
         }
-    }
-
-    /// <summary>Code-behind of CreateDetailPageWizard.aspx.</summary>
-    public class CreateDetailPageWizardPage : Welririx.UI.Web.Controls.Page
-    {
     }
 }

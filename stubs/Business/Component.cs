@@ -40,7 +40,6 @@ namespace Welririx.Core.Business
 	/// </summary>
 	public abstract class Component : IComponent
 	{
-		private static readonly Dictionary<Type, PropertyInfo[]> s_oColumns = new Dictionary<Type, PropertyInfo[]>();
 		private AccessUser m_oUser;
 
 		protected Component()
@@ -65,33 +64,24 @@ namespace Welririx.Core.Business
 		internal int Key
 		{
 			get { PropertyInfo p = GetType().GetProperty(KeyProperty); return p == null ? 1 : Converter.CastToInt(p.GetValue(this, null)); }
-			set { PropertyInfo p = GetType().GetProperty(KeyProperty); if (p != null && p.CanWrite) p.SetValue(this, value, null); }
+			set { PropertyInfo p = GetType().GetProperty(KeyProperty); if (p != null) p.SetValue(this, value, null); }
 		}
 
 		/// <summary>The persisted properties of a component type.</summary>
 		internal static PropertyInfo[] Columns(Type t)
 		{
-			lock (s_oColumns)
-			{
-				PropertyInfo[] cols;
-				if (!s_oColumns.TryGetValue(t, out cols))
-				{
-					cols = t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-						.Where(p => p.GetIndexParameters().Length == 0 && p.GetGetMethod() != null && p.GetSetMethod() != null
-							&& !p.IsDefined(typeof(NotPersistedAttribute), true)
-							&& (Database.IsScalar(p.PropertyType) || typeof(IComponent).IsAssignableFrom(p.PropertyType)))
-						.ToArray();
-					s_oColumns[t] = cols;
-				}
-				return cols;
-			}
+			return t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+				.Where(p => p.GetGetMethod() != null && p.GetSetMethod() != null
+					&& !p.IsDefined(typeof(NotPersistedAttribute), true)
+					&& (Database.IsScalar(p.PropertyType) || typeof(IComponent).IsAssignableFrom(p.PropertyType)))
+				.ToArray();
 		}
 
 		private object ColumnValue(PropertyInfo p)
 		{
 			object v = p.GetValue(this, null);
 			if (typeof(IComponent).IsAssignableFrom(p.PropertyType))
-				return v is Component ? ((Component)v).Key : 1;
+				return ((Component)v).Key;
 			return Database.ToDb(v);
 		}
 		#endregion
@@ -115,17 +105,13 @@ namespace Welririx.Core.Business
 
 		private Result LoadWhere(string column, object value)
 		{
-			try
+			DataTable dt = Query("SELECT * FROM [" + TableName + "] WHERE [" + column + "] = @p0", value);
+			if (dt.Rows.Count == 0)
 			{
-				DataTable dt = Query("SELECT * FROM [" + TableName + "] WHERE [" + column + "] = @p0", value);
-				if (dt.Rows.Count == 0)
-				{
-					IsLoaded = false;
-					return Result.NoDataFound;
-				}
-				return LoadFromRow(dt.Rows[0]);
+				IsLoaded = false;
+				return Result.NoDataFound;
 			}
-			catch (Exception ex) { return Database.Fail(ex); }
+			return LoadFromRow(dt.Rows[0]);
 		}
 
 		/// <summary>Sets the persisted properties from a row of the table.</summary>
@@ -134,22 +120,18 @@ namespace Welririx.Core.Business
 			Result res = Result.Success;
 			foreach (PropertyInfo p in Columns(GetType()))
 			{
-				if (!row.Table.Columns.Contains(p.Name)) continue;
 				object v = row[p.Name];
 				if (typeof(IComponent).IsAssignableFrom(p.PropertyType))
 				{
-					IComponent sub = p.GetValue(this, null) as IComponent;
-					if (sub is Component)
+					Component sub = (Component)p.GetValue(this, null);
+					int key = Converter.CastToInt(v);
+					if (key > 1)
 					{
-						int key = Converter.CastToInt(v);
-						if (key > 1)
-						{
-							((Component)sub).Key = key;
-							Result subRes = sub.LoadByKey();
-							if (!subRes.IsSuccess) res += subRes;
-						}
-						else res += sub.Clear();
+						sub.Key = key;
+						Result subRes = sub.LoadByKey();
+						if (!subRes.IsSuccess) res += subRes;
 					}
+					else res += sub.Clear();
 				}
 				else p.SetValue(this, Database.FromDb(v, p.PropertyType), null);
 			}
@@ -164,45 +146,33 @@ namespace Welririx.Core.Business
 		/// <summary>Inserts the row; keeps a preset free key > 1, else takes max(key) + 1.</summary>
 		public virtual Result Add()
 		{
-			try
-			{
-				int key = Key;
-				if (key <= 1 || Converter.CastToInt(Database.Scalar("SELECT COUNT(*) FROM [" + TableName + "] WHERE [" + KeyProperty + "] = @p0", key)) > 0)
-					key = Math.Max(2, Converter.CastToInt(Database.Scalar("SELECT MAX([" + KeyProperty + "]) FROM [" + TableName + "]")) + 1);
-				Key = key;
-				PropertyInfo[] cols = Columns(GetType());
-				string sql = "INSERT INTO [" + TableName + "] (" + string.Join(", ", cols.Select(c => "[" + c.Name + "]"))
-					+ ") VALUES (" + string.Join(", ", cols.Select((c, i) => "@p" + i)) + ")";
-				Execute(sql, cols.Select(c => ColumnValue(c)).ToArray());
-				IsLoaded = true;
-				return Result.Success;
-			}
-			catch (Exception ex) { return Database.Fail(ex); }
+			int key = Key;
+			if (key <= 1 || Converter.CastToInt(Database.Scalar("SELECT COUNT(*) FROM [" + TableName + "] WHERE [" + KeyProperty + "] = @p0", key)) > 0)
+				key = Math.Max(2, Converter.CastToInt(Database.Scalar("SELECT MAX([" + KeyProperty + "]) FROM [" + TableName + "]")) + 1);
+			Key = key;
+			PropertyInfo[] cols = Columns(GetType());
+			string sql = "INSERT INTO [" + TableName + "] (" + string.Join(", ", cols.Select(c => "[" + c.Name + "]"))
+				+ ") VALUES (" + string.Join(", ", cols.Select((c, i) => "@p" + i)) + ")";
+			Execute(sql, cols.Select(c => ColumnValue(c)).ToArray());
+			IsLoaded = true;
+			return Result.Success;
 		}
 
 		public virtual Result Update()
 		{
-			try
-			{
-				PropertyInfo[] cols = Columns(GetType());
-				List<object> args = cols.Select(c => ColumnValue(c)).ToList();
-				args.Add(Key);
-				string sql = "UPDATE [" + TableName + "] SET " + string.Join(", ", cols.Select((c, i) => "[" + c.Name + "] = @p" + i))
-					+ " WHERE [" + KeyProperty + "] = @p" + cols.Length;
-				return Execute(sql, args.ToArray()) > 0 ? Result.Success : Result.NoDataFound;
-			}
-			catch (Exception ex) { return Database.Fail(ex); }
+			PropertyInfo[] cols = Columns(GetType());
+			List<object> args = cols.Select(c => ColumnValue(c)).ToList();
+			args.Add(Key);
+			string sql = "UPDATE [" + TableName + "] SET " + string.Join(", ", cols.Select((c, i) => "[" + c.Name + "] = @p" + i))
+				+ " WHERE [" + KeyProperty + "] = @p" + cols.Length;
+			return Execute(sql, args.ToArray()) > 0 ? Result.Success : Result.NoDataFound;
 		}
 
 		public virtual Result Delete()
 		{
-			try
-			{
-				int n = Execute("DELETE FROM [" + TableName + "] WHERE [" + KeyProperty + "] = @p0", Key);
-				IsLoaded = false;
-				return n > 0 ? Result.Success : Result.NoDataFound;
-			}
-			catch (Exception ex) { return Database.Fail(ex); }
+			Execute("DELETE FROM [" + TableName + "] WHERE [" + KeyProperty + "] = @p0", Key);
+			IsLoaded = false;
+			return Result.Success;
 		}
 		#endregion
 
@@ -214,11 +184,7 @@ namespace Welririx.Core.Business
 			object fresh = Activator.CreateInstance(GetType(), true);
 			foreach (PropertyInfo p in Columns(GetType()))
 			{
-				if (typeof(IComponent).IsAssignableFrom(p.PropertyType))
-				{
-					IComponent sub = p.GetValue(this, null) as IComponent;
-					if (sub != null) res += sub.Clear();
-				}
+				if (typeof(IComponent).IsAssignableFrom(p.PropertyType)) res += ((IComponent)p.GetValue(this, null)).Clear();
 				else p.SetValue(this, p.GetValue(fresh, null), null);
 			}
 			Key = 1;
@@ -226,32 +192,24 @@ namespace Welririx.Core.Business
 			return res;
 		}
 
-		/// <summary>Copies the persisted properties of the same name and type from the source.</summary>
+		/// <summary>Copies the persisted properties of the same name from the source (a component of the same kind).</summary>
 		public virtual Result CopyFrom(object source)
 		{
 			Result res = Result.Success;
-			if (source == null) return new Result(-1, ResultSeverity.ERROR, "Nothing to copy from.");
 			foreach (PropertyInfo p in Columns(GetType()))
 			{
-				PropertyInfo sp = source.GetType().GetProperty(p.Name, BindingFlags.Public | BindingFlags.Instance);
-				if (sp == null || sp.GetGetMethod() == null || sp.GetIndexParameters().Length > 0) continue;
-				object v = sp.GetValue(source, null);
-				if (typeof(IComponent).IsAssignableFrom(p.PropertyType))
-				{
-					IComponent sub = p.GetValue(this, null) as IComponent;
-					if (sub != null && v != null && !ReferenceEquals(sub, v)) res += sub.CopyFrom(v);
-				}
-				else if (p.PropertyType.IsAssignableFrom(sp.PropertyType)) p.SetValue(this, v, null);
+				object v = source.GetType().GetProperty(p.Name).GetValue(source, null);
+				if (typeof(IComponent).IsAssignableFrom(p.PropertyType)) res += ((IComponent)p.GetValue(this, null)).CopyFrom(v);
+				else p.SetValue(this, v, null);
 			}
-			if (source is Component) IsLoaded = ((Component)source).IsLoaded;
+			IsLoaded = ((Component)source).IsLoaded;
 			return res;
 		}
 
-		/// <summary>The value of the public property of that name (case-insensitive), null when none.</summary>
+		/// <summary>The value of the public property of that name (case-insensitive).</summary>
 		public object GetDataValue(string name)
 		{
-			PropertyInfo p = GetType().GetProperty(name ?? "", BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-			return p == null || p.GetIndexParameters().Length > 0 ? null : p.GetValue(this, null);
+			return GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).GetValue(this, null);
 		}
 		#endregion
 

@@ -1,5 +1,4 @@
 // Stands in for the maker's platform (Welririx): a list of business components loaded from their table.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -34,7 +33,7 @@ namespace Welririx.Core.Business
 		public Result Load(DBOperativeCollection sort, DBOperativeCollection where)
 		{
 			List<object> args = new List<object>();
-			string sqlWhere = where == null ? null : where.ToWhere(args);
+			string sqlWhere = where.ToWhere(args);
 			return Select(sqlWhere, sort == null ? null : sort.ToOrderBy(), args.ToArray());
 		}
 
@@ -51,20 +50,16 @@ namespace Welririx.Core.Business
 			string sql = "SELECT * FROM [" + proto.TableName + "]";
 			if (!string.IsNullOrEmpty(sqlWhere)) sql += " WHERE " + sqlWhere;
 			sql += " ORDER BY " + (string.IsNullOrEmpty(orderBy) ? "" : orderBy + ", ") + "[" + proto.KeyProperty + "]";
-			try
+			DataTable dt = Database.Query(sql, args);
+			Result res = Result.Success;
+			foreach (DataRow row in dt.Rows)
 			{
-				DataTable dt = Database.Query(sql, args);
-				Result res = Result.Success;
-				foreach (DataRow row in dt.Rows)
-				{
-					T item = new T();
-					item.UserInfo = UserInfo;
-					res += item.LoadRow(row);
-					m_lstItems.Add(item);
-				}
-				return dt.Rows.Count == 0 ? res + Result.NoDataFound : res;
+				T item = new T();
+				item.UserInfo = UserInfo;
+				res += item.LoadRow(row);
+				m_lstItems.Add(item);
 			}
-			catch (Exception ex) { return Database.Fail(ex); }
+			return dt.Rows.Count == 0 ? res + Result.NoDataFound : res;
 		}
 		#endregion
 

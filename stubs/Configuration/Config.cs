@@ -2,25 +2,19 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 
 namespace Welririx.Core.Configuration
 {
 	public class ConfigContext
 	{
-		/// <summary>The config of AppBase/Settings/&lt;name&gt;.xml: root &lt;config type="..."&gt; made into that type; null when missing.</summary>
+		/// <summary>The config of AppBase/Settings/&lt;name&gt;.xml: root &lt;config type="..."&gt; made into that type.</summary>
 		public object GetConfig(string name)
 		{
-			string file = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings"), name + ".xml");
-			if (!File.Exists(file)) return null;
 			XmlDocument doc = new XmlDocument();
-			doc.Load(file);
-			Type t = ServerApplication.FindType(doc.DocumentElement.GetAttribute("type"));
-			if (t == null) return null;
-			object config = Activator.CreateInstance(t);
-			MethodInfo load = t.GetMethod("Load", new[] { typeof(XmlElement) });
-			if (load != null) load.Invoke(config, new object[] { doc.DocumentElement });
+			doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings", name + ".xml"));
+			object config = Activator.CreateInstance(ServerApplication.FindType(doc.DocumentElement.GetAttribute("type")));
+			config.GetType().GetMethod("Load").Invoke(config, new object[] { doc.DocumentElement });
 			return config;
 		}
 	}
@@ -31,14 +25,12 @@ namespace Welririx.Core.ConfigurationNew.Derived.PaymentGatewayProvider
 	/// <summary>The payment gateway providers setting (&lt;provider name=".." providerName=".."/&gt; elements).</summary>
 	public class PaymentGatewayProviderConfig
 	{
-		private readonly ProviderConfigCollection m_oConfig = new ProviderConfigCollection();
-
-		public ProviderConfigCollection Config { get { return m_oConfig; } }
+		public ProviderConfigCollection Config { get; } = new ProviderConfigCollection();
 
 		public Result Load(XmlElement root)
 		{
 			foreach (XmlElement e in root.SelectNodes("provider"))
-				m_oConfig.Add(new ProviderConfigElement { Name = e.GetAttribute("name"), ProviderName = e.GetAttribute("providerName") });
+				Config.Add(new ProviderConfigElement { Name = e.GetAttribute("name"), ProviderName = e.GetAttribute("providerName") });
 			return Result.Success;
 		}
 	}
@@ -57,8 +49,7 @@ namespace Welririx.Core.ConfigurationNew.Derived.PaymentGatewayProvider
 		/// <summary>The provider of that name; one with ProviderName "" when unknown.</summary>
 		public ProviderConfigElement GetProvider(string providerName)
 		{
-			ProviderConfigElement e = m_lstProviders.Find(p => string.Equals(p.Name, providerName, StringComparison.OrdinalIgnoreCase));
-			return e ?? new ProviderConfigElement { Name = providerName ?? "", ProviderName = "" };
+			return m_lstProviders.Find(p => p.Name == providerName) ?? new ProviderConfigElement { ProviderName = "" };
 		}
 	}
 

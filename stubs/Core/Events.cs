@@ -51,9 +51,6 @@ namespace Welririx.Core
 		{
 			return AssociatedEvents.Load();
 		}
-
-		public override Result LoadByKey() { return Load(); }
-		public override Result LoadByID() { return Load(); }
 	}
 
 	/// <summary>A formula: row of the platform table EventHandler.</summary>
@@ -77,8 +74,7 @@ namespace Welririx.Core
 
 		public override Result Load()
 		{
-			return LoadWhere("ProductFamilyName = @p0 AND BusinessObjectName = @p1 AND EventName = @p2",
-				ProductFamilyName ?? "", BusinessObjectName ?? "", EventName ?? "");
+			return LoadWhere("ProductFamilyName = @p0 AND BusinessObjectName = @p1 AND EventName = @p2", ProductFamilyName, BusinessObjectName, EventName);
 		}
 
 		object IEventHandlerCollection.this[int index] { get { return this[index]; } }

@@ -6,9 +6,7 @@ namespace Welririx.Core
 {
 	public class Context
 	{
-		public Context() { InstanceId = Guid.NewGuid().ToString("N"); }
-
-		public string InstanceId { get; protected set; }
+		public string InstanceId { get; } = Guid.NewGuid().ToString("N");
 	}
 
 	public static class Converter
@@ -22,20 +20,15 @@ namespace Welririx.Core
 		/// <summary>The value as a decimal; null, "" or unparsable give 0.</summary>
 		public static decimal ConvertToDecimal(object value)
 		{
-			if (value == null || value is DBNull) return 0m;
 			string s = value as string;
-			if (s != null)
-			{
-				decimal d;
-				return decimal.TryParse(s.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0m;
-			}
-			try { return Convert.ToDecimal(value, CultureInfo.InvariantCulture); }
-			catch (Exception) { return ConvertToDecimal(value.ToString()); }
+			if (s == null) return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+			decimal d;
+			return decimal.TryParse(s.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0m;
 		}
 
 		public static string CastToString(object value)
 		{
-			return value == null || value is DBNull ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+			return Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 	}
 
@@ -44,15 +37,14 @@ namespace Welririx.Core
 		/// <summary>"Welririx.Cashiering.ChargeSetup" gives "Cashiering".</summary>
 		public static string GetFamilyName(string moniker)
 		{
-			string[] parts = (moniker ?? "").Split('.');
-			return parts.Length > 1 ? parts[parts.Length - 2] : "";
+			string[] parts = moniker.Split('.');
+			return parts[parts.Length - 2];
 		}
 
 		/// <summary>"Welririx.Cashiering.ChargeSetup" gives "ChargeSetup".</summary>
 		public static string GetCompName(string moniker)
 		{
-			string[] parts = (moniker ?? "").Split('.');
-			return parts[parts.Length - 1];
+			return moniker.Substring(moniker.LastIndexOf('.') + 1);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for the maker's platform (Welririx): the result of every platform and business call.
 namespace Welririx.Core
 {
-	public enum ResultSeverity { SUCCESS, INFORMATION, WARNING, ERROR, FATAL }
+	public enum ResultSeverity { SUCCESS, INFORMATION, ERROR, FATAL }
 
 	public class Result
 	{
@@ -14,7 +14,7 @@ namespace Welririx.Core
 		{
 			Code = code;
 			Severity = severity;
-			Message = message ?? "";
+			Message = message;
 		}
 
 		/// <summary>A fresh success.</summary>
@@ -23,21 +23,18 @@ namespace Welririx.Core
 		/// <summary>A success telling that nothing was found.</summary>
 		public static Result NoDataFound { get { return new Result(NO_DATA_FOUND, ResultSeverity.INFORMATION, "No data found."); } }
 
-		public long Code { get; private set; }
-		public ResultSeverity Severity { get; private set; }
-		public string Message { get; private set; }
+		public long Code { get; }
+		public ResultSeverity Severity { get; }
+		public string Message { get; }
 		public bool IsSuccess { get { return Severity < ResultSeverity.ERROR; } }
 		public bool IsNoDataFound { get { return IsSuccess && Code == NO_DATA_FOUND; } }
 
 		/// <summary>Keeps the first failure; a failure beats NoDataFound, NoDataFound beats a plain success.</summary>
 		public static Result operator +(Result a, Result b)
 		{
-			if (a == null) return b ?? Success;
-			if (b == null || !a.IsSuccess) return a;
+			if (!a.IsSuccess) return a;
 			if (!b.IsSuccess) return b;
 			return a.IsNoDataFound || !b.IsNoDataFound ? a : b;
 		}
-
-		public override string ToString() { return Message; }
 	}
 }

@@ -19,23 +19,14 @@ namespace Welririx.Core.Data
 		/// <summary>Opens (or creates) the database file and runs every *.sql under AppBase/Schema.</summary>
 		public static void Open(string path)
 		{
-			Close();
+			if (s_oConn != null) s_oConn.Dispose();
+			s_oTran = null;
+			s_nTranLevel = 0;
 			s_oConn = new SqliteConnection("Data Source=" + path + ";Version=3;");
 			s_oConn.Open();
 			string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema");
-			if (!Directory.Exists(dir)) return;
 			foreach (string file in Directory.GetFiles(dir, "*.sql", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
 				Execute(File.ReadAllText(file));
-		}
-
-		public static void Close()
-		{
-			if (s_oTran != null) s_oTran.Dispose();
-			s_oTran = null;
-			s_nTranLevel = 0;
-			s_bRollBackOnly = false;
-			if (s_oConn != null) s_oConn.Dispose();
-			s_oConn = null;
 		}
 		#endregion
 
@@ -70,9 +61,8 @@ namespace Welririx.Core.Data
 
 		private static SqliteCommand Command(string sql, object[] args)
 		{
-			if (s_oConn == null) throw new InvalidOperationException("The database is not open.");
 			SqliteCommand cmd = new SqliteCommand(sql, s_oConn, s_oTran);
-			for (int i = 0; args != null && i < args.Length; i++)
+			for (int i = 0; i < args.Length; i++)
 				cmd.Parameters.AddWithValue("@p" + i, ToDb(args[i]));
 			return cmd;
 		}
@@ -93,7 +83,6 @@ namespace Welririx.Core.Data
 		/// <summary>Ends a level; the outermost commits, unless an inner level rolled back.</summary>
 		public static Result CommitTransaction()
 		{
-			if (s_nTranLevel == 0) return Result.Success;
 			if (--s_nTranLevel > 0) return Result.Success;
 			bool rollBack = s_bRollBackOnly;
 			if (rollBack) s_oTran.Rollback(); else s_oTran.Commit();
@@ -105,7 +94,6 @@ namespace Welririx.Core.Data
 		/// <summary>Ends a level; the whole transaction is rolled back when the outermost ends.</summary>
 		public static Result RollBackTransaction()
 		{
-			if (s_nTranLevel == 0) return Result.Success;
 			s_bRollBackOnly = true;
 			if (--s_nTranLevel > 0) return Result.Success;
 			s_oTran.Rollback();
@@ -118,8 +106,8 @@ namespace Welririx.Core.Data
 		#region Values
 		internal static bool IsScalar(Type t)
 		{
-			return t == typeof(string) || t == typeof(int) || t == typeof(long) || t == typeof(bool) || t == typeof(decimal)
-				|| t == typeof(double) || t == typeof(DateTime) || t.IsEnum || t == typeof(byte[]);
+			return t == typeof(string) || t == typeof(int) || t == typeof(bool) || t == typeof(decimal) || t == typeof(DateTime) || t.IsEnum
+				|| t == typeof(byte[]);
 		}
 
 		/// <summary>The stored form: bool 'Y'/'N', DateTime text (MinValue NULL), enum int, decimal real.</summary>
@@ -138,22 +126,10 @@ namespace Welririx.Core.Data
 		{
 			if (v == null || v is DBNull)
 				return t == typeof(DateTime) ? DateTime.MinValue : t.IsValueType ? Activator.CreateInstance(t) : null;
-			if (t == typeof(bool))
-			{
-				string s = Convert.ToString(v, CultureInfo.InvariantCulture).Trim();
-				return s == "Y" || s == "y" || s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
-			}
-			if (t == typeof(DateTime))
-				return v is DateTime ? v : DateTime.Parse(Convert.ToString(v, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+			if (t == typeof(bool)) return "Y".Equals(v);
+			if (t == typeof(DateTime)) return Convert.ToDateTime(v, CultureInfo.InvariantCulture);
 			if (t.IsEnum) return Enum.ToObject(t, Converter.CastToInt(v));
-			if (t == typeof(string)) return Convert.ToString(v, CultureInfo.InvariantCulture);
-			if (t == typeof(byte[])) return v as byte[];
 			return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
-		}
-
-		internal static Result Fail(Exception ex)
-		{
-			return new Result(-1, ResultSeverity.ERROR, ex.Message);
 		}
 		#endregion
 	}
@@ -161,6 +137,5 @@ namespace Welririx.Core.Data
 	/// <summary>The connection a user's queries go through (the stand-in has the one database).</summary>
 	public class DataProvider
 	{
-		public DataTable Query(string sql, params object[] args) { return Database.Query(sql, args); }
 	}
 }

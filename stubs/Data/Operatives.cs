@@ -14,13 +14,13 @@ namespace Welririx.Core.Data
 	/// <summary>A condition or sort of a query.</summary>
 	public abstract class DBOperative
 	{
-		/// <summary>The SQL condition, its values appended to args; null when none.</summary>
+		/// <summary>The SQL condition, its values appended to args.</summary>
 		internal abstract string ToWhere(List<object> args);
 
 		/// <summary>The column of a common id: "Table.Column", "Table.Fk.Key" (the Fk column), "Table" (its key).</summary>
 		internal static string Column(string commonId)
 		{
-			string[] parts = (commonId ?? "").Split('.');
+			string[] parts = commonId.Split('.');
 			if (parts.Length == 1) return "[" + parts[0] + "].[" + parts[0] + "Key]";
 			return "[" + parts[0] + "].[" + parts[1] + "]";
 		}
@@ -30,7 +30,7 @@ namespace Welririx.Core.Data
 	public class IDOperativeByCommonID : DBOperative
 	{
 		private readonly string m_sCommonId;
-		private readonly ComparisonOperator? m_eOp;
+		private readonly ComparisonOperator m_eOp;
 		private readonly object m_oValue;
 
 		public IDOperativeByCommonID(string productFamily, string commonId)
@@ -49,7 +49,6 @@ namespace Welririx.Core.Data
 
 		internal override string ToWhere(List<object> args)
 		{
-			if (m_eOp == null) return null;
 			string col = Column();
 			bool isNull = m_oValue == null || (m_oValue is string && ((string)m_oValue).ToLowerInvariant() == "null");
 			if (isNull)
@@ -59,7 +58,7 @@ namespace Welririx.Core.Data
 			}
 			string p = "@p" + args.Count;
 			args.Add(Database.ToDb(m_oValue));
-			switch (m_eOp.Value)
+			switch (m_eOp)
 			{
 				case ComparisonOperator.NotEqualTo: return col + " <> " + p;
 				case ComparisonOperator.CaseInsensitiveEqualTo: return "lower(" + col + ") = lower(" + p + ")";
@@ -84,7 +83,7 @@ namespace Welririx.Core.Data
 
 		internal override string ToWhere(List<object> args)
 		{
-			return m_oInner == null ? null : m_oInner.Join(args, " OR ");
+			return m_oInner.Join(args, " OR ");
 		}
 	}
 
@@ -105,8 +104,7 @@ namespace Welririx.Core.Data
 
 		internal string Join(List<object> args, string op)
 		{
-			List<string> parts = m_lstOps.Select(o => o.ToWhere(args)).Where(s => s != null).ToList();
-			return parts.Count == 0 ? null : "(" + string.Join(op, parts) + ")";
+			return "(" + string.Join(op, m_lstOps.Select(o => o.ToWhere(args))) + ")";
 		}
 
 		/// <summary>The ORDER BY list of the sort operatives.</summary>

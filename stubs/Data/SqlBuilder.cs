@@ -1,5 +1,4 @@
 // Stands in for the maker's platform (Welririx): a one-table query built from common ids, and its paged result.
-using System;
 using System.Collections.Generic;
 using System.Data;
 using Welririx.Core.Data.Paging;
@@ -8,7 +7,6 @@ namespace Welririx.Core.Data
 {
 	public class SqlBuilder
 	{
-		private readonly DataProvider m_oProvider;
 		private string m_sTable;
 		private DBOperativeCollection m_oWhere;
 		private readonly List<string> m_lstSelect = new List<string>();
@@ -16,15 +14,11 @@ namespace Welririx.Core.Data
 
 		public SqlBuilder(DataProvider provider)
 		{
-			m_oProvider = provider ?? new DataProvider();
 		}
 
+		/// <summary>A new builder starts empty.</summary>
 		public Result InitializeQuery()
 		{
-			m_sTable = null;
-			m_oWhere = null;
-			m_lstSelect.Clear();
-			m_lstOrder.Clear();
 			return Result.Success;
 		}
 
@@ -53,22 +47,15 @@ namespace Welririx.Core.Data
 			return Result.Success;
 		}
 
-		/// <summary>Runs the query; dsp gets one table (NoDataFound when it has no rows).</summary>
+		/// <summary>Runs the query; dsp gets one table.</summary>
 		public Result ExecuteSql(ref DataSetPager dsp)
 		{
 			List<object> args = new List<object>();
-			string sql = "SELECT " + (m_lstSelect.Count == 0 ? "*" : string.Join(", ", m_lstSelect)) + " FROM [" + m_sTable + "]";
-			string where = m_oWhere == null ? null : m_oWhere.ToWhere(args);
-			if (where != null) sql += " WHERE " + where;
-			if (m_lstOrder.Count > 0) sql += " ORDER BY " + string.Join(", ", m_lstOrder);
-			try
-			{
-				DataTable dt = m_oProvider.Query(sql, args.ToArray());
-				dsp = new DataSetPager();
-				dsp.Tables.Add(new DataTablePager(dt));
-				return dt.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
-			}
-			catch (Exception ex) { return Database.Fail(ex); }
+			string sql = "SELECT " + string.Join(", ", m_lstSelect) + " FROM [" + m_sTable + "] WHERE " + m_oWhere.ToWhere(args)
+				+ " ORDER BY " + string.Join(", ", m_lstOrder);
+			dsp = new DataSetPager();
+			dsp.Tables.Add(new DataTablePager(Database.Query(sql, args.ToArray())));
+			return Result.Success;
 		}
 	}
 }
@@ -78,9 +65,7 @@ namespace Welririx.Core.Data.Paging
 	/// <summary>The tables of a query result.</summary>
 	public class DataSetPager
 	{
-		private readonly List<DataTablePager> m_lstTables = new List<DataTablePager>();
-
-		public List<DataTablePager> Tables { get { return m_lstTables; } }
+		public List<DataTablePager> Tables { get; } = new List<DataTablePager>();
 	}
 
 	/// <summary>One table of a query result.</summary>
@@ -88,6 +73,6 @@ namespace Welririx.Core.Data.Paging
 	{
 		public DataTablePager(DataTable table) { Table = table; }
 
-		public DataTable Table { get; private set; }
+		public DataTable Table { get; }
 	}
 }

@@ -12,29 +12,18 @@ namespace Infor.Devices
     /// <summary>Answers the commands the server sends to this client's devices (devices listed in Settings/Devices.xml).</summary>
     public static class DeviceClient
     {
-        private const string m_sMachine = "MACHINE";
-
         /// <summary>Runs a serialized DeviceCommand and returns the serialized response.</summary>
         public static string Respond(string serializedCommand)
         {
-            DeviceCommand command = DeviceControlUtilities.Deserialize(serializedCommand) as DeviceCommand;
-            if (command == null)
-                return DeviceControlUtilities.Serialize(new DeviceResponse("Not a device command."));
-
-            DeviceResponse response;
-            if (command.DeviceName == m_sMachine && command.Command == "GetMachineInformation")
-                response = new MachineInformationResponse(Environment.MachineName, GetMacId(), GetCpuSerial(), LoadSettings());
-            else if (command.Command == "TestDevice")
-                response = TestDevice(command.DeviceName);
-            else
-                response = new DeviceResponse(command.DeviceName + ": command " + command.Command + " is not supported.");
-            return DeviceControlUtilities.Serialize(response);
+            DeviceCommand command = (DeviceCommand)DeviceControlUtilities.Deserialize(serializedCommand);
+            return DeviceControlUtilities.Serialize(command.Command == "GetMachineInformation"
+                ? new MachineInformationResponse(Environment.MachineName, GetMacId(), GetCpuSerial(), LoadSettings())
+                : TestDevice(command.DeviceName));
         }
 
         private static DeviceResponse TestDevice(string deviceName)
         {
-            XmlElement device = SettingsRoot().SelectNodes("device").Cast<XmlElement>()
-                .FirstOrDefault(d => d.GetAttribute("name") == deviceName);
+            XmlElement device = (XmlElement)SettingsRoot().SelectSingleNode("device[@name='" + deviceName + "']");
             if (device == null)
                 return new DeviceResponse(deviceName + ": the device is not connected to this client.");
             return new DeviceResponse(deviceName + " (" + device.GetAttribute("description") + "): " + device.GetAttribute("test") + ".");
@@ -51,11 +40,7 @@ namespace Infor.Devices
         private static XmlElement SettingsRoot()
         {
             XmlDocument doc = new XmlDocument();
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings", "Devices.xml");
-            if (File.Exists(path))
-                doc.Load(path);
-            else
-                doc.LoadXml("<devices/>");
+            doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings", "Devices.xml"));
             return doc.DocumentElement;
         }
 

@@ -8,11 +8,9 @@ namespace Infor.Devices
         {
             DeviceName = deviceName;
             Command = command;
-            Parameters = parameters;
         }
 
-        public string DeviceName { get; private set; }
-        public string Command { get; private set; }
-        public object Parameters { get; private set; }
+        public string DeviceName { get; }
+        public string Command { get; }
     }
 }

@@ -12,8 +12,6 @@ namespace Infor.Devices
             XmlElement root = Append(doc, doc, "DeviceCommand");
             root.SetAttribute("device", command.DeviceName);
             root.SetAttribute("command", command.Command);
-            if (command.Parameters != null)
-                root.SetAttribute("parameters", command.Parameters.ToString());
             return doc.OuterXml;
         }
 
@@ -22,8 +20,9 @@ namespace Infor.Devices
             XmlDocument doc = new XmlDocument();
             MachineInformationResponse machine = response as MachineInformationResponse;
             XmlElement root = Append(doc, doc, machine != null ? "MachineInformationResponse" : "DeviceResponse");
-            root.SetAttribute("testResponse", response.TestResponse);
-            if (machine != null)
+            if (machine == null)
+                root.SetAttribute("testResponse", response.TestResponse);
+            else
             {
                 root.SetAttribute("machineName", machine.MachineName);
                 root.SetAttribute("macId", machine.MACID);
@@ -47,18 +46,16 @@ namespace Infor.Devices
             switch (root.Name)
             {
                 case "DeviceCommand":
-                    return new DeviceCommand(root.GetAttribute("device"), root.GetAttribute("command"),
-                        root.HasAttribute("parameters") ? root.GetAttribute("parameters") : null);
+                    return new DeviceCommand(root.GetAttribute("device"), root.GetAttribute("command"), null);
                 case "MachineInformationResponse":
                     DeviceSettings settings = new DeviceSettings();
                     foreach (XmlElement node in root.SelectNodes("Device"))
                         settings.DeviceConfigCollection.Add(new DeviceInfo(node.GetAttribute("name"), node.GetAttribute("description")));
                     return new MachineInformationResponse(root.GetAttribute("machineName"), root.GetAttribute("macId"),
                         root.GetAttribute("cpuSerial"), settings);
-                case "DeviceResponse":
+                default:
                     return new DeviceResponse(root.GetAttribute("testResponse"));
             }
-            throw new XmlException("Not a device message: " + root.Name);
         }
 
         private static XmlElement Append(XmlDocument doc, XmlNode parent, string name)

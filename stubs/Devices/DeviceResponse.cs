@@ -11,7 +11,7 @@ namespace Infor.Devices
             TestResponse = testResponse;
         }
 
-        public string TestResponse { get; private set; }
+        public string TestResponse { get; }
     }
 
     /// <summary>The client machine's identity and the devices it has.</summary>
@@ -26,10 +26,10 @@ namespace Infor.Devices
             DeviceSettings = deviceSettings;
         }
 
-        public string MachineName { get; private set; }
-        public string MACID { get; private set; }
-        public string CPUSerial { get; private set; }
-        public DeviceSettings DeviceSettings { get; private set; }
+        public string MachineName { get; }
+        public string MACID { get; }
+        public string CPUSerial { get; }
+        public DeviceSettings DeviceSettings { get; }
     }
 
     /// <summary>The device configuration of a client.</summary>
@@ -47,7 +47,7 @@ namespace Infor.Devices
             Description = description;
         }
 
-        public string DeviceName { get; private set; }
-        public string Description { get; private set; }
+        public string DeviceName { get; }
+        public string Description { get; }
     }
 }

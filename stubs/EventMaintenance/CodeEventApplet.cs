@@ -9,19 +9,6 @@ namespace Welririx.EventMaintenance
     {
         private const string m_sName = "ebDisplayName";
 
-        protected override string PageUrl
-        {
-            get { return PagePath + "/CodeEvent.aspx"; }
-        }
-
-        protected override void CleanUpStateSettings()
-        {
-            base.CleanUpStateSettings();
-            this.ClearStateValue("owner");
-            this.ClearStateValue("event");
-            this.ClearStateValue("handlerKey");
-        }
-
         /// <summary>A new formula for the owner's event.</summary>
         public Result InitView(string owner, string evtName, string kind)
         {
@@ -35,7 +22,7 @@ namespace Welririx.EventMaintenance
             foreach (IEventHandler handler in FormulaPopupApplet.Formulas(owner, evtName, this.CurrentUser, ref res))
             {
                 if (handler.HandlerKey.ToString() == methodName || handler.HandlerDisplayName == methodName)
-                    return res + Open(owner, evtName, handler.HandlerKey, "Edit Formula");
+                    return res + this.SetControlValue(m_sName, handler.HandlerDisplayName) + Open(owner, evtName, handler.HandlerKey, "Edit Formula");
             }
             return new Result(-1, ResultSeverity.ERROR, "No formula '" + methodName + "' for " + evtName + ".");
         }
@@ -45,17 +32,7 @@ namespace Welririx.EventMaintenance
             this.SaveStateValue("owner", owner);
             this.SaveStateValue("event", evtName);
             this.SaveStateValue("handlerKey", handlerKey);
-            return this.OpenModalWindow(PageUrl, 400, 150, title);
-        }
-
-        protected override Result InitialLoad()
-        {
-            Result res = Result.Success;
-            res += base.InitialLoad();
-            EventHandler handler = LoadHandler(ref res);
-            if (handler.HandlerKey > 1)
-                res += this.SetControlValue(m_sName, handler.HandlerDisplayName);
-            return res;
+            return this.OpenModalWindow(PagePath + "/CodeEvent.aspx", 400, 150, title);
         }
 
         /// <summary>Stores the name (adding the formula when new) and closes with its HandlerKey.</summary>
@@ -95,10 +72,5 @@ namespace Welririx.EventMaintenance
                 res += handler.LoadByKey();
             return handler;
         }
-    }
-
-    /// <summary>Code-behind of CodeEvent.aspx.</summary>
-    public class CodeEventPage : Welririx.UI.Web.Controls.Page
-    {
     }
 }

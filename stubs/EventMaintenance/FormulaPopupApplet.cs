@@ -13,33 +13,19 @@ namespace Welririx.EventMaintenance
     {
         private const string m_sGrid = "grdFormulas";
 
-        protected override string PageUrl
-        {
-            get { return PagePath + "/FormulaPopup.aspx"; }
-        }
-
-        protected override void CleanUpStateSettings()
-        {
-            base.CleanUpStateSettings();
-            this.ClearStateValue("owner");
-            this.ClearStateValue("event");
-        }
-
         public Result InitView(bool bUseTitle, string owner, string evtName, int selectedIdent, string sPopupTitle,
                                int nAddAccess, int nUpdAccess, int nDelAccess)
         {
             this.SaveStateValue("owner", owner);
             this.SaveStateValue("event", evtName);
-            return this.OpenModalWindow(PageUrl, 600, 286, bUseTitle ? sPopupTitle : "Formula Popup");
+            return this.OpenModalWindow(PagePath + "/FormulaPopup.aspx", 600, 286, sPopupTitle);
         }
 
         protected override Result InitialLoad()
         {
             Result res = Result.Success;
             res += base.InitialLoad();
-            DataTable dt = null;
-            res += LoadFormulas(ref dt);
-            ((Grid)this.FindControl(m_sGrid)).AddData(dt);
+            res += RefreshGrid();
             return res;
         }
 
@@ -58,11 +44,15 @@ namespace Welririx.EventMaintenance
                 (string)this.GetStateValue("owner"), (string)this.GetStateValue("event"), "component");
         }
 
+        /// <summary>Shows the owner/event's formulas: dispName = HandlerDisplayName, intName = HandlerKey.</summary>
         public Result RefreshGrid(params object[] args)
         {
             Result res = Result.Success;
-            DataTable dt = null;
-            res += LoadFormulas(ref dt);
+            DataTable dt = new DataTable();
+            dt.Columns.Add("dispName");
+            dt.Columns.Add("intName", typeof(int));
+            foreach (IEventHandler handler in Formulas((string)this.GetStateValue("owner"), (string)this.GetStateValue("event"), this.CurrentUser, ref res))
+                dt.Rows.Add(handler.HandlerDisplayName, handler.HandlerKey);
             ((GridState)this.GetControlValue(m_sGrid)).AddData(dt, false);
             return res;
         }
@@ -70,18 +60,6 @@ namespace Welririx.EventMaintenance
         public Result OnCancel()
         {
             return this.CloseModalView();
-        }
-
-        /// <summary>The owner/event's formulas: dispName = HandlerDisplayName, intName = HandlerKey.</summary>
-        private Result LoadFormulas(ref DataTable dt)
-        {
-            Result res = Result.Success;
-            dt = new DataTable();
-            dt.Columns.Add("dispName");
-            dt.Columns.Add("intName", typeof(int));
-            foreach (IEventHandler handler in Formulas((string)this.GetStateValue("owner"), (string)this.GetStateValue("event"), this.CurrentUser, ref res))
-                dt.Rows.Add(handler.HandlerDisplayName, handler.HandlerKey);
-            return res;
         }
 
         /// <summary>The formulas (event handlers) of the owner's event.</summary>
@@ -94,10 +72,5 @@ namespace Welririx.EventMaintenance
             res += evt.Load();
             return evt.AssociatedEvents;
         }
-    }
-
-    /// <summary>Code-behind of FormulaPopup.aspx.</summary>
-    public class FormulaPopupPage : Welririx.UI.Web.Controls.Page
-    {
     }
 }

@@ -15,7 +15,6 @@ namespace Welririx.Core.AccessControl
 	/// <summary>A right (AccessId) named AccessName inside a group; loaded by key, or by AccessId when it has no key.</summary>
 	public class AccessItem : Component, IAccessItem
 	{
-		private const int FIRST_ACCESS_ID = 100000;
 		private readonly AccessGroup m_oGroup = new AccessGroup();
 
 		public int AccessItemKey { get; set; }
@@ -30,7 +29,7 @@ namespace Welririx.Core.AccessControl
 		{
 			get
 			{
-				if (GroupKey > 1 && m_oGroup.AccessGroupKey != GroupKey) m_oGroup.AccessGroupKey = GroupKey;
+				if (GroupKey > 1) m_oGroup.AccessGroupKey = GroupKey;
 				return m_oGroup;
 			}
 		}
@@ -40,12 +39,11 @@ namespace Welririx.Core.AccessControl
 			return AccessItemKey > 1 ? base.LoadByKey() : LoadByID();
 		}
 
-		/// <summary>Adds the item; takes the group's key when the group was added, and a new AccessId when it has none.</summary>
+		/// <summary>Adds the item in its (added) group with a new AccessId.</summary>
 		public override Result Add()
 		{
-			if (m_oGroup.AccessGroupKey > 1) GroupKey = m_oGroup.AccessGroupKey;
-			if (AccessId <= 0)
-				AccessId = System.Math.Max(FIRST_ACCESS_ID - 1, Converter.CastToInt(Database.Scalar("SELECT MAX(AccessId) FROM AccessItem"))) + 1;
+			GroupKey = m_oGroup.AccessGroupKey;
+			AccessId = System.Math.Max(99999, Converter.CastToInt(Database.Scalar("SELECT MAX(AccessId) FROM AccessItem"))) + 1;
 			return base.Add();
 		}
 	}
@@ -59,11 +57,10 @@ namespace Welririx.Core.AccessControl
 		/// <summary>Stores the group; a name without "/" renames the last segment of the stored path.</summary>
 		public override Result Update()
 		{
-			string name = AccessGroupName ?? "";
-			if (name.Length > 0 && name.IndexOf('/') < 0)
+			if (AccessGroupName.IndexOf('/') < 0)
 			{
-				string stored = Database.Scalar("SELECT AccessGroupName FROM AccessGroup WHERE AccessGroupKey = @p0", AccessGroupKey) as string;
-				if (stored != null && stored.IndexOf('/') >= 0) AccessGroupName = stored.Substring(0, stored.LastIndexOf('/') + 1) + name;
+				string stored = (string)Database.Scalar("SELECT AccessGroupName FROM AccessGroup WHERE AccessGroupKey = @p0", AccessGroupKey);
+				AccessGroupName = stored.Substring(0, stored.LastIndexOf('/') + 1) + AccessGroupName;
 			}
 			return base.Update();
 		}

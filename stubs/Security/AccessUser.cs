@@ -11,10 +11,7 @@ namespace Welririx.Security.AccessControl.ObjectAccess
 {
 	public interface IAccessUser
 	{
-		string Name { get; }
 		bool HasAccess(int accessId);
-		int GetGroupId(string path, out Result res);
-		object GetAccessId(string path, out Result res);
 	}
 }
 
@@ -24,13 +21,11 @@ namespace Welririx.Core.Security
 	{
 		private readonly HashSet<int> m_oRights = new HashSet<int>();
 		private readonly bool m_bAll;
-		private readonly DataProvider m_oProvider = new DataProvider();
 
 		/// <summary>A user with the access ids listed (space separated), or every right for "*".</summary>
 		public AccessUser(string name, string access)
 		{
-			Name = name;
-			foreach (string id in (access ?? "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries))
+			foreach (string id in access.Split(' '))
 			{
 				if (id == "*") m_bAll = true;
 				else m_oRights.Add(Converter.CastToInt(id));
@@ -49,8 +44,7 @@ namespace Welririx.Core.Security
 			throw new ApplicationException("Unknown user \"" + name + "\".");
 		}
 
-		public string Name { get; private set; }
-		public DataProvider UsersDefaultProvider { get { return m_oProvider; } }
+		public DataProvider UsersDefaultProvider { get; } = new DataProvider();
 
 		public bool HasAccess(int accessId)
 		{
@@ -60,31 +54,19 @@ namespace Welririx.Core.Security
 		/// <summary>The key of the access group named by the path; 0 and NoDataFound when none.</summary>
 		public int GetGroupId(string path, out Result res)
 		{
-			res = Result.Success;
-			try
-			{
-				object key = Database.Scalar("SELECT AccessGroupKey FROM AccessGroup WHERE AccessGroupName = @p0 COLLATE NOCASE", path ?? "");
-				if (key == null) res = Result.NoDataFound;
-				return Converter.CastToInt(key);
-			}
-			catch (Exception ex) { res = new Result(-1, ResultSeverity.ERROR, ex.Message); return 0; }
+			object key = Database.Scalar("SELECT AccessGroupKey FROM AccessGroup WHERE AccessGroupName = @p0 COLLATE NOCASE", path);
+			res = key == null ? Result.NoDataFound : Result.Success;
+			return Converter.CastToInt(key);
 		}
 
 		/// <summary>The AccessId of the item whose group path + "/" + AccessName is the path; 0 and NoDataFound when none.</summary>
 		public object GetAccessId(string path, out Result res)
 		{
-			res = Result.Success;
-			path = path ?? "";
 			int cut = path.LastIndexOf('/');
-			try
-			{
-				object id = Database.Scalar("SELECT i.AccessId FROM AccessItem i JOIN AccessGroup g ON g.AccessGroupKey = i.GroupKey"
-					+ " WHERE g.AccessGroupName = @p0 COLLATE NOCASE AND i.AccessName = @p1 COLLATE NOCASE",
-					cut < 0 ? "" : path.Substring(0, cut), path.Substring(cut + 1));
-				if (id == null) res = Result.NoDataFound;
-				return Converter.CastToInt(id);
-			}
-			catch (Exception ex) { res = new Result(-1, ResultSeverity.ERROR, ex.Message); return 0; }
+			object id = Database.Scalar("SELECT i.AccessId FROM AccessItem i JOIN AccessGroup g ON g.AccessGroupKey = i.GroupKey"
+				+ " WHERE g.AccessGroupName = @p0 COLLATE NOCASE AND i.AccessName = @p1 COLLATE NOCASE", path.Substring(0, cut), path.Substring(cut + 1));
+			res = id == null ? Result.NoDataFound : Result.Success;
+			return Converter.CastToInt(id);
 		}
 	}
 }

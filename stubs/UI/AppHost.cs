@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -29,9 +28,8 @@ namespace Welririx.UI.Web
         private readonly HashSet<WebControlBase> m_oSetNow = new HashSet<WebControlBase>();
         private readonly Dictionary<WebControlBase, string> m_oBoundAtRule = new Dictionary<WebControlBase, string>();
         private Dictionary<WebControlBase, string> m_oBefore = new Dictionary<WebControlBase, string>();
-        private int m_nViews;
 
-        public AppHost(TextWriter output) { m_oOut = output ?? TextWriter.Null; }
+        public AppHost(TextWriter output) { m_oOut = output; }
 
         #region What the browser shows
         /// <summary>The open windows, the first opened first; the last is on top.</summary>
@@ -42,22 +40,14 @@ namespace Welririx.UI.Web
         /// <summary>The text of the message box waiting for an answer.</summary>
         public string PendingMessage { get { return m_oBoxes.Count > 0 ? m_oBoxes[0].Text : null; } }
 
-        public TreeNodeWeb ClientTree
-        {
-            get
-            {
-                for (int i = Windows.Count - 1; i >= 0; i--)
-                    foreach (Tree t in Windows[i].Controls.OfType<Tree>())
-                        if (t.ClientRoot != null) return t.ClientRoot;
-                return null;
-            }
-        }
+        public TreeNodeWeb ClientTree { get { return ShownTree?.ClientRoot; } }
+        private Tree ShownTree { get { return Enumerable.Reverse(Windows).SelectMany(w => w.Controls.OfType<Tree>()).FirstOrDefault(t => t.ClientRoot != null); } }
 
         public string Value(string idOrClientId) { WebControlBase c = TopFind(idOrClientId); return c != null ? Display(c) : null; }
         public string ValidationMessage(string id) { WebControlBase c = TopFind(id); return c != null ? c.ValidationMessage : null; }
         public bool IsEnabled(string id) { WebControlBase c = TopFind(id); return c != null && c.Enabled; }
         public bool IsVisible(string id) { WebControlBase c = TopFind(id); return c != null && c.Visible; }
-        private WebControlBase TopFind(string id) { return TopWindow != null ? TopWindow.Find(id) : null; }
+        private WebControlBase TopFind(string id) { return TopWindow?.Find(id); }
         #endregion
 
         #region User commands
@@ -65,11 +55,7 @@ namespace Welririx.UI.Web
         public Result Open(string appletClass, params object[] args)
         {
             Begin();
-            Result res;
-            try { res = Start(appletClass, null, null, args); }
-            catch (Exception ex) { res = Failure(ex); }
-            ShowFailure(res);
-            Flush();
+            Result res = Run(() => Start(appletClass, null, null, args));
             Drain();
             End();
             return res;
@@ -78,10 +64,11 @@ namespace Welririx.UI.Web
         public string Execute(string commandLine)
         {
             Begin();
-            Match m = Regex.Match(commandLine ?? "", @"^\s*(\S*)\s*(\S*)\s*(.*?)\s*$");
+            Match m = Regex.Match(commandLine, @"^\s*(\S*)\s*(\S*)\s*(.*?)\s*$");
             string cmd = m.Groups[1].Value, id = m.Groups[2].Value, rest = m.Groups[3].Value;
             Window w = TopWindow;
-            if (cmd == "" || cmd == "quit") { if (cmd == "quit") Quit(); }
+            if (cmd == "quit") Quit();
+            else if (cmd == "") { }
             else if (w == null) Error("no window is open");
             else if (m_oBoxes.Count > 0 && cmd != "answer" && cmd != "show" && cmd != "tree") Error("answer the message first: " + PendingMessage);
             else if (cmd == "show") Show(w);
@@ -172,9 +159,7 @@ namespace Welririx.UI.Web
             string b = box == null ? null : box.Buttons.FirstOrDefault(x => string.Equals(x, button, StringComparison.OrdinalIgnoreCase));
             if (b == null) { Error(box == null ? "no message waits for an answer" : "answer " + string.Join(" or ", box.Buttons)); return; }
             m_oBoxes.Remove(box);
-            VisualApplet a = box.OnClose.Target as VisualApplet;
-            Window w = a != null && Windows.Contains(a.Window) ? a.Window : TopWindow;
-            if (w != null) Raise(w, null, () => box.OnClose(b));
+            Raise(((VisualApplet)box.OnClose.Target).Window, null, () => box.OnClose(b));
         }
 
         private void Quit()
@@ -210,17 +195,6 @@ namespace Welririx.UI.Web
             Print("error: " + message);
         }
 
-        private void ShowFailure(Result res)
-        {
-            if (res != null && !res.IsSuccess) Error(string.IsNullOrEmpty(res.Message) ? "failed (" + res.Code + ")" : res.Message);
-        }
-
-        private static Result Failure(Exception ex)
-        {
-            while (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-            return new Result(-1, ResultSeverity.ERROR, ex.GetType().Name + ": " + ex.Message);
-        }
-
         internal Result ShowMessage(string text, string[] buttons, EventDelegate onClose)
         {
             Messages.Add(text);
@@ -231,7 +205,7 @@ namespace Welririx.UI.Web
 
         internal void SetValidation(Window w, string id, string message)
         {
-            WebControlBase c = w != null ? w.Find(id) : null;
+            WebControlBase c = w.Find(id);
             if (c != null) c.ValidationMessage = message;
             Print("invalid " + (c != null ? c.ClientID : id) + ": " + message);
         }
@@ -239,7 +213,6 @@ namespace Welririx.UI.Web
         private void Begin()
         {
             m_oPrinted.Length = 0;
-            m_oSetNow.Clear();
             m_oBefore = Windows.SelectMany(w => w.Controls).Where(HasValue).ToDictionary(c => c, Display);
         }
 
@@ -273,10 +246,9 @@ namespace Welririx.UI.Web
 
         private void ShowTree()
         {
-            TreeNodeWeb root = ClientTree;
-            Tree t = Windows.SelectMany(w => w.Controls).OfType<Tree>().FirstOrDefault(x => x.ClientRoot == root);
-            if (root == null) Error("no tree is shown");
-            else ShowNode(t, root, "");
+            Tree t = ShownTree;
+            if (t == null) Error("no tree is shown");
+            else ShowNode(t, t.ClientRoot, "");
         }
 
         private void ShowNode(Tree t, TreeNodeWeb n, string indent)
@@ -301,7 +273,7 @@ namespace Welririx.UI.Web
             Grid g = c as Grid;
             if (g != null)
                 return string.Join("; ", g.State.Rows.Select(r => "[" + Format(g.State.KeyOf(r)) + "] " + string.Join(" | ",
-                    (g.Columns.Count > 0 ? g.Columns.Select(col => col.Field) : r.Cells.Keys).Select(f => r.Cells.ContainsKey(f) ? Format(r.Cells[f].Value) : ""))));
+                    g.Columns.Select(col => r.Cells.ContainsKey(col.Field) ? Format(r.Cells[col.Field].Value) : ""))));
             if (c is Tree) return string.Join(",", ((Tree)c).State.SelectedNodeIds.Cast<object>());
             if (c is UserControlContainer) return ((UserControlContainer)c).ViewPath ?? "";
             return c.Val ?? c.Text ?? "";
@@ -312,64 +284,42 @@ namespace Welririx.UI.Web
         /// <summary>Creates the applet, SetDefaultValues, the InitView that fits args, then its window and InitialLoad.</summary>
         internal Result Start(string className, VisualApplet parent, EventDelegate callback, object[] args)
         {
-            Type t = ServerApplication.FindType(className);
-            if (t == null || !typeof(VisualApplet).IsAssignableFrom(t)) return new Result(-1, ResultSeverity.ERROR, "Applet " + className + " not found.");
-            VisualApplet a = (VisualApplet)Activator.CreateInstance(t, true);
+            VisualApplet a = (VisualApplet)Activator.CreateInstance(ServerApplication.FindType(className), true);
             a.Host = this;
             a.Parent = parent;
             a.Callback = callback;
-            a.ParentSource = parent != null ? parent.VContext.SourceID : null;
-            Result res = a.DoSetDefaultValues(), init;
-            if (!TryInvoke(a, "InitView", args ?? new object[0], out init))
-                init = new Result(-1, ResultSeverity.ERROR, "No InitView of " + className + " takes these arguments.");
-            res += init;
+            a.ParentSource = parent?.VContext.SourceID;
+            Result res = a.DoSetDefaultValues() + Invoke(a, "InitView", args ?? new object[0]);
             if (a.ReqUrl == null) return res;
 
-            Window w = new Window(a, a.ReqTitle, "V" + (++m_nViews));
-            string url = a.ReqUrl;
-            a.ReqUrl = null;
+            Window w = new Window(a, a.ReqTitle);
             a.Window = w;
-            Result load = LoadPage(w, url);
-            if (!load.IsSuccess) return res + load;
+            w.Page = (WxPage)Attach(w, a.ReqUrl, "");
             Windows.Add(w);
             Print("window+ " + w.Title);
             return res + a.DoInitialLoad();
         }
 
-        internal Result RequestWindow(VisualApplet a, string url, string title)
+        /// <summary>Closes the applet's window, cleans its state and, given values, calls its callback (SourceID back at the opener).</summary>
+        internal Result Close(VisualApplet a, object[] values)
         {
-            if (a.Window != null && Windows.Contains(a.Window)) return LoadPage(a.Window, url);
-            a.ReqUrl = url;
-            a.ReqTitle = title;
-            return Result.Success;
-        }
-
-        /// <summary>Closes the applet's window, cleans its state and calls its callback (SourceID back at the opener).</summary>
-        internal Result Close(VisualApplet a, object[] values, bool withCallback)
-        {
-            Result res = Result.Success;
-            if (a.Window != null && Windows.Remove(a.Window)) Print("window- " + a.Window.Title);
+            if (Windows.Remove(a.Window)) Print("window- " + a.Window.Title);
             a.DoCleanUp();
-            if (withCallback && a.Parent != null && a.Callback != null)
-            {
-                a.Parent.VContext.SourceID = a.ParentSource;
-                NewRequest(a.Parent);
-                res += a.Callback(values) ?? Result.Success;
-            }
-            return res;
+            if (values == null || a.Callback == null) return Result.Success;
+            a.Parent.VContext.SourceID = a.ParentSource;
+            NewRequest(a.Parent);
+            return a.Callback(values);
         }
 
         /// <summary>Runs a rule of the window's applet: post values, rule, refresh, client commands.</summary>
         private Result Raise(Window w, string sourceId, Func<Result> rule)
         {
-            if (!Windows.Contains(w)) return Result.Success;
             VisualApplet a = w.Applet;
             if (sourceId != null) a.VContext.SourceID = sourceId;
             NewRequest(a);
             m_oSetNow.Clear();
             foreach (WebControlBase c in w.Controls) c.ValidationMessage = null;
-            Result res;
-            try
+            return Run(() =>
             {
                 Post(w);
                 m_oBoundAtRule.Clear();
@@ -379,12 +329,21 @@ namespace Welririx.UI.Web
                         object v;
                         if (ReadBind(x.Applet, c.Bind, out v)) m_oBoundAtRule[c] = Format(v);
                     }
-                res = a.DoRetrieve();
-                res += rule() ?? Result.Success;
-                a.DoSave(false);
+                return a.DoRule(rule);
+            });
+        }
+
+        /// <summary>Runs the work (a failure or exception is shown as an error), then refreshes the windows.</summary>
+        private Result Run(Func<Result> work)
+        {
+            Result res;
+            try { res = work(); }
+            catch (Exception ex)
+            {
+                while (ex is TargetInvocationException) ex = ex.InnerException;
+                res = new Result(-1, ResultSeverity.ERROR, ex.GetType().Name + ": " + ex.Message);
             }
-            catch (Exception ex) { res = Failure(ex); }
-            ShowFailure(res);
+            if (!res.IsSuccess) Error(res.Message);
             Flush();
             return res;
         }
@@ -400,32 +359,25 @@ namespace Welririx.UI.Web
                     f.SetValue(a, f.GetValue(fresh));
         }
 
-        private Result RaiseRule(Window w, string name, string sourceId, string arg = null)
+        private Result RaiseRule(Window w, string name, string sourceId, object arg = null)
         {
-            return Raise(w, sourceId, () =>
-            {
-                Result r;
-                if (TryInvoke(w.Applet, name, new object[0], out r) || TryInvoke(w.Applet, name, new object[] { arg ?? sourceId }, out r)) return r;
-                return new Result(-1, ResultSeverity.ERROR, "No rule " + name + " in " + w.Applet.GetType().Name + ".");
-            });
+            return Raise(w, sourceId, () => Invoke(w.Applet, name, new object[0]) ?? Invoke(w.Applet, name, new[] { arg ?? sourceId })
+                ?? new Result(-1, ResultSeverity.ERROR, "No rule " + name + " in " + w.Applet.GetType().Name + "."));
         }
 
-        /// <summary>Calls the most derived public method of that name whose parameters fit args (a lone object[] parameter takes them all).</summary>
-        private static bool TryInvoke(object target, string name, object[] args, out Result res)
+        /// <summary>Calls the most derived public method of that name whose parameters fit args (a lone object[] parameter takes them all);
+        /// null when none fits.</summary>
+        private static Result Invoke(object target, string name, object[] args)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(x => x.Name == name))
                 {
                     ParameterInfo[] ps = m.GetParameters();
-                    object[] call = args;
-                    if (ps.Length == 1 && ps[0].ParameterType == typeof(object[]) && !(args.Length == 1 && args[0] is object[])) call = new object[] { args };
-                    else if (ps.Length != args.Length) continue;
-                    else if (ps.Where((p, i) => args[i] == null ? p.ParameterType.IsValueType : !p.ParameterType.IsInstanceOfType(args[i])).Any()) continue;
-                    res = m.Invoke(target, call) as Result ?? Result.Success;
-                    return true;
+                    if (ps.Length == 1 && ps[0].ParameterType == typeof(object[])) return (Result)m.Invoke(target, new object[] { args });
+                    if (ps.Length == args.Length && !ps.Where((p, i) => args[i] == null ? p.ParameterType.IsValueType : !p.ParameterType.IsInstanceOfType(args[i])).Any())
+                        return (Result)m.Invoke(target, args);
                 }
-            res = null;
-            return false;
+            return null;
         }
 
         /// <summary>Refreshes (a value the rule set stays unless the rule changed its bound property), renders and delivers the client
@@ -471,12 +423,12 @@ namespace Welririx.UI.Web
                     node.Children.Add(cmd.Node.Clone());
                     Print("tree+ " + cmd.Node.ID + " under " + node.ID + " \"" + cmd.Node.Text + "\"");
                 }
-                else if (cmd is CmdTreeReplaceNode && parent != null)
+                else if (cmd is CmdTreeReplaceNode)
                 {
                     parent.Children[parent.Children.IndexOf(node)] = cmd.Node.Clone();
                     Print("tree= " + node.ID + " \"" + cmd.Node.Text + "\"");
                 }
-                else if (cmd is CmdTreeDeleteNode && parent != null)
+                else if (cmd is CmdTreeDeleteNode)
                 {
                     parent.Children.Remove(node);
                     t.State.SelectedNodeIds.Remove(node.ID);
@@ -488,37 +440,17 @@ namespace Welririx.UI.Web
                     t.State.SelectedNodeIds.Add(node.ID);
                     Print("tree> " + node.ID);
                 }
-                else if (cmd is CmdTreeCollapseNode) node.IsInitiallyExpanded = false;
             }
-            else if (cmd is CmdSetControlValue || cmd is CmdSetDropDownBoxSelectedValue)
-            {
-                WebControlBase c = w.Find(cmd.A);
-                if (c != null) SetValue(c, cmd.B);
-            }
+            else if (cmd is CmdSetControlValue) SetValue(w.Find(cmd.A), cmd.B);
             else if (cmd is CmdSetControlAttribute) SetAttribute(w, cmd.A, cmd.B, cmd.Flag);
-            else if (cmd is CmdSetInternalButtonDisabled || cmd is CmdSetInternalButtonAlternateState)
-            {
-                WebControlBase c = w.Find(cmd is CmdSetInternalButtonDisabled ? cmd.A : cmd.B);
-                if (c == null) return;
-                if (cmd is CmdSetInternalButtonDisabled) c.Enabled = !cmd.Flag;
-                else c.Alternate = cmd.Flag;
-            }
             else if (cmd is CmdUpdateRecordSuccess) SetEditMode(w, false);
             else if (cmd is CmdRenderScript)
             {
                 Match m = Regex.Match(cmd.A, @"queueEvent\(\s*""([^""]+)""\s*,\s*""([^""]*)""");
-                if (m.Success) m_oEvents.Enqueue(() => RaiseRule(w, m.Groups[1].Value, m.Groups[2].Value));
+                m_oEvents.Enqueue(() => RaiseRule(w, m.Groups[1].Value, m.Groups[2].Value));
             }
-            else if (cmd is CmdLoadDeviceClient)
-                m_oEvents.Enqueue(() => Raise(w, null, () => Call(w.Applet, cmd.C, true)));
-            else if (cmd is CmdSendDeviceClientCommand)
-                m_oEvents.Enqueue(() => Raise(w, null, () => Call(w.Applet, cmd.C, Infor.Devices.DeviceClient.Respond(cmd.E))));
-        }
-
-        private static Result Call(VisualApplet a, string method, object arg)
-        {
-            Result r;
-            return TryInvoke(a, method, new[] { arg }, out r) ? r : new Result(-1, ResultSeverity.ERROR, "No method " + method + " in " + a.GetType().Name + ".");
+            else if (cmd is CmdLoadDeviceClient) m_oEvents.Enqueue(() => RaiseRule(w, cmd.A, null, true));
+            else if (cmd is CmdSendDeviceClientCommand) m_oEvents.Enqueue(() => RaiseRule(w, cmd.A, null, Infor.Devices.DeviceClient.Respond(cmd.B)));
         }
 
         private static TreeNodeWeb FindNode(TreeNodeWeb n, string id)
@@ -551,7 +483,6 @@ namespace Welririx.UI.Web
                 case "infoviewerenable": c.InfoViewerEnable = value; c.Enabled = value; break;
                 case "disabledcanedit": c.DisabledCanEdit = value; break;
                 case "visible": c.Visible = value; break;
-                default: c.Attributes[attribute] = value.ToString(); break;
             }
         }
 
@@ -572,7 +503,7 @@ namespace Welririx.UI.Web
         internal bool Validate(Window w)
         {
             bool ok = true;
-            foreach (WebControlBase c in w.Controls.Where(x => x.IsInput && x.Required && x.Visible && (x.Val ?? "").Trim() == "").ToList())
+            foreach (WebControlBase c in w.Controls.Where(x => x.IsInput && x.Required && x.Visible && (x.Val ?? "").Trim() == ""))
             {
                 SetValidation(w, c.ClientID, (c.Label ?? c.ID) + " is required.");
                 ok = false;
@@ -587,7 +518,7 @@ namespace Welririx.UI.Web
             {
                 object owner, v;
                 PropertyInfo p;
-                if (!Resolve(w.Applet, c.Bind, out owner, out p, out v) || p == null || p.GetSetMethod() == null || Format(v) == (c.Val ?? "")) continue;
+                if (!Resolve(w.Applet, c.Bind, out owner, out p, out v) || p.GetSetMethod() == null || Format(v) == (c.Val ?? "")) continue;
                 try { p.SetValue(owner, Parse(c.Val ?? "", p.PropertyType), null); }
                 catch (Exception) { SetValidation(w, c.ClientID, "Invalid value."); m_oSetNow.Add(c); }
             }
@@ -611,21 +542,11 @@ namespace Welririx.UI.Web
             {
                 if (value == null) return false;
                 owner = value;
-                prop = Prop(owner.GetType(), parts[i]);
-                if (prop == null || prop.GetGetMethod() == null) return false;
+                prop = owner.GetType().GetProperty(parts[i]);
+                if (prop == null) return false;
                 value = prop.GetValue(owner, null);
             }
-            return parts.Length > 1 || value != null;
-        }
-
-        private static PropertyInfo Prop(Type t, string name)
-        {
-            for (Type x = t; x != null; x = x.BaseType)
-            {
-                PropertyInfo p = x.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (p != null) return p;
-            }
-            return t.GetInterfaces().Select(i => i.GetProperty(name)).FirstOrDefault(p => p != null);
+            return true;
         }
 
         internal static string Format(object v)
@@ -637,7 +558,6 @@ namespace Welririx.UI.Web
                 DateTime d = (DateTime)v;
                 return d == DateTime.MinValue ? "" : d.ToString(d.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
-            if (v is Enum) return v.ToString();
             IFormattable f = v as IFormattable;
             return f != null ? f.ToString(null, CultureInfo.InvariantCulture) : v.ToString();
         }
@@ -661,12 +581,12 @@ namespace Welririx.UI.Web
                 foreach (object item in (System.Collections.IEnumerable)coll)
                 {
                     GridState.Row row = new GridState.Row();
-                    foreach (string f in g.Columns.Select(c => c.Field).Concat(new[] { g.KeyColumn }).Where(f => f != null))
+                    foreach (string f in g.Columns.Select(c => c.Field).Concat(new[] { g.KeyColumn }))
                     {
                         object o = item;
                         foreach (string part in f.Split('.'))
                         {
-                            PropertyInfo p = o == null ? null : Prop(o.GetType(), part);
+                            PropertyInfo p = o == null ? null : o.GetType().GetProperty(part);
                             o = p != null ? p.GetValue(o, null) : null;
                         }
                         row.Cells[f] = new GridState.Cell { Value = o };
@@ -677,94 +597,66 @@ namespace Welririx.UI.Web
             }
             g.State.NeedsRead = false;
             if (g.SortColumn != null)
-                g.State.Rows.Sort((x, y) => string.Compare(x.Cells.ContainsKey(g.SortColumn) ? Format(x.Cells[g.SortColumn].Value) : "",
-                    y.Cells.ContainsKey(g.SortColumn) ? Format(y.Cells[g.SortColumn].Value) : "", StringComparison.OrdinalIgnoreCase));
+                g.State.Rows.Sort((x, y) => string.Compare(Format(x.Cells[g.SortColumn].Value), Format(y.Cells[g.SortColumn].Value), StringComparison.OrdinalIgnoreCase));
         }
         #endregion
 
         #region Views (markup)
         internal Result SwapView(VisualApplet a, string containerId, string path)
         {
-            UserControlContainer ucc = a.Window != null ? a.Window.Find(containerId) as UserControlContainer : null;
-            if (ucc == null) return new Result(-1, ResultSeverity.ERROR, "No view container " + containerId + ".");
-            string prefix = ucc.ClientID + "_";
-            a.Window.Controls.RemoveAll(c => c.ClientID.StartsWith(prefix));
-            object view;
-            Result res = Attach(a.Window, path, prefix, out view);
-            ucc.View = view as System.Web.UI.UserControl;
-            ucc.ViewPath = res.IsSuccess ? path : null;
-            if (res.IsSuccess) Print("view " + ucc.ClientID + " <- " + path);
-            return res;
+            UserControlContainer ucc = (UserControlContainer)a.Window.Find(containerId);
+            Attach(a.Window, path, ucc.ClientID + "_");
+            ucc.ViewPath = path;
+            Print("view " + ucc.ClientID + " <- " + path);
+            return Result.Success;
         }
 
-        private Result LoadPage(Window w, string url)
+        /// <summary>Reads the markup file of the virtual path, replaces the controls of the prefix with its controls, creates its
+        /// code-behind (returned), sets fields, Init and Load.</summary>
+        private object Attach(Window w, string url, string prefix)
         {
-            List<WebControlBase> old = new List<WebControlBase>(w.Controls);
-            w.Controls.Clear();
-            object page;
-            Result res = Attach(w, url, "", out page);
-            if (!res.IsSuccess) { w.Controls.AddRange(old); return res; }
-            w.Page = page as WxPage ?? new WxPage();
-            return res;
-        }
-
-        /// <summary>Reads the markup file of the virtual path, creates its code-behind and controls, sets fields, Init and Load.</summary>
-        private Result Attach(Window w, string url, string prefix, out object codeBehind)
-        {
-            codeBehind = null;
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Web", url.TrimStart('/'));
-            if (!File.Exists(file)) return new Result(-1, ResultSeverity.ERROR, "Page not found: " + url);
-            string text = Regex.Replace(File.ReadAllText(file), "<%--.*?--%>", "", RegexOptions.Singleline);
+            string text = Regex.Replace(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Web", url.TrimStart('/'))),
+                "<%--.*?--%>", "", RegexOptions.Singleline);
             Dictionary<string, string> dir = Attributes(Regex.Match(text, @"<%@\s*(?:Page|Control)\b(.*?)%>", RegexOptions.Singleline).Groups[1].Value);
-            string inherits, title;
-            Type t = dir.TryGetValue("Inherits", out inherits) ? ServerApplication.FindType(inherits) : null;
-            if (inherits != null && t == null) return new Result(-1, ResultSeverity.ERROR, "Code-behind " + inherits + " of " + url + " not found.");
-            codeBehind = t != null ? Activator.CreateInstance(t, true) : prefix == "" ? new WxPage() : (object)new System.Web.UI.UserControl();
-            if (w.Title == null) w.Title = dir.TryGetValue("Title", out title) ? title : Path.GetFileNameWithoutExtension(url);
+            object codeBehind = Activator.CreateInstance(ServerApplication.FindType(dir["Inherits"]), true);
+            w.Controls.RemoveAll(c => c.ClientID.StartsWith(prefix));
+            string title;
+            if (w.Title == null && dir.TryGetValue("Title", out title)) w.Title = title;
 
-            List<WebControlBase> made = new List<WebControlBase>();
             Stack<object> open = new Stack<object>();
             open.Push(null);
             foreach (Match m in Regex.Matches(text, @"<(/?)wx:(\w+)((?:\s+[\w.:-]+\s*=\s*""[^""]*"")*)\s*(/?)>"))
             {
-                if (m.Groups[1].Value == "/") { if (open.Count > 1) open.Pop(); continue; }
-                object c = Create(w, m.Groups[2].Value, Attributes(m.Groups[3].Value), open.Peek(), prefix, made);
+                if (m.Groups[1].Value == "/") { open.Pop(); continue; }
+                object c = Create(w, m.Groups[2].Value, Attributes(m.Groups[3].Value), open.Peek(), prefix);
                 if (m.Groups[4].Value != "/") open.Push(c);
             }
             bool viewMode = HasEditButton(w) && !w.EditMode;
-            foreach (WebControlBase c in made)
+            foreach (WebControlBase c in w.Controls.Where(x => x.ClientID.StartsWith(prefix)))
             {
                 if (viewMode && c.IsInput && c.Bind != null) c.Enabled = false;
-                FieldInfo f = null;
-                for (Type x = codeBehind.GetType(); x != null && f == null; x = x.BaseType) f = x.GetField(c.ID, ANY);
-                if (f != null && f.FieldType.IsInstanceOfType(c)) f.SetValue(codeBehind, c);
+                FieldInfo f = codeBehind.GetType().GetField(c.ID, ANY);
+                if (f != null) f.SetValue(codeBehind, c);
             }
             typeof(System.Web.UI.Control).GetMethod("OnInit", ANY).Invoke(codeBehind, new object[] { EventArgs.Empty });
             typeof(System.Web.UI.Control).GetMethod("OnLoad", ANY).Invoke(codeBehind, new object[] { EventArgs.Empty });
-            return Result.Success;
+            return codeBehind;
         }
 
         /// <summary>Creates the control of a wx: tag under its parent; registers it in the window and gives it its first value.</summary>
-        private static object Create(Window w, string tag, Dictionary<string, string> attrs, object parent, string prefix, List<WebControlBase> made)
+        private static object Create(Window w, string tag, Dictionary<string, string> attrs, object parent, string prefix)
         {
-            string s;
             if (tag == "MenuCommand")
             {
-                MenuCommand mc = new MenuCommand(attrs.TryGetValue("Text", out s) ? s : "", attrs.TryGetValue("Event", out s) ? s : null);
-                if (parent is TreeNodeWeb) ((TreeNodeWeb)parent).ContextMenu.Add(mc);
-                return mc;
+                ((TreeNodeWeb)parent).ContextMenu.Add(new MenuCommand(attrs["Text"], attrs["Event"]));
+                return null;
             }
             Type t = typeof(WebControlBase).Assembly.GetType("Welririx.UI.Web.Controls." + tag);
-            if (t == null || !typeof(WebControlBase).IsAssignableFrom(t)) return null;
             WebControlBase c = (WebControlBase)Activator.CreateInstance(t);
-            foreach (KeyValuePair<string, string> a in attrs.Where(x => x.Key != "runat"))
+            foreach (KeyValuePair<string, string> a in attrs)
             {
-                try
-                {
-                    PropertyInfo p = t.GetProperty(a.Key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                    p.SetValue(c, Parse(a.Value, p.PropertyType), null);
-                }
-                catch (Exception) { c.Attributes[a.Key] = a.Value; }
+                PropertyInfo p = t.GetProperty(a.Key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                if (p != null) p.SetValue(c, Parse(a.Value, p.PropertyType), null);
             }
             c.MarkupEnabled = c.Enabled;
             if (c is TreeNodeWeb)
@@ -775,15 +667,15 @@ namespace Welririx.UI.Web
             }
             if (c is DropDownItem)
             {
-                if (parent is DropDownBox) ((DropDownBox)parent).Items.Add((DropDownItem)c);
+                ((DropDownBox)parent).Items.Add((DropDownItem)c);
                 return c;
             }
-            if (c is GridColumn && parent is Grid) ((Grid)parent).Columns.Add((GridColumn)c);
-            if (c.ID == null) return c;
+            if (c is GridColumn) ((Grid)parent).Columns.Add((GridColumn)c);
             c.m_sClientId = prefix + c.ID;
             object v;
             if (c.Bind != null && !(c is Grid) && ReadBind(w.Applet, c.Bind, out v)) c.Val = Format(v);
             else if (c.IsInput) c.Val = c.Default ?? (c is CheckBox ? "false" : "");
+            string s;
             if (w.Applet.Pending.TryGetValue(c.ID, out s) || w.Applet.Pending.TryGetValue(c.ClientID, out s))
             {
                 c.Val = s;
@@ -791,7 +683,6 @@ namespace Welririx.UI.Web
                 w.Applet.Pending.Remove(c.ClientID);
             }
             w.Controls.Add(c);
-            made.Add(c);
             return c;
         }
 
@@ -799,7 +690,7 @@ namespace Welririx.UI.Web
         {
             Dictionary<string, string> d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (Match m in Regex.Matches(text, @"([\w.:-]+)\s*=\s*""([^""]*)"""))
-                d[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+                d[m.Groups[1].Value] = m.Groups[2].Value;
             return d;
         }
         #endregion
@@ -808,34 +699,22 @@ namespace Welririx.UI.Web
         public class Window
         {
             internal readonly List<WebControlBase> Controls = new List<WebControlBase>();
-            internal readonly string ViewId;
             internal bool EditMode;
 
-            internal Window(VisualApplet applet, string title, string viewId) { Applet = applet; Title = title; ViewId = viewId; }
+            internal Window(VisualApplet applet, string title) { Applet = applet; Title = title; }
 
             public string Title { get; internal set; }
-            public VisualApplet Applet { get; private set; }
+            public VisualApplet Applet { get; }
             public WxPage Page { get; internal set; }
-
-            /// <summary>Client id -> what the browser shows.</summary>
-            public Dictionary<string, string> Values
-            {
-                get
-                {
-                    Dictionary<string, string> d = new Dictionary<string, string>();
-                    foreach (WebControlBase c in Controls) d[c.ClientID] = Display(c);
-                    return d;
-                }
-            }
 
             internal WebControlBase Find(string id)
             {
-                return id == null ? null : Controls.FirstOrDefault(c => c.ClientID == id) ?? Controls.FirstOrDefault(c => c.ID == id);
+                return Controls.FirstOrDefault(c => c.ClientID == id) ?? Controls.FirstOrDefault(c => c.ID == id);
             }
 
             internal WebControlBase FindContaining(string part)
             {
-                return part == null ? null : Controls.FirstOrDefault(c => HasValue(c) && c.ClientID.Contains(part));
+                return Controls.FirstOrDefault(c => HasValue(c) && c.ClientID.Contains(part));
             }
         }
 

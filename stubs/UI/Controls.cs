@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Data.Paging;
 
@@ -16,7 +15,7 @@ namespace Welririx.UI.Web.Controls
 
         public Result AddCommand(ClientCommand cmd)
         {
-            if (cmd != null) Commands.Add(cmd);
+            Commands.Add(cmd);
             return Result.Success;
         }
     }
@@ -31,7 +30,7 @@ namespace Welririx.UI.Web.Controls
         internal string m_sClientId;
         internal string Val;
         internal string ValidationMessage;
-        internal bool MarkupEnabled = true, InfoViewerEnable, DisabledCanEdit, Alternate;
+        internal bool MarkupEnabled = true, InfoViewerEnable, DisabledCanEdit;
 
         public override string ClientID { get { return m_sClientId ?? ID; } }
         public string Text { get; set; }
@@ -49,12 +48,12 @@ namespace Welririx.UI.Web.Controls
         public string OnDelete { get; set; }
 
         /// <summary>True for controls the user types in, ticks or chooses (posted with each request).</summary>
-        internal virtual bool IsInput { get { return false; } }
+        internal bool IsInput { get { return this is EditBox || this is CheckBox || this is HTMLComments || this is DropDownBox; } }
     }
 
-    public class EditBox : WebControlBase { internal override bool IsInput { get { return true; } } }
-    public class CheckBox : WebControlBase { internal override bool IsInput { get { return true; } } }
-    public class HTMLComments : WebControlBase { internal override bool IsInput { get { return true; } } }
+    public class EditBox : WebControlBase { }
+    public class CheckBox : WebControlBase { }
+    public class HTMLComments : WebControlBase { }
     /// <summary>CausesValidation: the browser checks the window's required controls before it posts the click.</summary>
     public class Button : WebControlBase { public bool CausesValidation { get; set; } }
     public class Label : WebControlBase { }
@@ -66,7 +65,6 @@ namespace Welririx.UI.Web.Controls
     public class UserControlContainer : WebControlBase
     {
         internal string ViewPath;
-        internal System.Web.UI.UserControl View;
     }
 
     public class DropDownItem : WebControlBase
@@ -78,7 +76,6 @@ namespace Welririx.UI.Web.Controls
     public class DropDownBox : WebControlBase
     {
         internal readonly List<DropDownItem> Items = new List<DropDownItem>();
-        internal override bool IsInput { get { return true; } }
 
         public Result AddItem(DropDownItem item)
         {
@@ -86,7 +83,7 @@ namespace Welririx.UI.Web.Controls
             return Result.Success;
         }
 
-        public string SelectedValue { get { return Val; } set { Val = value; } }
+        public string SelectedValue { set { Val = value; } }
 
         /// <summary>The value shown while nothing is chosen.</summary>
         public string DefaultValue { set { if (string.IsNullOrEmpty(Val)) Val = value; } }
@@ -124,10 +121,10 @@ namespace Welririx.UI.Web.Controls
         public object SelectedKey { get; internal set; }
         public ArrayList DeletedKeys { get; } = new ArrayList();
 
-        /// <summary>Shows the rows of the table (after the current ones when append).</summary>
+        /// <summary>Shows the rows of the table.</summary>
         public Result AddData(DataTable table, bool append)
         {
-            if (!append) Rows.Clear();
+            Rows.Clear();
             foreach (DataRow r in table.Rows)
             {
                 Row row = new Row();
@@ -165,8 +162,7 @@ namespace Welririx.UI.Web.Controls
         internal object KeyOf(Row row)
         {
             Cell c;
-            if (m_oGrid.KeyColumn != null && row.Cells.TryGetValue(m_oGrid.KeyColumn, out c)) return c.Value;
-            return row.Cells.Values.Select(x => x.Value).FirstOrDefault();
+            return row.Cells.TryGetValue(m_oGrid.KeyColumn, out c) ? c.Value : null;
         }
 
         internal void Select(Row row)
@@ -192,7 +188,7 @@ namespace Welririx.UI.Web.Controls
         internal readonly TreeSelectionState State = new TreeSelectionState();
         internal TreeNodeWeb ClientRoot;
 
-        public TreeNodeWeb RootNode { get; internal set; } = new TreeNodeWeb("ROOT", "ROOT");
+        public TreeNodeWeb RootNode { get; internal set; }
     }
 
     public class TreeNodeWeb : WebControlBase
@@ -202,13 +198,13 @@ namespace Welririx.UI.Web.Controls
 
         public MenuCommandCollection ContextMenu { get; } = new MenuCommandCollection();
         public List<TreeNodeWeb> Children { get; } = new List<TreeNodeWeb>();
-        public bool IsInitiallyExpanded { get; set; } = true;
+        public bool IsInitiallyExpanded { get; set; }
         public string IconUrl { get; set; }
-        public bool MightHaveChildren { get; set; } = true;
+        public bool MightHaveChildren { get; set; }
 
         internal TreeNodeWeb Clone()
         {
-            TreeNodeWeb n = new TreeNodeWeb(ID, Text) { IconUrl = IconUrl, IsInitiallyExpanded = IsInitiallyExpanded, MightHaveChildren = MightHaveChildren };
+            TreeNodeWeb n = new TreeNodeWeb(ID, Text);
             foreach (MenuCommand m in ContextMenu) n.ContextMenu.Add(m);
             foreach (TreeNodeWeb c in Children) n.Children.Add(c.Clone());
             return n;
@@ -225,8 +221,8 @@ namespace Welririx.UI.Web.Controls
     {
         public MenuCommand(string text, string eventName) { Text = text; Event = eventName; }
 
-        public string Text { get; private set; }
-        public string Event { get; private set; }
+        public string Text { get; }
+        public string Event { get; }
     }
 
     public class MenuCommandCollection : IEnumerable
@@ -241,19 +237,19 @@ namespace Welririx.UI.Web.Controls
     /// <summary>A command for the browser, delivered after the rule that added it.</summary>
     public class ClientCommand
     {
-        internal string A, B, C, D, E;
+        internal string A, B;
         internal bool Flag;
         internal TreeNodeWeb Node;
     }
 
-    public class CmdSetInternalButtonDisabled : ClientCommand
+    public class CmdSetInternalButtonDisabled : CmdSetControlAttribute
     {
-        public CmdSetInternalButtonDisabled(string buttonId, bool disabled) { A = buttonId; Flag = disabled; }
+        public CmdSetInternalButtonDisabled(string buttonId, bool disabled) : base(buttonId, "enabled", !disabled) { }
     }
 
     public class CmdSetInternalButtonAlternateState : ClientCommand
     {
-        public CmdSetInternalButtonAlternateState(string viewId, string buttonId, bool alternate) { A = viewId; B = buttonId; Flag = alternate; }
+        public CmdSetInternalButtonAlternateState(string viewId, string buttonId, bool alternate) { }
     }
 
     public class CmdRenderScript : ClientCommand
@@ -264,12 +260,12 @@ namespace Welririx.UI.Web.Controls
     public class CmdSendDeviceClientCommand : ClientCommand
     {
         public CmdSendDeviceClientCommand(string instanceId, string appletClass, string callbackMethod, string deviceName, string serializedCommand)
-        { A = instanceId; B = appletClass; C = callbackMethod; D = deviceName; E = serializedCommand; }
+        { A = callbackMethod; B = serializedCommand; }
     }
 
     public class CmdLoadDeviceClient : ClientCommand
     {
-        public CmdLoadDeviceClient(string instanceId, string appletClass, string callbackMethod) { A = instanceId; B = appletClass; C = callbackMethod; }
+        public CmdLoadDeviceClient(string instanceId, string appletClass, string callbackMethod) { A = callbackMethod; }
     }
 
     public class CmdSetControlAttribute : ClientCommand
@@ -286,9 +282,9 @@ namespace Welririx.UI.Web.Controls
         public CmdSetControlValue(string controlId, string value) { A = controlId; B = value; }
     }
 
-    public class CmdSetDropDownBoxSelectedValue : ClientCommand
+    public class CmdSetDropDownBoxSelectedValue : CmdSetControlValue
     {
-        public CmdSetDropDownBoxSelectedValue(string controlId, string value) { A = controlId; B = value; }
+        public CmdSetDropDownBoxSelectedValue(string controlId, string value) : base(controlId, value) { }
     }
 
     public class CmdAddTreeNode : ClientCommand
@@ -320,7 +316,7 @@ namespace Welririx.UI.Web.Controls
     public class CmdShowMessageBox : ClientCommand
     {
         public enum MessageBoxType { OK, YesNo }
-        public enum MessageBoxButton { OK, YESNO, Yes, No }
+        public enum MessageBoxButton { YESNO, Yes }
     }
     #endregion
 }

@@ -26,7 +26,7 @@ namespace Welririx.UI.Web
 
         internal ViewContext(VisualApplet applet) { m_oApplet = applet; }
 
-        public string ViewID { get { return m_oApplet.Window != null ? m_oApplet.Window.ViewId : null; } }
+        public string ViewID { get { return InstanceId; } }
         public string SourceID { get; internal set; }
 
         /// <summary>Client id -> value (string, GridState or TreeSelectionState) of the window's controls.</summary>
@@ -35,9 +35,8 @@ namespace Welririx.UI.Web
             get
             {
                 Hashtable values = new Hashtable();
-                if (m_oApplet.Window != null)
-                    foreach (WebControlBase c in m_oApplet.Window.Controls)
-                        if (AppHost.HasValue(c)) values[c.ClientID] = AppHost.ValueOf(c);
+                foreach (WebControlBase c in m_oApplet.Window.Controls)
+                    if (AppHost.HasValue(c)) values[c.ClientID] = AppHost.ValueOf(c);
                 return values;
             }
         }
@@ -57,14 +56,9 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>Creates the component from its moniker.</summary>
-        public Result Add(string moniker, string id)
-        {
-            object comp = ServerApplication.NewComponent(moniker, ServerApplication.CurrentUser);
-            if (comp == null) return new Result(-1, ResultSeverity.ERROR, "Unknown component " + moniker + ".");
-            return Add(comp, id);
-        }
+        public Result Add(string moniker, string id) { return Add(ServerApplication.NewComponent(moniker, ServerApplication.CurrentUser), id); }
 
-        public object GetByID(string id) { return id == null ? null : m_oItems[id]; }
+        public object GetByID(string id) { return m_oItems[id]; }
 
         public Result Clear()
         {
@@ -84,17 +78,13 @@ namespace Welririx.UI.Web
         internal readonly Dictionary<string, string> Pending = new Dictionary<string, string>();
         private readonly Hashtable m_oState = new Hashtable();
 
-        public VisualApplet()
-        {
-            CompList = new ComponentList();
-            VContext = new ViewContext(this);
-        }
+        public VisualApplet() { VContext = new ViewContext(this); }
 
         #region Properties
-        public ComponentList CompList { get; private set; }
-        public ViewContext VContext { get; private set; }
+        public ComponentList CompList { get; } = new ComponentList();
+        public ViewContext VContext { get; }
         public AccessUser CurrentUser { get { return ServerApplication.CurrentUser; } }
-        public Controls.Page Page { get { return Window != null ? Window.Page : null; } }
+        public Controls.Page Page { get { return Window?.Page; } }
         public PageValidationMode PageValidationMode { get; set; }
         public bool IsClean { get; set; }
 
@@ -103,7 +93,7 @@ namespace Welririx.UI.Web
         {
             get
             {
-                string ns = GetType().Namespace ?? "";
+                string ns = GetType().Namespace;
                 return "/" + ns.Substring(ns.LastIndexOf('.') + 1);
             }
         }
@@ -127,22 +117,29 @@ namespace Welririx.UI.Web
         /// <summary>Ends the edit state of the view.</summary>
         public virtual Result DefaultUpdateRule()
         {
-            if (Window != null) Host.SetEditMode(Window, false);
+            Host.SetEditMode(Window, false);
             return Result.Success;
         }
 
         /// <summary>Enables the view's bound input controls.</summary>
         public virtual Result InfoEditButtonClicked(string editID)
         {
-            if (Window != null) Host.SetEditMode(Window, true);
+            Host.SetEditMode(Window, true);
             return Result.Success;
         }
 
         internal Result DoSetDefaultValues() { return SetDefaultValues(); }
         internal Result DoInitialLoad() { return InitialLoad(); }
         internal void DoCleanUp() { CleanUpStateSettings(); }
-        internal Result DoRetrieve() { return RetrieveStateSettings(); }
-        internal void DoSave(bool final) { SaveStateSettings(final); }
+
+        /// <summary>A rule between reading and saving the state settings.</summary>
+        internal Result DoRule(Func<Result> rule)
+        {
+            Result res = RetrieveStateSettings();
+            res += rule();
+            SaveStateSettings(false);
+            return res;
+        }
         #endregion
 
         #region State
@@ -162,9 +159,15 @@ namespace Welririx.UI.Web
         #endregion
 
         #region Views and child applets
-        public Result SetViewPage(string aspxPath) { return Host.RequestWindow(this, aspxPath, null); }
+        public Result SetViewPage(string aspxPath) { return OpenModalWindow(aspxPath, 0, 0, null); }
 
-        public Result OpenModalWindow(string url, int width, int height, string title) { return Host.RequestWindow(this, url, title); }
+        /// <summary>The window opens with this page when InitView returns.</summary>
+        public Result OpenModalWindow(string url, int width, int height, string title)
+        {
+            ReqUrl = url;
+            ReqTitle = title;
+            return Result.Success;
+        }
 
         public Result SwapView(string userControlContainerId, string ascxPath) { return Host.SwapView(this, userControlContainerId, ascxPath); }
 
@@ -174,19 +177,19 @@ namespace Welririx.UI.Web
             return Host.Start(appletClassName, this, onClosed, initViewArgs);
         }
 
-        public Result CloseModalView(params object[] returnValues) { return Host.Close(this, returnValues ?? new object[0], true); }
+        public Result CloseModalView(params object[] returnValues) { return Host.Close(this, returnValues ?? new object[0]); }
 
         /// <summary>The flag is not passed on: the callback gets returnValues only.</summary>
         public Result CloseModalView(bool flag, params object[] returnValues) { return CloseModalView(returnValues); }
 
-        public Result CloseView() { return Host.Close(this, null, false); }
+        public Result CloseView() { return Host.Close(this, null); }
 
         public object NewComponent(string moniker) { return ServerApplication.NewComponent(moniker, CurrentUser); }
         public object NewComponent(string moniker, AccessUser user) { return ServerApplication.NewComponent(moniker, user); }
         #endregion
 
         #region Controls
-        private WebControlBase Find(string id) { return Window != null ? Window.Find(id) : null; }
+        private WebControlBase Find(string id) { return Window?.Find(id); }
 
         public System.Web.UI.Control FindControl(string id) { return Find(id); }
         public T FindControl<T>(string id) where T : System.Web.UI.Control { return Find(id) as T; }
@@ -209,7 +212,7 @@ namespace Welririx.UI.Web
         /// <summary>The value of the first control whose client id contains partialId.</summary>
         public object GetControlValueContaining(string partialId)
         {
-            WebControlBase c = Window != null ? Window.FindContaining(partialId) : null;
+            WebControlBase c = Window?.FindContaining(partialId);
             return c != null ? AppHost.ValueOf(c) : null;
         }
 
@@ -224,15 +227,14 @@ namespace Welririx.UI.Web
 
         public Result SetControlValueContaining(string partialId, object value)
         {
-            WebControlBase c = Window != null ? Window.FindContaining(partialId) : null;
-            if (c != null) Host.SetValue(c, Convert.ToString(value, CultureInfo.InvariantCulture));
+            Host.SetValue(Window.FindContaining(partialId), Convert.ToString(value, CultureInfo.InvariantCulture));
             return Result.Success;
         }
 
         /// <summary>Attributes: "enabled", "InfoViewerEnable" (enabled also outside edit mode), "DisabledCanEdit", "Visible".</summary>
         public Result SetControlAttribute(string id, string attribute, bool value)
         {
-            if (Window != null) Host.SetAttribute(Window, id, attribute, value);
+            Host.SetAttribute(Window, id, attribute, value);
             return Result.Success;
         }
 
@@ -245,17 +247,17 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>Required controls must have a value; sets their validation messages.</summary>
-        public bool ValidatePageControls() { return Window == null || Host.Validate(Window); }
+        public bool ValidatePageControls() { return Host.Validate(Window); }
         #endregion
 
         #region Messages and strings
         public Result OpenMessageBox(string message) { return Host.ShowMessage(message, null, null); }
 
-        public Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type) { return Host.ShowMessage(message, Buttons(type), null); }
+        public Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type) { return OpenMessageBox(message); }
 
         public Result OpenMessageBox(string message, EventDelegate onClose, CmdShowMessageBox.MessageBoxButton buttons)
         {
-            return Host.ShowMessage(message, buttons == CmdShowMessageBox.MessageBoxButton.YESNO ? new[] { "Yes", "No" } : new[] { "OK" }, onClose);
+            return Host.ShowMessage(message, new[] { "Yes", "No" }, onClose);
         }
 
         public Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type, EventDelegate onClose, CmdShowMessageBox.MessageBoxButton defaultButton)
@@ -279,18 +281,14 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>Reads the string of that key from Resources/&lt;Family&gt;.strings.xml (args formatted in).</summary>
+        /// <summary>Reads the string of that key from Resources/&lt;Family&gt;.strings.xml.</summary>
         public Result LoadLocalString(out string text, string key, string[] args)
         {
-            text = key;
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", PagePath.Substring(1) + ".strings.xml");
-            if (!File.Exists(file)) return Result.NoDataFound;
             XmlDocument doc = new XmlDocument();
-            doc.Load(file);
-            XmlElement e = doc.SelectSingleNode("/strings/string[@key='" + key + "']") as XmlElement;
-            if (e == null) return Result.NoDataFound;
-            text = args != null && args.Length > 0 ? string.Format(e.InnerText, args) : e.InnerText;
-            return Result.Success;
+            doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", PagePath.Substring(1) + ".strings.xml"));
+            XmlNode e = doc.SelectSingleNode("/strings/string[@key='" + key + "']");
+            text = e != null ? e.InnerText : key;
+            return e != null ? Result.Success : Result.NoDataFound;
         }
         #endregion
     }

@@ -1,5 +1,5 @@
 <%-- Stands in for the maker's platform (Welririx): the new detail page wizard. --%>
-<%@ Page Language="C#" Inherits="Welririx.Core.AgencyUtils.CreateDetailPageWizardPage" Title="Create Detail Page" %>
+<%@ Page Language="C#" Inherits="Welririx.UI.Web.Controls.Page" Title="Create Detail Page" %>
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx.Platform" %>
 <wx:EditBox runat="server" ID="ebNamespace" Label="Namespace" Required="true" />
 <wx:EditBox runat="server" ID="ebClassName" Label="Class" Required="true" />

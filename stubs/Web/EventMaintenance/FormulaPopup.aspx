@@ -1,5 +1,5 @@
 <%-- Stands in for the maker's platform (Welririx): the formula popup. --%>
-<%@ Page Language="C#" Inherits="Welririx.EventMaintenance.FormulaPopupPage" Title="Formula Popup" %>
+<%@ Page Language="C#" Inherits="Welririx.UI.Web.Controls.Page" Title="Formula Popup" %>
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx.Platform" %>
 <wx:Grid runat="server" ID="grdFormulas" KeyColumn="intName" OnSelect="OnSelect" OnAdd="OnNewFormula">
     <wx:GridColumn runat="server" ID="gdcDispName" Field="dispName" Text="Formula" />
