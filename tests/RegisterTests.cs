@@ -118,8 +118,8 @@ namespace Welririx.Cashiering.Tests
 		public void EditCashRegister_ChangeItsGroupThroughTheSearch_ThenDeleteIt()
 		{
 			AppHost host = TestHost.Start();
-			string south = host.AddGroup("South", "cbIsMiscAllowed true");
-			string reg = host.AddRegister(host.AddGroup("North"), "R1", "cbIsCashAllowed true");
+			string south = host.AddGroup("South", "cbIsMiscAllowed true", "cbIsCashAllowed true");
+			string reg = host.AddRegister(host.AddGroup("North"), "R1", "cbIsCashAllowed true", "cbIsMiscAllowed true");
 			host.Run("select " + reg, "click btnEdit", "click ebRegisterGroup");
 			Assert.Equal("Register Group Search", host.TopWindow.Title);
 			host.Run("grid grdRegisterGroups select " + TestHost.KeyOf(south), "click button3");
@@ -129,11 +129,11 @@ namespace Welririx.Cashiering.Tests
 			host.Execute("answer Yes");
 			Assert.Equal("South", host.Value("ebRegisterGroup"));
 			Assert.Equal("true", host.Value("cbIsMiscAllowed"));
-			Assert.Equal("false", host.Value("cbIsCashAllowed"));
+			Assert.Equal("true", host.Value("cbIsCashAllowed"));
 			host.Execute("click btnUpdate");
 			CashRegister r = StoredRegister(reg);
 			Assert.Equal(TestHost.KeyOf(south), r.RegisterGroupSetupKey.RegisterGroupSetupKey);
-			Assert.True(r.MiscSetup.IsTenderAllowed && r.IsUsingRegisterGroup);
+			Assert.True(r.CashSetup.IsTenderAllowed && r.MiscSetup.IsTenderAllowed && r.IsUsingRegisterGroup);
 
 			host.Execute("menu " + reg + " onDeleteCashRegister");
 			Assert.Null(host.Node(reg));

@@ -380,8 +380,8 @@ namespace Welririx.UI.Web
             return null;
         }
 
-        /// <summary>Refreshes (a value the rule set stays unless the rule changed its bound property), renders and delivers the client
-        /// commands of every open window.</summary>
+        /// <summary>Refreshes (a value the rule set that its bound property can't take stays unless the rule changed that property),
+        /// renders and delivers the client commands of every open window.</summary>
         private void Flush()
         {
             foreach (Window w in Windows.ToArray())
@@ -441,7 +441,7 @@ namespace Welririx.UI.Web
                     Print("tree> " + node.ID);
                 }
             }
-            else if (cmd is CmdSetControlValue) SetValue(w.Find(cmd.A), cmd.B);
+            else if (cmd is CmdSetControlValue) SetValue(w, w.Find(cmd.A), cmd.B);
             else if (cmd is CmdSetControlAttribute) SetAttribute(w, cmd.A, cmd.B, cmd.Flag);
             else if (cmd is CmdUpdateRecordSuccess) SetEditMode(w, false);
             else if (cmd is CmdRenderScript)
@@ -467,9 +467,20 @@ namespace Welririx.UI.Web
         #endregion
 
         #region Controls
-        internal void SetValue(WebControlBase c, string value)
+        /// <summary>A value a rule sets: it goes into the bound property as a post would; one that can't stays on screen.</summary>
+        internal void SetValue(Window w, WebControlBase c, string value)
         {
             c.Val = value;
+            object owner, v;
+            PropertyInfo p;
+            if (c.Bind != null && !(c is Grid) && Resolve(w.Applet, c.Bind, out owner, out p, out v) && p.GetSetMethod() != null)
+                try
+                {
+                    if (Format(v) != value) p.SetValue(owner, Parse(value, p.PropertyType), null);
+                    m_oSetNow.Remove(c);
+                    return;
+                }
+                catch (Exception) { }
             m_oSetNow.Add(c);
         }
 

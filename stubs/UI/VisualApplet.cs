@@ -221,13 +221,13 @@ namespace Welririx.UI.Web
         {
             WebControlBase c = Find(id);
             if (c == null) Pending[id] = value;
-            else Host.SetValue(c, value);
+            else Host.SetValue(Window, c, value);
             return Result.Success;
         }
 
         public Result SetControlValueContaining(string partialId, object value)
         {
-            Host.SetValue(Window.FindContaining(partialId), Convert.ToString(value, CultureInfo.InvariantCulture));
+            Host.SetValue(Window, Window.FindContaining(partialId), Convert.ToString(value, CultureInfo.InvariantCulture));
             return Result.Success;
         }
 
