@@ -471,17 +471,8 @@ namespace Welririx.UI.Web
         internal void SetValue(Window w, WebControlBase c, string value)
         {
             c.Val = value;
-            object owner, v;
-            PropertyInfo p;
-            if (c.Bind != null && !(c is Grid) && Resolve(w.Applet, c.Bind, out owner, out p, out v) && p.GetSetMethod() != null)
-                try
-                {
-                    if (Format(v) != value) p.SetValue(owner, Parse(value, p.PropertyType), null);
-                    m_oSetNow.Remove(c);
-                    return;
-                }
-                catch (Exception) { }
-            m_oSetNow.Add(c);
+            if (Store(w.Applet, c) == true) m_oSetNow.Remove(c);
+            else m_oSetNow.Add(c);
         }
 
         internal void SetAttribute(Window w, string id, string attribute, bool value)
@@ -526,13 +517,19 @@ namespace Welririx.UI.Web
         private void Post(Window w)
         {
             foreach (WebControlBase c in w.Controls.Where(x => x.IsInput && x.Bind != null && x.Visible && (x.Enabled || x.DisabledCanEdit)))
-            {
-                object owner, v;
-                PropertyInfo p;
-                if (!Resolve(w.Applet, c.Bind, out owner, out p, out v) || p.GetSetMethod() == null || Format(v) == (c.Val ?? "")) continue;
-                try { p.SetValue(owner, Parse(c.Val ?? "", p.PropertyType), null); }
-                catch (Exception) { SetValidation(w, c.ClientID, "Invalid value."); m_oSetNow.Add(c); }
-            }
+                if (Store(w.Applet, c) == false) { SetValidation(w, c.ClientID, "Invalid value."); m_oSetNow.Add(c); }
+        }
+
+        /// <summary>Puts the control's value into its bound property: true when it is there, false when the property can't take
+        /// it, null when the control has no settable bound property.</summary>
+        private static bool? Store(VisualApplet a, WebControlBase c)
+        {
+            object owner, v;
+            PropertyInfo p;
+            if (c.Bind == null || c is Grid || !Resolve(a, c.Bind, out owner, out p, out v) || p.GetSetMethod() == null) return null;
+            if (Format(v) == (c.Val ?? "")) return true;
+            try { p.SetValue(owner, Parse(c.Val ?? "", p.PropertyType), null); return true; }
+            catch (Exception) { return false; }
         }
 
         private static bool ReadBind(VisualApplet a, string bind, out object value)
