@@ -146,6 +146,10 @@ namespace Welririx.Cashiering.Tests
 			host.Run("grid CalcGrid select " + b, "click button1", "click btnSave");
 			Assert.Equal("Cashiering Setup", host.TopWindow.Title);
 			Assert.Equal(int.Parse(b), HandlerKey(Stored("Permits.Sign").PaymentFormula));
+
+			// opened by owner and event alone (no access ids given), it lists the same formulas
+			Assert.True(host.Open("Welririx.Cashiering.FormulaPopUpApplet", "Welririx.Cashiering.ChargeSetup", "PerformPaymentFormula").IsSuccess);
+			Assert.Equal("[" + b + "] Pay B2 | " + b, host.Value("CalcGrid"));
 		}
 
 		[Fact]
@@ -241,6 +245,24 @@ namespace Welririx.Cashiering.Tests
 
 			host.Run("click btnClose", "click btnClose", "click btnSave");
 			ChargeSetup charge = Stored("Permits.Fence");
+			Assert.Equal("Welririx.Cashiering.FenceSearch", TestHost.Stored<CashieringDetailType>(charge.SearchDetail.CashieringDetailTypeKey).ClassName);
+		}
+
+		/// <summary>Choosing a search page for a charge that has a display detail but no search detail keeps the display detail.</summary>
+		[Fact]
+		public void SearchPage_NewForAChargeWithADisplayDetail_KeepsTheDisplayDetail()
+		{
+			WithCharges("Permits.Fence", "Permits");
+			int display = AddDetailType("Fence detail", DateTime.MinValue, DateTime.MinValue, "Welririx.Cashiering.FenceDetail");
+			ChargeSetup stored = Stored("Permits.Fence");
+			stored.DisplayDetail = TestHost.Stored<CashieringDetailType>(display);
+			Assert.True(stored.Update().IsSuccess);
+			AppHost host = TestHost.Restart();
+
+			host.Run("select nodePermits_0_Permits.Fence", "click btnEdit", "click uccDetailInfo_ebSearchPage", "set rbaBldgDetail1 1",
+				"click btnNext", "set ebClassName FenceSearch", "click btnOK", "click btnUpdate");
+			ChargeSetup charge = Stored("Permits.Fence");
+			Assert.Equal(display, charge.DisplayDetail.CashieringDetailTypeKey);
 			Assert.Equal("Welririx.Cashiering.FenceSearch", TestHost.Stored<CashieringDetailType>(charge.SearchDetail.CashieringDetailTypeKey).ClassName);
 		}
 

@@ -196,6 +196,11 @@ namespace Welririx.Cashiering.Tests
 			Assert.True(StoredGroup(node).CashSetup.IsOpendrawerOnTransaction);
 			Assert.True(StoredRegister(apart).MiscSetup.IsTenderAllowed);
 
+			// keeping its own name is no duplicate
+			host.Run("click btnEdit", "set cbIsCheckAllowed true", "click btnUpdateGroup", "answer No");
+			Assert.Null(host.ValidationMessage("ebGroupName"));
+			Assert.True(StoredGroup(node).CheckSetup.IsTenderAllowed);
+
 			host.Run("click btnEdit", "set ebGroupName West", "click btnUpdateGroup", "answer Yes");
 			CashRegister r = StoredRegister(apart);
 			Assert.False(r.MiscSetup.IsTenderAllowed);

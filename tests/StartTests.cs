@@ -127,6 +127,10 @@ namespace Welririx.Cashiering.Tests
 			host = TestHost.Restart();
 			host.Execute("select nodeGeneral_0_1");
 			Assert.Equal("Receipt A", host.Value("uccDetailInfo_ebReceiptFormula"));
+
+			// opened by owner and event alone (no access ids given), it lists the same formulas
+			Assert.True(host.Open("Welririx.Cashiering.ReceiptNumberFormulaApplet", "Welririx.Cashiering.RegisterTransaction", "ReceiptFormula").IsSuccess);
+			Assert.Equal("[" + a + "] Receipt A | " + a, host.Value("CalcGrid"));
 		}
 		#endregion
 

@@ -12,7 +12,7 @@ namespace Welririx.Cashiering
         string ChargeType { get; set; }
         IChargeGroup ChargeGroup { get; }
         BudgetNumber BudgetNumber { get; }
-        ICashieringDetailType SearchDetail { get; }
+        ICashieringDetailType SearchDetail { get; set; }
         ICashieringDetailType DisplayDetail { get; set; }
         IEventHandler ConversionFormula { set; }
         IEventHandler PaymentFormula { set; }

@@ -39,7 +39,7 @@ namespace Welririx.Cashiering
         {
             Result oResult = Welririx.Core.Result.Success;
             oResult = base.InitialLoad();            
-            oResult = GetAllRegisterGroups();
+            oResult += GetAllRegisterGroups();
             return oResult;
         }
 
@@ -116,7 +116,7 @@ namespace Welririx.Cashiering
             }
             GridState poGrid = this.FindGridState("grdRegisterGroups");
             if (poGrid != null)
-                oResult = poGrid.Refresh(true);
+                oResult += poGrid.Refresh(true);
             return oResult;
         }
 

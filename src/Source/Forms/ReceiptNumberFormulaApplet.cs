@@ -145,9 +145,9 @@ namespace Welririx.Cashiering
 			string evtName = (string)this.GetStateValue("event");
 			int selIdent = (int)this.GetStateValue("selIdent");
 
-			int nAddAccess = (int)this.GetStateValue("AddAccess");
-			int nUpdAccess = (int)this.GetStateValue("UpdAccess");
-			int nDelAccess = (int)this.GetStateValue("DelAccess");
+			int nAddAccess = (int)(this.GetStateValue("AddAccess") ?? 0);
+			int nUpdAccess = (int)(this.GetStateValue("UpdAccess") ?? 0);
+			int nDelAccess = (int)(this.GetStateValue("DelAccess") ?? 0);
 
 			ReceiptNumberFormulaGrid Page = this.Page as ReceiptNumberFormulaGrid;
 
@@ -291,9 +291,10 @@ namespace Welririx.Cashiering
 							handler.RollBackTransaction();
 						}
 					}
-					catch
+					catch (Exception ex)
 					{
 						handler.RollBackTransaction();
+						result += new Result(-1, ResultSeverity.ERROR, ex.Message);
 					}
 				}
 			}

@@ -126,8 +126,9 @@ namespace Welririx.Cashiering
 
                 res += OpenModalWindow(PagePath + "/ChargeSetup/ChargeDetail.aspx", 320, 236, "Charge Details");
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				res += new Result(-1, ResultSeverity.ERROR, ex.Message);
 			}
 
 			return res;

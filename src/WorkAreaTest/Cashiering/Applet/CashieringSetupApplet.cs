@@ -608,7 +608,7 @@ namespace Welririx.Cashiering
             switch (SelectedMode)
             {
                 case SetupAppletMode.GeneralSettings:
-                    this.oCashieringSetup.Update();
+                    res += this.oCashieringSetup.Update();
                     break;
                 case SetupAppletMode.UpdateRegisterGroup:
                     res += SetGroupMerchantAccount();
@@ -981,7 +981,7 @@ namespace Welririx.Cashiering
                     case "ebSearchPage":
                         if (this.oChargeSetup.SearchDetail.CashieringDetailTypeKey == 1)
                         {
-                            this.oChargeSetup.DisplayDetail = NewComponent("Welririx.Cashiering.CashieringDetailType", CurrentUser) as ICashieringDetailType;
+                            this.oChargeSetup.SearchDetail = NewComponent("Welririx.Cashiering.CashieringDetailType", CurrentUser) as ICashieringDetailType;
                             res += this.oChargeSetup.SearchDetail.Add();
                             res += base.SetControlValue(VContext.SourceID, args[0] as string);
                         }
@@ -1366,12 +1366,14 @@ namespace Welririx.Cashiering
                         res += oChargeSetup.LoadByID();
                         if (res.IsSuccess)
                         {
-                            oChargeSetup.Delete();
+                            res += oChargeSetup.Delete();
                         }
                     }
 
-                    res += oChargeGroup.Delete();
-                    res += UpdateUIAfterDelete(nodeId);
+                    if (res.IsSuccess)
+                        res += oChargeGroup.Delete();
+                    if (res.IsSuccess)
+                        res += UpdateUIAfterDelete(nodeId);
                 }
                 else
                 {
@@ -2770,7 +2772,7 @@ namespace Welririx.Cashiering
             nGroupID = (int)CurrentUser.GetGroupId(m_sRegisterGroupPath + "/" + GetControlValue("ebGroupName") as string, out pResult);
             if (nGroupID > 0)
             {
-                if (p_nGroupKey != 1 || nGroupID != p_nGroupKey)
+                if (p_nGroupKey == 1 || nGroupID != p_nGroupKey)
                 {
                     string p_LocalReturnString = null;
                     pResult += LoadLocalString(out p_LocalReturnString, "RegisterGroupExists", new string[] { } );
@@ -2814,6 +2816,7 @@ namespace Welririx.Cashiering
             catch (Exception ex)
             {
                 OpenErrorBox(ex);
+                res += new Result(-1, ResultSeverity.ERROR, ex.Message);
             }
 
             return res;
