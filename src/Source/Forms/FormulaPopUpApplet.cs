@@ -160,20 +160,20 @@ namespace Welririx.Cashiering
 			dt.Columns.Add("dispName");
 			dt.Columns.Add("intName");
 
-			IWelririxEvent cashSetup = ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, this.CurrentUser) as IWelririxEvent;
+			IWelririxEvent formulaEvent = ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, this.CurrentUser) as IWelririxEvent;
 
-			cashSetup.ProductFamilyName = Moniker.GetFamilyName(owner);
-			cashSetup.BusinessObjectName = Moniker.GetCompName(owner);
+			formulaEvent.ProductFamilyName = Moniker.GetFamilyName(owner);
+			formulaEvent.BusinessObjectName = Moniker.GetCompName(owner);
 
-			cashSetup.Name = evtName;
+			formulaEvent.Name = evtName;
 
-			result = cashSetup.Load();
+			result = formulaEvent.Load();
 
 			if (result.IsSuccess)
 			{
-				cashSetup.AssociatedEvents.Load();
+				formulaEvent.AssociatedEvents.Load();
 
-				IEventHandlerCollection handlers = cashSetup.AssociatedEvents;
+				IEventHandlerCollection handlers = formulaEvent.AssociatedEvents;
 
 				foreach(IEventHandler handler in handlers)
 				{
@@ -299,20 +299,20 @@ namespace Welririx.Cashiering
 			dt.Columns.Add("dispName");
 			dt.Columns.Add("intName");
 
-			IWelririxEvent cashSetup = ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, this.CurrentUser) as IWelririxEvent;
+			IWelririxEvent formulaEvent = ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, this.CurrentUser) as IWelririxEvent;
 
-			cashSetup.ProductFamilyName = Moniker.GetFamilyName(owner);
-			cashSetup.BusinessObjectName = Moniker.GetCompName(owner);
+			formulaEvent.ProductFamilyName = Moniker.GetFamilyName(owner);
+			formulaEvent.BusinessObjectName = Moniker.GetCompName(owner);
 
-			cashSetup.Name = evtName;
+			formulaEvent.Name = evtName;
 
-			result = cashSetup.Load();
+			result = formulaEvent.Load();
 
 			if (result.IsSuccess)
 			{
-				cashSetup.AssociatedEvents.Load();
+				formulaEvent.AssociatedEvents.Load();
 
-				IEventHandlerCollection handlers = cashSetup.AssociatedEvents;
+				IEventHandlerCollection handlers = formulaEvent.AssociatedEvents;
 
 				foreach(IEventHandler handler in handlers)
 				{

@@ -209,12 +209,12 @@ namespace Welririx.Cashiering
         {
             get
             {
-                if (this._cashieiringDetailType == null)
-                    this._cashieiringDetailType = this.CompList.GetByID(m_sCashieringDetailType) as ICashieringDetailType;
+                if (this._cashieringDetailType == null)
+                    this._cashieringDetailType = this.CompList.GetByID(m_sCashieringDetailType) as ICashieringDetailType;
 
-                return this._cashieiringDetailType;
+                return this._cashieringDetailType;
             }
-            set { this._cashieiringDetailType = value; }
+            set { this._cashieringDetailType = value; }
         } 
 
         #endregion protected declaration
@@ -325,7 +325,7 @@ namespace Welririx.Cashiering
         private IChargeSetupCollection _chargeSetupCollection;
         private IChargeGroup _chargeGroup;
         private IChargeGroupCollection _chargeGroupCollection;
-        private ICashieringDetailType _cashieiringDetailType;
+        private ICashieringDetailType _cashieringDetailType;
         private PaymentGatewayProviderConfig _config;
 
         #endregion
@@ -1072,7 +1072,7 @@ namespace Welririx.Cashiering
             Result res = Result.Success;
             string nodeGroup = "";
             string nodeID = "";
-            TreeMenuFactory name = new TreeMenuFactory();
+            TreeMenuFactory menuFactory = new TreeMenuFactory();
             MenuCommandCollection collection = new MenuCommandCollection();
             Tree tree = FindControl("trCashieringSetup") as Tree;
             TreeNodeWeb nodeWeb = null;
@@ -1087,7 +1087,7 @@ namespace Welririx.Cashiering
                 nodeGroup = "nodeRegisterGroups";
                 nodeID = nodeGroup + "_0_" + regGroup.RegisterGroupSetupKey;
                 nodeWeb3 = new TreeNodeWeb(nodeID, regGroup.RegisterGroup);
-                collection = name.createMenu(nodeGroup, CurrentUser);
+                collection = menuFactory.createMenu(nodeGroup, CurrentUser);
                 foreach (MenuCommand command in collection)
                 {
                     nodeWeb3.ContextMenu.Add(command);
@@ -1099,7 +1099,7 @@ namespace Welririx.Cashiering
                 {
                     nodeGroup = "nodeRegister_" + regGroup.RegisterGroupSetupKey + "_" + oCashRegister.CashRegisterKey;
                     nodeWeb = new TreeNodeWeb(nodeGroup, oCashRegister.RegisterID);
-                    collection = name.createMenu("nodeRegister", CurrentUser);
+                    collection = menuFactory.createMenu("nodeRegister", CurrentUser);
                     foreach (MenuCommand command2 in collection)
                     {
                         nodeWeb.ContextMenu.Add(command2);
@@ -1128,7 +1128,7 @@ namespace Welririx.Cashiering
                 nodeID = nodeGroup + "_0_" + oPaymentProc.PaymentProcessingKey;
                 nodeWeb3 = new TreeNodeWeb(nodeID, oPaymentProc.Name);
 
-                collection = name.createMenu(nodeGroup, CurrentUser);
+                collection = menuFactory.createMenu(nodeGroup, CurrentUser);
                 foreach (MenuCommand command2 in collection)
                 {
                     nodeWeb3.ContextMenu.Add(command2);
@@ -1143,7 +1143,7 @@ namespace Welririx.Cashiering
                         nodeGroup = "nodeMerchantAccount_" + oPaymentProc.PaymentProcessingKey + "_" + oMerchantAccount.MerchantAccountKey;
                         nodeWeb = new TreeNodeWeb(nodeGroup, oMerchantAccount.AccountName);
 
-                        collection = name.createMenu("nodeMerchantAccount", CurrentUser);
+                        collection = menuFactory.createMenu("nodeMerchantAccount", CurrentUser);
                         foreach (MenuCommand command2 in collection)
                         {
                             nodeWeb.ContextMenu.Add(command2);
@@ -1164,7 +1164,7 @@ namespace Welririx.Cashiering
             res += this.oChargeGroupCollection.Load();
             
             nodeWeb2 = tree.RootNode.Children[2];
-            res += BuildChargesNode(ref nodeGroup, ref nodeID, name, ref collection,nodeWeb2, ref nodeWeb, ref nodeWeb3, hashtable);
+            res += BuildChargesNode(ref nodeGroup, ref nodeID, menuFactory, ref collection,nodeWeb2, ref nodeWeb, ref nodeWeb3, hashtable);
 
             #endregion                 
 
@@ -1290,7 +1290,7 @@ namespace Welririx.Cashiering
 
             string nodeGroup = "";
             string nodeID = "";
-            TreeMenuFactory name = new TreeMenuFactory();
+            TreeMenuFactory menuFactory = new TreeMenuFactory();
             MenuCommandCollection collection = new MenuCommandCollection();
             Tree tree = FindControl("trCashieringSetup") as Tree;
             TreeNodeWeb nodeWeb = new TreeNodeWeb("nodeChargeSetups_0_0", "Charge Setups");
@@ -1303,7 +1303,7 @@ namespace Welririx.Cashiering
             nodeWeb.IconUrl = "none";
             nodeWeb.IsInitiallyExpanded = true;
 
-            res += BuildChargesNode(ref nodeGroup, ref nodeID, name, ref collection, 
+            res += BuildChargesNode(ref nodeGroup, ref nodeID, menuFactory, ref collection, 
                 nodeWeb, ref nodeWeb2, ref nodeWeb3, hashtable);
             res += Page.AddCommand(new CmdTreeReplaceNode(GetDecoratedName("trCashieringSetup"), "nodeChargeSetups_0_0", nodeWeb));
 
