@@ -1,7 +1,7 @@
 namespace Welririx.Cashiering
 {
     /// <summary>
-    /// The access ids of the cashiering setup actions (the 3615x rights TreeMenuFactory checks).
+    /// The access ids of the cashiering setup actions, which the applets and TreeMenuFactory check.
     /// </summary>
     public enum CashieringActionType
     {

@@ -5,20 +5,13 @@ using Welririx.Core.Business;
 namespace Welririx.Cashiering
 {
     /// <summary>
-    /// What a detail type is: the class of its page and its description.
+    /// A page showing a charge's details (search or display page): the class of its page and its description.
     /// </summary>
-    public interface ICashieringDetailTypeBase : IComponent
+    public interface ICashieringDetailType : IComponent
     {
         int CashieringDetailTypeKey { get; }
         string ClassName { get; set; }
         string Description { get; }
-    }
-
-    /// <summary>
-    /// A page showing a charge's details (search or display page).
-    /// </summary>
-    public interface ICashieringDetailType : ICashieringDetailTypeBase
-    {
     }
 
     /// <summary>

@@ -45,63 +45,63 @@ namespace Welririx.Cashiering
             switch (nodeType)
             {
                 case "nodeBillCharges":
-                    if (currentUser.HasAccess(36152))
+                    if (currentUser.HasAccess((int)CashieringActionType.ChargeSetup))
                         menu = new BillMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodeCDRCharges":
-                    if (currentUser.HasAccess(36152))
+                    if (currentUser.HasAccess((int)CashieringActionType.ChargeSetup))
                         menu = new CDRMenu(true,
                                             true,
                                             true);
                     break;
 
                 case "nodeExternalCharges":
-                    if (currentUser.HasAccess(36152))
+                    if (currentUser.HasAccess((int)CashieringActionType.ChargeSetup))
                         menu = new ExtChMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodeExternalCharge":
-                    if (currentUser.HasAccess(36152))
+                    if (currentUser.HasAccess((int)CashieringActionType.ChargeSetup))
                         menu = new ExtCh(true,
                                             true,
                                             true);
                     break;
                    
                 case "nodeRegisterGroups":
-                    if (currentUser.HasAccess(36150))
+                    if (currentUser.HasAccess((int)CashieringActionType.RegisterSetup))
                         menu = new RGMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodeRegisterGroupSetups":
-                    if (currentUser.HasAccess(36151))
+                    if (currentUser.HasAccess((int)CashieringActionType.RegisterGroupSetup))
                         menu = new RGSMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodeRegister":
-                    if (currentUser.HasAccess(36150))
+                    if (currentUser.HasAccess((int)CashieringActionType.RegisterSetup))
                         menu = new CRMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodePaymentProcessing":
-                    if (currentUser.HasAccess(36153))
+                    if (currentUser.HasAccess((int)CashieringActionType.PaymentProcessingSetup))
                         menu = new PSMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodeMerchantAccount":
-                    if (currentUser.HasAccess(36153))
+                    if (currentUser.HasAccess((int)CashieringActionType.PaymentProcessingSetup))
                         menu = new MAMenu(true,
                                             true,
                                             true);
                     break;
                 case "nodeChargeSetups":
-                    if (currentUser.HasAccess(36150))
+                    if (currentUser.HasAccess((int)CashieringActionType.RegisterSetup))
                         menu = new ChgSetMenu(true,
                                         true,
                                         true);

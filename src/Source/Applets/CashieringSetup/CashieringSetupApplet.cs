@@ -2093,7 +2093,7 @@ namespace Welririx.Cashiering
 
                 if (res.IsSuccess)                    
                     res += this.CloseModalView(true, oCashRegister);
-                else if (res.Code == (long)RegisterManager.ResultCodes.REGISTER_ID_EXISTED)
+                else if (res.Code == RegisterManager.ResultCodes.REGISTER_ID_EXISTED)
                 {
                     res = Result.Success;
                     res += OpenMessageBox("Register ID " + oCashRegister.RegisterID + " already exists.", CmdShowMessageBox.MessageBoxType.OK);

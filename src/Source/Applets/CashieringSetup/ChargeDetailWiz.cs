@@ -120,9 +120,9 @@ namespace Welririx.Cashiering
 				}
 
 				this.SaveStateValue("RadioBtnSetting", radioBtnSetting.ToString());
-				this.SaveStateValue("ClassName", ((ICashieringDetailTypeBase)oChargeSetup.DisplayDetail).ClassName);
-				this.SaveStateValue("Description", ((ICashieringDetailTypeBase)oChargeSetup.DisplayDetail).Description);
-				this.SaveStateValue("DetailTypeKey", ((ICashieringDetailTypeBase)oChargeSetup.DisplayDetail).CashieringDetailTypeKey);
+				this.SaveStateValue("ClassName", oChargeSetup.DisplayDetail.ClassName);
+				this.SaveStateValue("Description", oChargeSetup.DisplayDetail.Description);
+				this.SaveStateValue("DetailTypeKey", oChargeSetup.DisplayDetail.CashieringDetailTypeKey);
 
                 res += OpenModalWindow(PagePath + "/ChargeSetup/ChargeDetail.aspx", 320, 236, "Charge Details");
 			}

@@ -329,7 +329,7 @@ namespace Welririx.Cashiering
             GridState gridState = (GridState)this.GetControlValueContaining(DetailTypeGridID);
             if (gridState != null)
             {
-                selectBtnDisabled = gridState.SelectedRows.Count <= 0 ? true : false;
+                selectBtnDisabled = gridState.SelectedRows.Count <= 0;
             }
             SelectBtnDisabled = selectBtnDisabled;
 

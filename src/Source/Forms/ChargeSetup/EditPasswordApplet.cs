@@ -73,7 +73,7 @@ namespace Welririx.Cashiering
 			{
 				string sOrg;
 
-				sOrg = sOrg = ma.AccountPasswordString;
+				sOrg = ma.AccountPasswordString;
 
 				string sOrginal = (string)GetControlValueContaining("orgPass");
 
