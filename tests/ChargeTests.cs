@@ -6,7 +6,7 @@ using Xunit;
 namespace Welririx.Cashiering.Tests
 {
 	/// <summary>
-	/// Charge setups (issue 8): adding, viewing, editing and deleting charges, the formula popup, the charge detail
+	/// Charge setups: adding, viewing, editing and deleting charges, the formula popup, the charge detail
 	/// wizard and the detail type list, driven as a user would through the host.
 	/// </summary>
 	public class ChargeTests

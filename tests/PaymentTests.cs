@@ -6,7 +6,7 @@ using Xunit;
 namespace Welririx.Cashiering.Tests
 {
 	/// <summary>
-	/// Payment servers and merchant accounts, run through the host as a user would (issue 7).
+	/// Payment servers and merchant accounts, run through the host as a user would.
 	/// </summary>
 	public class PaymentTests
 	{

@@ -8,7 +8,7 @@ using Xunit;
 namespace Welririx.Cashiering.Tests
 {
 	/// <summary>
-	/// Register groups, cash registers, the register group search and the register hardware, run through the host (issue 6).
+	/// Register groups, cash registers, the register group search and the register hardware, run through the host.
 	/// </summary>
 	public class RegisterTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 namespace Welririx.Cashiering.Tests
 {
 	/// <summary>
-	/// Issue 5: the start, the setup center's tree, general settings and the receipt number formula.
+	/// The start, the setup center's tree, general settings and the receipt number formula.
 	/// </summary>
 	public class StartTests
 	{

@@ -13,7 +13,7 @@ namespace Welririx.Cashiering.Tests
 {
 	/// <summary>
 	/// Starts the application as host/ does, on a fresh database, and opens the Cashiering Setup window;
-	/// the steps and look-ups the tests of every issue share.
+	/// the steps and look-ups the tests share.
 	/// </summary>
 	public static class TestHost
 	{

@@ -1,4 +1,4 @@
-// Stands in for the maker's platform (Welririx): namespaces the first commit imports but uses no type of.
+// Stands in for the maker's platform (Welririx): namespaces the module imports but uses no type of.
 namespace Welririx.Core.Permissions
 {
 	// only makes the imported namespace exist
